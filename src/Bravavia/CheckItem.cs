@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Bravavia
+{
+    public class CheckItem : MonoBehaviour
+    {
+        public Image checkPointImage;
+    }
+}
