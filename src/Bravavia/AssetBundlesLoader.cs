@@ -61,8 +61,8 @@ namespace Bravavia
                 // straight away.
                 AssetBundleManager.m_LoadedAssetBundles.Add("jsons", assetBundle);
                 
-                Settings settings = JsonConvert.DeserializeObject<Settings>(AssetBundlesManager.GetAsset<TextAsset>("jsons", "settings.json").text);
-                var height = Screen.currentResolution.height;
+                Serializable.Settings settings = JsonConvert.DeserializeObject<Serializable.Settings>(AssetBundlesManager.GetAsset<TextAsset>("jsons", "settings.json").text);
+                var height = UnityEngine.Screen.currentResolution.height;
                 var systemMemorySize = SystemInfo.systemMemorySize;
                 var platformName = Utility.GetPlatformName();
                 var platformSettings = platformName.Equals("iOS") ? settings.iosSettings : settings.androidSettings;

@@ -1,9 +1,8 @@
 using UnityEngine;
 using System;
-using StaticBar;
 using System.Reflection.Emit;
 using System.Linq;
-using Utils;
+using static Bravavia.Utils;
 
 namespace Bravavia {
     /// <summary>
@@ -103,7 +102,7 @@ namespace Bravavia {
                 // This copies the current local time component by component before converting it
                 // to epoch milliseconds.
                 DateTime date = new System.DateTime(System.DateTime.Now.Year, System.DateTime.Now.Month, System.DateTime.Now.Day, System.DateTime.Now.Hour, System.DateTime.Now.Minute, System.DateTime.Now.Second, System.DateTime.Now.Millisecond);
-                long t = date.ToMillisecondsSinceUnixEpoch();
+                long t = StaticBar.DateTimeHelpers.ToMillisecondsSinceUnixEpoch(date);
                 int minHealth = (int)((t - Timestamp) / 60000);
                 
                 int healthAvatar = 300 * minHealth;

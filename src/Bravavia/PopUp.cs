@@ -69,7 +69,7 @@ namespace Bravavia
             Camera camera = Camera.main != null && Camera.main.gameObject.activeInHierarchy ? Camera.main : Camera.current;
 
             // Superseded by the next line, which centres the pop-up on its parent.
-            this.gameObject.transform.position = camera.ScreenToViewportPoint(new Vector3(Screen.width/2, Screen.width/2, 0));
+            this.gameObject.transform.position = camera.ScreenToViewportPoint(new Vector3(UnityEngine.Screen.width/2, UnityEngine.Screen.width/2, 0));
             this.gameObject.transform.localPosition = new Vector3(0, 0, 0);
 
             // Assigning the PopUp components
@@ -124,7 +124,7 @@ namespace Bravavia
             var butn = background.AddComponent<Button>();
             // Semi-transparent black dimming (alpha 130 of 255) over the whole screen.
             butn.image.color = new Color32(0,0,0, 130);
-            butn.image.rectTransform.sizeDelta = new Vector2(Screen.width, Screen.height);
+            butn.image.rectTransform.sizeDelta = new Vector2(UnityEngine.Screen.width, UnityEngine.Screen.height);
             butn.onClick.AddListener(() =>
             {
                 // Taps on the background close the pop-up only after SetDismissible(true).
@@ -335,7 +335,7 @@ namespace Bravavia
                 return this;
             }
 
-            public Builder SetDismissible(bool dismissible)
+            public Builder SetDismissible(bool dismissible = true)
             {
                 PopUp popUpInstanceComponent = popUpInstance.GetComponent<PopUp>();
                 popUpInstanceComponent.isDismissible = dismissible;
@@ -427,6 +427,20 @@ namespace Bravavia
                 }
 
                 return this;
+            }
+
+            // The icon kinds SetIcon switches on.
+            public enum IconType
+            {
+                VirtCoin = 1,
+                VC = 1,
+                Boost = 2,
+                Armor = 3
+            }
+
+            public Builder SetIcon(IconType type, int consumible = 0)
+            {
+                return SetIcon((int)type, consumible);
             }
 
             public Builder SetIcon(int type, int consumible = 0)

@@ -1,0 +1,8 @@
+namespace Bravavia
+{
+    public enum AbilityType
+    {
+        Active,
+        Passive
+    }
+}

@@ -1,0 +1,11 @@
+namespace Bravavia
+{
+    /// <summary>
+    /// The guided tutorial the player is in, if any.
+    /// </summary>
+    public enum Guide
+    {
+        None,
+        QuickBattle
+    }
+}

@@ -1,0 +1,216 @@
+// Stand-in for the Unity engine (UnityEngine): assets, asset bundles, Resources and WWW.
+// A bundle is one text file holding text assets, each starting with a line "@@asset <name>"; a
+// text asset whose name is asked for as a GameObject is a prefab described in JSON
+// ({"name", "components": [type names], "children": [...]}). Missing art is a blank placeholder.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using Newtonsoft.Json.Linq;
+
+namespace UnityEngine
+{
+    public class Texture : Object
+    {
+        public virtual int width { get; set; } = 2;
+        public virtual int height { get; set; } = 2;
+    }
+
+    public class Texture2D : Texture
+    {
+        internal Texture2D() { }
+        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
+        public void Apply() { }
+    }
+
+    public sealed class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+        public Vector4 border { get; private set; }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
+        {
+            return new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : "" };
+        }
+    }
+
+    public class TextAsset : Object
+    {
+        public TextAsset() : this("") { }
+        public TextAsset(string text) { this.text = text; }
+        public string text { get; private set; }
+        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
+    }
+
+    public sealed class Shader : Object
+    {
+        public static Shader Find(string name) { return new Shader { name = name }; }
+    }
+
+    public class Material : Object
+    {
+        readonly Dictionary<string, object> properties = new Dictionary<string, object>();
+        internal Material() { shader = Shader.Find("Standard"); }
+        public Material(Shader shader) { this.shader = shader; }
+        public Material(Material source) { shader = source.shader; name = source.name; properties = new Dictionary<string, object>(source.properties); }
+        public Shader shader { get; set; }
+        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+        public void SetColor(string property, Color value) { properties[property] = value; }
+        public Color GetColor(string property) { return properties.TryGetValue(property, out var v) ? (Color)v : Color.white; }
+        public void SetTexture(string property, Texture value) { properties[property] = value; }
+        public Texture GetTexture(string property) { return properties.TryGetValue(property, out var v) ? (Texture)v : null; }
+        public void SetFloat(string property, float value) { properties[property] = value; }
+        public float GetFloat(string property) { return properties.TryGetValue(property, out var v) ? (float)v : 0f; }
+        public bool HasProperty(string property) { return true; }
+        public void EnableKeyword(string keyword) { }
+    }
+
+    public sealed class Font : Object { }
+
+    public sealed class AudioClip : Object
+    {
+        public float length { get { return 1f; } }
+    }
+
+    public struct Hash128
+    {
+        readonly string value;
+        Hash128(string value) { this.value = value; }
+        public static Hash128 Parse(string hash) { return new Hash128(hash); }
+        public override string ToString() { return value ?? "00000000000000000000000000000000"; }
+    }
+
+    public class AssetBundle : Object
+    {
+        readonly Dictionary<string, string> texts = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
+
+        internal static AssetBundle Read(string name, string content)
+        {
+            var bundle = new AssetBundle { name = name };
+            string asset = null; var lines = new List<string>();
+            foreach (var line in (content + "\n@@asset ").Replace("\r\n", "\n").Split('\n'))
+            {
+                if (!line.StartsWith("@@asset ")) { lines.Add(line); continue; }
+                if (asset != null) bundle.texts[asset] = string.Join("\n", lines).TrimEnd('\n');
+                asset = line.Substring(8).Trim(); lines.Clear();
+            }
+            return bundle;
+        }
+
+        /// <summary>True for a text asset the bundle holds, and for any art, which the data leaves out.</summary>
+        public bool Contains(string name) { return true; }
+
+        public string[] GetAllAssetNames() { return texts.Keys.ToArray(); }
+
+        public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
+
+        public Object LoadAsset(string name, Type type)
+        {
+            string key = type.Name + ":" + name;
+            if (loaded.TryGetValue(key, out var found)) return found;
+            string text;
+            bool held = texts.TryGetValue(name, out text) || texts.TryGetValue(Path.GetFileNameWithoutExtension(name), out text);
+            Object asset;
+            if (type == typeof(TextAsset)) asset = held ? new TextAsset(text) { name = name } : null;
+            else if (type == typeof(GameObject) && held) asset = Prefab.Build(JObject.Parse(text));
+            else asset = Engine.Blank(type, name);
+            loaded[key] = asset;
+            return asset;
+        }
+
+        public void Unload(bool unloadAllLoadedObjects) { }
+    }
+
+    /// <summary>Builds a prefab asset (not in the scene) from its JSON description.</summary>
+    static class Prefab
+    {
+        internal static GameObject Build(JObject description)
+        {
+            Engine.buildingAsset = true;
+            try { return Make(description); }
+            finally { Engine.buildingAsset = false; }
+        }
+
+        static GameObject Make(JObject d)
+        {
+            var go = new GameObject((string)d["name"]);
+            foreach (var typeName in d["components"]?.Values<string>() ?? Enumerable.Empty<string>())
+            {
+                var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null);
+                if (type == null) throw new InvalidOperationException("Unknown component type " + typeName);
+                go.AddComponent(type);
+            }
+            foreach (JObject child in d["children"] ?? new JArray())
+                Make(child).transform.SetParent(go.transform, false);
+            return go;
+        }
+    }
+
+    public class AssetBundleManifest : Object
+    {
+        internal string[] bundles = new string[0];
+        public string[] GetAllAssetBundles() { return bundles; }
+        public Hash128 GetAssetBundleHash(string assetBundleName) { return Hash128.Parse(assetBundleName.GetHashCode().ToString("x32")); }
+        public string[] GetAllDependencies(string assetBundleName) { return new string[0]; }
+    }
+
+    /// <summary>Reads file:// and http:// addresses at once, so it is done when first waited on.</summary>
+    public class WWW : CustomYieldInstruction, IDisposable
+    {
+        readonly byte[] data;
+        AssetBundle bundle;
+
+        public WWW(string url)
+        {
+            this.url = url;
+            try
+            {
+                var uri = new Uri(url);
+                if (uri.IsFile) data = File.ReadAllBytes(uri.LocalPath);
+                else using (var client = new WebClient()) data = client.DownloadData(uri);
+            }
+            catch (Exception e) { error = e.Message; }
+        }
+
+        public static WWW LoadFromCacheOrDownload(string url, Hash128 hash, uint crc = 0) { return new WWW(url); }
+        public static WWW LoadFromCacheOrDownload(string url, int version, uint crc = 0) { return new WWW(url); }
+
+        public string url { get; private set; }
+        public string error { get; private set; }
+        public bool isDone { get { return true; } }
+        public float progress { get { return 1f; } }
+        public override bool keepWaiting { get { return false; } }
+        public byte[] bytes { get { return data; } }
+        public string text { get { return data == null ? "" : System.Text.Encoding.UTF8.GetString(data); } }
+        public Texture2D texture { get { return new Texture2D(8, 8) { name = url }; } }
+
+        public AssetBundle assetBundle
+        {
+            get
+            {
+                if (bundle == null && data != null)
+                    bundle = AssetBundle.Read(Path.GetFileName(new Uri(url).LocalPath), text);
+                return bundle;
+            }
+        }
+
+        public void Dispose() { }
+    }
+
+    public static class Resources
+    {
+        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+        public static Object Load(string path, Type type)
+        {
+            if (type == typeof(TextAsset)) return null;
+            return Engine.Blank(type == typeof(Object) ? typeof(GameObject) : type, path);
+        }
+        public static void UnloadUnusedAssets() { }
+    }
+}

@@ -1,0 +1,34 @@
+// Stand-in for the Unity engine (UnityEngine.Events): actions and events with runtime listeners.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+
+    public abstract class UnityEventBase
+    {
+        public int GetPersistentEventCount() { return 0; }
+        public abstract void RemoveAllListeners();
+    }
+
+    public class UnityEvent : UnityEventBase
+    {
+        readonly List<UnityAction> listeners = new List<UnityAction>();
+        public void AddListener(UnityAction call) { listeners.Add(call); }
+        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
+        public override void RemoveAllListeners() { listeners.Clear(); }
+        public void Invoke() { foreach (var l in listeners.ToList()) l(); }
+    }
+
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
+        public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
+        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
+        public override void RemoveAllListeners() { listeners.Clear(); }
+        public void Invoke(T0 arg0) { foreach (var l in listeners.ToList()) l(arg0); }
+    }
+}
