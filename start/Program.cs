@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using Bravavia;
 using Newtonsoft.Json;
+using Sfs2X.Requests;
 using Sfs2X.Server;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -26,13 +27,16 @@ namespace Start
             return 0;
         }
 
-        /// <summary>The game-server stand-in, on the host and port that settings.json in the jsons bundle names.</summary>
+        /// <summary>The game-server stand-in, on the host and port that settings.json in the jsons bundle names, with the Menu room.</summary>
         public static GameServer StartServer()
         {
             string bundle = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "AssetBundles", "jsons"));
             string settingsJson = bundle.Split("@@asset ").First(a => a.StartsWith("settings.json")).Substring("settings.json".Length);
             var settings = JsonConvert.DeserializeObject<Bravavia.Serializable.Settings>(settingsJson);
-            return GameServer.Start(settings.host, settings.port);
+            GameServer server = GameServer.Start(settings.host, settings.port);
+            // The zone's lobby room, which the login joins.
+            server.CreateRoom(new RoomSettings("Menu"));
+            return server;
         }
     }
 
@@ -53,11 +57,14 @@ namespace Start
             switch (scene)
             {
                 case "Splash":
-                    new GameObject("SFSManager", typeof(SFSManager));
+                    new GameObject("SFSManager", typeof(SFSManager), typeof(FacebookManager), typeof(LoginManager));
                     new GameObject("AssetBundlesLoader", typeof(AssetBundlesLoader), typeof(Splash));
                     break;
                 case "ToMenu":
                     new GameObject("ToMainMenu", typeof(ToMainMenu));
+                    break;
+                case "Login":
+                    new GameObject("Login", typeof(Login));
                     break;
             }
         }

@@ -147,6 +147,7 @@ namespace UnityEngine
             }
             foreach (JObject child in d["children"] ?? new JArray())
                 Make(child).transform.SetParent(go.transform, false);
+            foreach (var c in go.components.ToList()) c.BuildDefault();
             return go;
         }
     }

@@ -357,6 +357,9 @@ namespace UnityEngine
             {
                 var child = new GameObject(name);
                 child.transform.SetParent(owner.transform, false);
+                // A wired object stands for one the scene holds: a placeholder, it answers
+                // GetComponent<T> with a new T.
+                child.placeholder = true;
                 if (type == typeof(GameObject)) return child;
                 if (type == typeof(Transform)) return child.transform;
                 var c = child.GetComponent(type) ?? child.AddComponent(type);

@@ -58,9 +58,9 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
-            if (type == typeof(RectTransform) && !(transform_ is RectTransform))
+            if (type == typeof(RectTransform))
             {
-                ReplaceTransform(new RectTransform());
+                if (!(transform_ is RectTransform)) ReplaceTransform(new RectTransform());
                 return transform_;
             }
             var c = (Component)Activator.CreateInstance(type, true);
@@ -83,7 +83,11 @@ namespace UnityEngine
 
         public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
 
-        public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
+        public T GetComponentInChildren<T>(bool includeInactive = false)
+        {
+            var found = GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+            return found == null && placeholder ? GetComponent<T>() : found;
+        }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {

@@ -63,6 +63,11 @@ namespace Sfs2X.Server
         public List<string> DefaultGroups { get; private set; } = new List<string> { "default" };
         public LoginHandler LoginHandler { get; set; }
 
+        /// <summary>The outgoing login data key under which a login handler gives the user another name.</summary>
+        public const string NewLoginName = "$FS_NEW_LOGIN_NAME";
+        /// <summary>The sign-up service's commands.</summary>
+        public const string SignUpCommand = "$SignUp.Submit", RecoverCommand = "$SignUp.Recover";
+
         #region start and stop
 
         /// <summary>Starts a server on host:port of this process; throws if one runs there already.</summary>
@@ -240,6 +245,9 @@ namespace Sfs2X.Server
                         DropUser(s);
                         Post(s, SFSEvent.LOGOUT, "zoneName", client.CurrentZone);
                         break;
+                    case ExtensionRequest x when x.extCmd == SignUpCommand || x.extCmd == RecoverCommand:
+                        SignUp(s, x.extCmd, x.parameters ?? new SFSObject());
+                        break;
                     case ExtensionRequest x:
                         Room xRoom = x.room == null ? null : GetRoomById(x.room.Id);
                         if ((x.room != null && xRoom == null) || !handlers.TryGetValue(x.extCmd, out ExtensionHandler handler)) break;
@@ -308,6 +316,13 @@ namespace Sfs2X.Server
                 try { error = LoginHandler(name, r.password, (ISFSObject)SFSObject.Copy(r.parameters) ?? new SFSObject(), outData); }
                 catch (Exception e) { error = "Login handler failed: " + e.Message; Console.Error.WriteLine("GameServer: login handler failed: " + e); }
                 if (error != null) code = outData.ContainsKey("errorCode") ? (short)outData.GetInt("errorCode") : (short)2;
+                // As a zone's login handler may, it can give the user another name.
+                else if (outData.ContainsKey(NewLoginName))
+                {
+                    name = outData.GetUtfString(NewLoginName);
+                    guest = false;
+                    if (GetUserByName(name) != null) { error = "User already logged in: " + name; code = 6; }
+                }
             }
             if (error != null)
             {
@@ -322,6 +337,26 @@ namespace Sfs2X.Server
             evt.Rooms = rooms.Where(x => s.Groups.Contains(x.GroupId)).Select(x => x.Copy(false)).ToList();
             evt.Groups = s.Groups.ToList();
             s.Client.Post(evt);
+        }
+
+        /// <summary>
+        /// The sign-up service: SignUpCommand makes an account from "username", "password" and
+        /// "email"; RecoverCommand answers whether "username" has an account (no mail is sent
+        /// here). Replies carry "success", and on failure "errorMessage" and the code "er".
+        /// </summary>
+        private void SignUp(Session s, string cmd, ISFSObject p)
+        {
+            string name = (p.GetUtfString("username") ?? "").Trim(), error = null;
+            SFSObject reply = new SFSObject();
+            if (cmd == RecoverCommand)
+            {
+                if (!accounts.ContainsKey(name)) { error = "Unknown user: " + name; reply.PutInt("er", 2); }
+            }
+            else if (name.Length == 0 || string.IsNullOrEmpty(p.GetUtfString("password"))) { error = "A username and a password are needed"; reply.PutInt("er", 1); }
+            else if (!AddAccount(name, p.GetUtfString("password"))) { error = "The username is taken: " + name; reply.PutInt("er", 2); }
+            reply.PutBool("success", error == null);
+            if (error != null) reply.PutUtfString("errorMessage", error);
+            Post(s, SFSEvent.EXTENSION_RESPONSE, "cmd", cmd, "params", reply);
         }
 
         // Logs the session's user out: it leaves its rooms, and the others see it go.

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's UI (UnityEngine.UI): the components keep their state and raise
 // their events when code or a test sets them (set InputField.text, call button.onClick.Invoke()).
-// A wired control gets the children the editor's default control has (a Button its label Text).
+// A wired control, or one in a prefab, gets the children the editor's default control has (a
+// Button its label Text), found by their names or made.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Events;
@@ -79,11 +80,16 @@ namespace UnityEngine.UI
 
         internal override void BuildDefault() { if (GetComponent<Image>() == null) gameObject.AddComponent<Image>(); }
 
-        internal Text AddLabel(string name)
+        /// <summary>The child of that name with its Text, made when there is none.</summary>
+        internal Text AddLabel(string name) { return Child(transform, name).GetComponent<Text>() ?? Child(transform, name).AddComponent<Text>(); }
+
+        internal static GameObject Child(Transform parent, string name)
         {
-            var label = new GameObject(name);
-            label.transform.SetParent(transform, false);
-            return label.AddComponent<Text>();
+            var child = parent.Find(name);
+            if (child != null) return child.gameObject;
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            return go;
         }
     }
 
@@ -124,9 +130,8 @@ namespace UnityEngine.UI
         internal override void BuildDefault()
         {
             base.BuildDefault();
-            var check = new GameObject("Checkmark");
-            check.transform.SetParent(transform, false);
-            graphic = check.AddComponent<Image>();
+            var check = Child(transform, "Checkmark");
+            graphic = check.GetComponent<Image>() ?? check.AddComponent<Image>();
             AddLabel("Label");
         }
     }
@@ -261,9 +266,7 @@ namespace UnityEngine.UI
 
         internal override void BuildDefault()
         {
-            var c = new GameObject("Content");
-            c.transform.SetParent(transform, false);
-            content = c.AddComponent<RectTransform>();
+            content = Selectable.Child(transform, "Content").AddComponent<RectTransform>();
         }
     }
 
