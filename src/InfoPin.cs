@@ -6,7 +6,6 @@ using Sfs2X.Core;
 using UnityEngine.UI.Extensions;
 using Bravavia;
 using Sfs2X;
-using Bravavia.Sounds;
 using UnityEngine.Analytics;
 
 /// <summary>

@@ -4,12 +4,17 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using TMPro;
 using Bravavia;
 using Newtonsoft.Json;
 using Sfs2X.Requests;
 using Sfs2X.Server;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityEngine.Video;
 
 namespace Start
 {
@@ -66,7 +71,100 @@ namespace Start
                 case "Login":
                     new GameObject("Login", typeof(Login));
                     break;
+                case "Menu":
+                    BuildMenu();
+                    break;
             }
+        }
+
+        static void BuildMenu()
+        {
+            new GameObject("EventSystem", typeof(EventSystem));
+            new GameObject("Map", typeof(BravaviaGOMap));
+            new GameObject("MapAvatar", typeof(BravaviaMoveAvatar));
+            new GameObject("StaticBar", typeof(StaticBar));
+            new GameObject("BackButton", typeof(Button), typeof(BackButton));
+            new GameObject("Condor", typeof(Condor_01));
+            new GameObject("Sounds", typeof(SoundGUIManager), typeof(UIFXManager), typeof(AudioMixerManager));
+            new GameObject("MenuSoundTrack", typeof(AudioSource), typeof(MenuSoundTrack));
+            new GameObject("ChatManager", typeof(ChatManager));
+            Root<Chat>(chat =>
+            {
+                Icons(chat, 1, "deployButton");
+                foreach (string part in new[] { "Name", "Time" }) Add(chat, "standarMessage/" + part, typeof(Text));
+                Add(chat, "standarMessage/Message", typeof(TextMeshProUGUI));
+                Add(chat, "standarMessage/ReportButton", typeof(Button));
+                for (int i = 0; i < 3; i++) Add(chat, "chatButton" + i + "/NewMSMIcon");
+            });
+            Root<MatchmakingManager>(m => Children<Text>(m, 1, "cancelButton"));
+
+            var screens = new GameObject("ScreenManager");
+            var menu = AddScreen<NewMenu>(screens, ScreenId.ConquestMap);
+            Icons(menu, 1, "battle", "deployServerButton", "smithButton", "infoButton", "indicatorItem", "settingsButton");
+            Icons(menu, 2, "menuButton");
+            var serverInfo = menu.transform.Find("serverInfo").GetComponent<ServerInfo>();
+            Icons(serverInfo, 1, "vcIcon", "pcIcon", "avatIcon");
+            Icons(serverInfo, 2, "hackButton");
+            Icons(AddScreen<MainMenu>(screens, ScreenId.Menu), 1, "quickBattleButton", "conquestButton");
+            var settings = AddScreen<Bravavia.Settings>(screens, ScreenId.Settings);
+            Icons(settings, 1, "tutorialButton");
+            new GameObject("Audio", typeof(VideoPlayer)).transform.SetParent(settings.transform.Find("unityVideoPlayer"), false);
+            AddScreen<ScreenCredits>(screens, ScreenId.ScreenCredits);
+            AddScreen<MyAccounts>(screens, ScreenId.MyAccount);
+            AddScreen<ChangePasswordScreen>(screens, ScreenId.ChangePasswordScreen);
+            AddScreen<FactionCreateJoin>(screens, ScreenId.FactionCreateJoin);
+            AddScreen<SearchFaction>(screens, ScreenId.SearchFaction);
+            AddScreen<CreatePrivateMatch>(screens, ScreenId.CreatePrivateMatch);
+            AddScreen<ViewServerLocationMap>(screens, ScreenId.ViewServerLocationMap);
+            screens.AddComponent<ScreenManager>();
+        }
+
+        /// <summary>A root object with the component, whose children are set up before it wakes.</summary>
+        static void Root<T>(Action<T> setup) where T : Component
+        {
+            var go = new GameObject(typeof(T).Name);
+            go.SetActive(false);
+            setup(go.AddComponent<T>());
+            go.SetActive(true);
+        }
+
+        /// <summary>A screen, hidden until ScreenManager shows it, with its Id set as the scene sets it.</summary>
+        static T AddScreen<T>(GameObject screens, ScreenId id) where T : Bravavia.Screen
+        {
+            var go = new GameObject(typeof(T).Name);
+            go.SetActive(false);
+            go.transform.SetParent(screens.transform, false);
+            var screen = go.AddComponent<T>();
+            typeof(Bravavia.Screen).GetField("id", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(screen, id);
+            return screen;
+        }
+
+        /// <summary>Icon images under the named child objects, which the code finds by their order.</summary>
+        static void Icons(Component owner, int count, params string[] children) { Children<Image>(owner, count, children); }
+
+        static void Children<T>(Component owner, int count, params string[] children) where T : Component
+        {
+            foreach (string child in children)
+                for (int i = 0; i < count; i++)
+                    Add(owner, child + "/" + typeof(T).Name + i, typeof(T));
+        }
+
+        /// <summary>A child object at the path under the owner, carrying the components.</summary>
+        static GameObject Add(Component owner, string path, params Type[] components)
+        {
+            Transform parent = owner.transform;
+            foreach (string name in path.Split('/'))
+            {
+                Transform child = parent.Find(name);
+                if (child == null)
+                {
+                    child = new GameObject(name).transform;
+                    child.SetParent(parent, false);
+                }
+                parent = child;
+            }
+            foreach (Type type in components) parent.gameObject.AddComponent(type);
+            return parent.gameObject;
         }
     }
 }

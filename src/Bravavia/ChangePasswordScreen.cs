@@ -5,7 +5,7 @@ using Sfs2X.Requests;
 using Sfs2X.Util;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
+using static Bravavia.Utils;
 
 namespace Bravavia
 {
@@ -25,12 +25,12 @@ namespace Bravavia
 
         private void Start()
         {
-            Container.sprite = AssetBundles.Panel01;
+            Container.sprite = Utils.AssetBundles.Panel01;
             Container.type = Image.Type.Sliced;
 
             TriangleTitle.sprite = AssetBundlesManager.GetAsset<Sprite>("menu/sprites", "Indicator");
 
-            createBtn.GetComponent<Image>().sprite = AssetBundles.Button01;
+            createBtn.GetComponent<Image>().sprite = Utils.AssetBundles.Button01;
             createBtn.GetComponent<Image>().type = Image.Type.Sliced;
 
             TitleAccount.gameObject.SetActive(false);
@@ -72,7 +72,7 @@ namespace Bravavia
                 this.newPassIF.text = string.Empty;
                 this.repeateNewPassIF.text = string.Empty;
             }
-            else if (!PasswordUtil.MD5Password(this.oldPassIF.text).Equals(Settings.password))
+            else if (!PasswordUtil.MD5Password(this.oldPassIF.text).Equals(Utils.Settings.password))
             {
                 GameObject popUp1 = new PopUp.Builder(PopUpType.OneButton, "PopUp")
                     .SetMessage(MLManager.GetString("passwordnoigual"))
@@ -113,7 +113,7 @@ namespace Bravavia
 
                     if (resp)
                     {
-                        Settings.password = PasswordUtil.MD5Password(this.newPassIF.text);
+                        Utils.Settings.password = PasswordUtil.MD5Password(this.newPassIF.text);
                         this.oldPassIF.text = string.Empty;
                         this.newPassIF.text = string.Empty;
                         this.repeateNewPassIF.text = string.Empty;

@@ -183,7 +183,7 @@ namespace Bravavia
                 chatButton[1].GetComponent<Button>().interactable = false;
             }
 
-            Analytics.Analytics.CustomEvent("OpenChat", new Dictionary<string,object>{
+            UnityEngine.Analytics.Analytics.CustomEvent("OpenChat", new Dictionary<string,object>{
                                                             {"user_name", UserManager.Instance.Nickname},
                                                             {"user_facc", Connection.MySelf.GetVariable("facc_id").GetIntValue()}
                                                         }); 
@@ -285,14 +285,14 @@ namespace Bravavia
             {
                 case "Menu":
                     
-            Analytics.Analytics.CustomEvent("chatGeneral", new Dictionary<string,object>{
+            UnityEngine.Analytics.Analytics.CustomEvent("chatGeneral", new Dictionary<string,object>{
                                                             {"user_name", UserManager.Instance.Nickname},
                                                             {"user_facc", Connection.MySelf.GetVariable("facc_id").GetIntValue()}
                                                         }); 
                     chatButton[0].transform.Find("NewMSMIcon").gameObject.SetActive(false);
                     break;
                 case "Log":
-            Analytics.Analytics.CustomEvent("chatLog", new Dictionary<string,object>{
+            UnityEngine.Analytics.Analytics.CustomEvent("chatLog", new Dictionary<string,object>{
                                                             {"user_name", UserManager.Instance.Nickname},
                                                             {"user_facc", Connection.MySelf.GetVariable("facc_id").GetIntValue()}
                                                         }); 
@@ -300,7 +300,7 @@ namespace Bravavia
                     break;
                 // Any ID other than "Menu" and "Log" counts as the faction tab.
                 default:
-            Analytics.Analytics.CustomEvent("chatFaction", new Dictionary<string,object>{
+            UnityEngine.Analytics.Analytics.CustomEvent("chatFaction", new Dictionary<string,object>{
                                                             {"user_name", UserManager.Instance.Nickname},
                                                             {"user_facc", Connection.MySelf.GetVariable("facc_id").GetIntValue()}
                                                         }); 

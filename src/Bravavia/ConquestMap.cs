@@ -8,7 +8,6 @@ using Sfs2X.Requests;
 using UnityEngine.UI.Extensions;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using Bravavia.Sounds;
 using System;
 using GoShared;
 using Sfs2X.Util;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 using ArabicSupport;
 
 namespace Bravavia
@@ -9,6 +10,14 @@ namespace Bravavia
     public class FontManager : MonoBehaviour
     {
         public static FontManager Instance { get; private set; }
+
+        /// <summary>
+        /// True while the pointer is on a UI element, so taps on it don't reach the map.
+        /// </summary>
+        public bool IsPressAButton
+        {
+            get { return EventSystem.current != null && EventSystem.current.IsPointerOverGameObject(); }
+        }
 
         void Awake()
         {

@@ -288,7 +288,7 @@ namespace Bravavia
                             .SetTitle(money + " " + MLManager.GetString("virtcoinBtn"))
                             .SetMessage(MLManager.GetString("dailyRewardsVirtcoinsMessage"))
                             .SetButton(MLManager.GetString("accept"))
-                            .SetIcon(IconType.VirtCoin)
+                            .SetIcon(PopUp.Builder.IconType.VirtCoin)
                             .Build();
                             // The coins are added locally so the balance updates without asking
                             // the server again.
@@ -300,7 +300,7 @@ namespace Bravavia
                             .SetTitle(MLManager.GetString("consumable" + cons_id))
                             .SetMessage(MLManager.GetString("dailyRewardsBoostMessage"))
                             .SetButton(MLManager.GetString("accept"))
-                            .SetIcon(IconType.Boost, cons_id)
+                            .SetIcon(PopUp.Builder.IconType.Boost, cons_id)
                             .Build();
                             Avatar.Consumable newBoost = new Avatar.Consumable();
                             newBoost.Id = cons_id;
@@ -321,7 +321,7 @@ namespace Bravavia
                             .SetTitle(Serializable.JsonAssets.GetArmor(armor).name)
                             .SetMessage(MLManager.GetString("dailyRewardsArmorMessage"))
                             .SetButton(MLManager.GetString("accept"))
-                            .SetIcon(IconType.Armor)
+                            .SetIcon(PopUp.Builder.IconType.Armor)
                             .Build();
                             // Adds armor pieces 1 through 4 of the rewarded armor, one entry per
                             // piece.

@@ -7,7 +7,6 @@ using Sfs2X.Entities.Data;
 using Sfs2X.Requests;
 using Sfs2X.Entities;
 using Sfs2X.Util;
-using PopUpOwn;
 
 
 

@@ -12,7 +12,6 @@ using System;
 using System.Linq;
 using GoShared;
 using UnityEngine.Events;
-using PopUp;
 using UnityEngine.Analytics;
 using Tapdaq;
 using Newtonsoft.Json;
@@ -357,8 +356,9 @@ namespace Bravavia
 
        
         /// <summary>
-        /// map_servers and conquest are handled inside the try, and only when the response reports
-        /// success. The other commands are handled afterwards from the same params object.
+        /// map_servers and conquest are handled inside the try: map_servers when the response
+        /// reports success, conquest when it reports a failure. The other commands are handled
+        /// afterwards from the same params object.
         /// </summary>
         public override void OnExtensionResponse(BaseEvent evt)
         {
@@ -369,7 +369,7 @@ namespace Bravavia
                 ISFSObject dataObj = (SFSObject)evt.Params["params"];
                 List<string> cmds = new List<string>() { "map_servers", "conquest" };
 
-                if (cmds.Contains(cmd) && dataObj.GetBool("resp"))
+                if (cmds.Contains(cmd) && dataObj.GetBool("resp") == cmd.Equals("map_servers"))
                 {
                     if (cmd.Equals("map_servers"))
                     {
@@ -423,7 +423,7 @@ namespace Bravavia
                     // The cooldown arrives in milliseconds and is shown in whole seconds; for
                     // example, 90500 becomes 90.
                     int seconds = resObj.GetInt("cd") / 1000;
-                    new PopUp.Builder(PopUpType.OneButton, "PopUp").SetMessage(MLManager.GetString(error, Utils.Time.Format(seconds))).SetButton(MLManager.GetString("accept"), () => { }).Build();
+                    new PopUp.Builder(PopUpType.OneButton, "PopUp").SetMessage(MLManager.GetString(error, false, Utils.Time.Format(seconds))).SetButton(MLManager.GetString("accept"), () => { }).Build();
 
                 }
 
@@ -469,14 +469,14 @@ namespace Bravavia
                         case 1:
                             int virtcoins = reward.GetInt("amount");
 
-                            new PopUp.Builder(PopUpType.Details, "Daily rewards ok").SetTitle(virtcoins + " " + MLManager.GetString("virtcoinBtn")).SetMessage(MLManager.GetString("dailyRewardsVirtcoinsMessage")).SetButton(MLManager.GetString("accept"),null).SetIcon((int)Builder.IconType.VC, 0).Build();
+                            new PopUp.Builder(PopUpType.Details, "Daily rewards ok").SetTitle(virtcoins + " " + MLManager.GetString("virtcoinBtn")).SetMessage(MLManager.GetString("dailyRewardsVirtcoinsMessage")).SetButton(MLManager.GetString("accept"),null).SetIcon((int)PopUp.Builder.IconType.VC, 0).Build();
 
                             UserManager.Instance.Virtcoins += virtcoins;
 
                             break;
                         case 2:
                             int boost = reward.GetInt("cons_id");
-                            new PopUp.Builder(PopUpType.Details, "Daily rewards ok").SetTitle(MLManager.GetString("consumable" + boost)).SetMessage(MLManager.GetString("dailyRewardsBoostMessage")).SetButton(MLManager.GetString("accept"), null).SetIcon((int)Builder.IconType.Boost, boost).Build();
+                            new PopUp.Builder(PopUpType.Details, "Daily rewards ok").SetTitle(MLManager.GetString("consumable" + boost)).SetMessage(MLManager.GetString("dailyRewardsBoostMessage")).SetButton(MLManager.GetString("accept"), null).SetIcon((int)PopUp.Builder.IconType.Boost, boost).Build();
                             Avatar.Consumable consumable = new Avatar.Consumable();
                             consumable.Id = boost;
                             consumable.Amount = 0;
@@ -489,7 +489,7 @@ namespace Bravavia
                             break;
                         case 3:
                             int armor = reward.GetInt("armo_id");
-                            new PopUp.Builder(PopUpType.Details, "Daily rewards ok").SetTitle(JsonAssets.GetArmor(armor).name ).SetMessage(MLManager.GetString("dailyRewardsArmorMessage")).SetButton(MLManager.GetString("accept"), null).SetIcon((int)Builder.IconType.Armor, 0).Build();
+                            new PopUp.Builder(PopUpType.Details, "Daily rewards ok").SetTitle(JsonAssets.GetArmor(armor).name ).SetMessage(MLManager.GetString("dailyRewardsArmorMessage")).SetButton(MLManager.GetString("accept"), null).SetIcon((int)PopUp.Builder.IconType.Armor, 0).Build();
                             // Piece ids 1 to 4 make up one armour set, and all four are added.
                             for (int i = 1; i < 5; i++)
                             {

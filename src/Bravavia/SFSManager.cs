@@ -92,7 +92,7 @@ namespace Bravavia
             connection.AddEventListener(SFSEvent.PUBLIC_MESSAGE, e => Dispatch(type, l => l.OnPublicMessage(e)));
             connection.AddEventListener(SFSEvent.PING_PONG, e => Dispatch(type, l => l.OnPingPong(e)));
             connections[type] = connection;
-            Settings settings = JsonAssets.Settings;
+            Serializable.Settings settings = JsonAssets.Settings;
             connection.Connect(settings.host, settings.port);
             return connection;
         }

@@ -36,19 +36,42 @@ namespace Bravavia
             get { return canDisplayAvatar; }
         }
 
+        // True from CustomInitialize to CustomFinalize.
+        private bool shown;
+
+        /// <summary>
+        /// The screen appears at once and initializes in the next frame, after its Start.
+        /// </summary>
         internal void Show(Hashtable args)
         {
             this.args = args ?? new Hashtable();
+            Initializing = true;
             gameObject.SetActive(true);
             AddListeners();
+            StartCoroutine(Initialize());
+        }
+
+        private IEnumerator Initialize()
+        {
+            yield return null;
+            shown = true;
             CustomInitialize();
         }
 
         internal void Hide()
         {
-            RemoveListeners();
-            CustomFinalize();
+            Close();
             gameObject.SetActive(false);
+        }
+
+        internal void Close()
+        {
+            RemoveListeners();
+            if (shown)
+            {
+                shown = false;
+                CustomFinalize();
+            }
         }
 
         protected virtual void CustomInitialize() { }

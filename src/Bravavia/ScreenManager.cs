@@ -14,11 +14,11 @@ namespace Bravavia
     public class ScreenManager : MonoBehaviour
     {
         /// <summary>
-        /// What the next Menu scene opens on.
+        /// What the next Menu scene opens on; by default the map, the live main menu.
         /// </summary>
         public static class InitData
         {
-            public static ScreenId InitOnScreen = ScreenId.Menu;
+            public static ScreenId InitOnScreen = ScreenId.ConquestMap;
         }
 
         public static ScreenManager Instance { get; private set; }
@@ -42,10 +42,17 @@ namespace Bravavia
             }
         }
 
+        // Leaving the scene finalizes the screen that was shown, so that it leaves no handler on
+        // the objects that outlive it.
+        void OnDestroy()
+        {
+            if (!ReferenceEquals(CurrentScreen, null)) CurrentScreen.Close();
+        }
+
         void Start()
         {
             GoToScreen(InitData.InitOnScreen, null, false);
-            InitData.InitOnScreen = ScreenId.Menu;
+            InitData.InitOnScreen = ScreenId.ConquestMap;
         }
 
         /// <summary>

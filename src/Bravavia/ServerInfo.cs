@@ -208,7 +208,7 @@ namespace Bravavia
             {
                 if (UserManager.Instance.firstAvatarsDone && UserManager.Instance.firstMapDone)
                 {
-                    var setting = JsonConvert.DeserializeObject<Settings>(AssetBundlesManager.GetAsset<TextAsset>("jsons", "settings.json").text);
+                    var setting = JsonConvert.DeserializeObject<Serializable.Settings>(AssetBundlesManager.GetAsset<TextAsset>("jsons", "settings.json").text);
                     if (setting.checkEmulator == true)
                     {
                         if (Utils.IsEmulator() == true)

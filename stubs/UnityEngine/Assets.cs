@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): assets, asset bundles, Resources and WWW.
 // A bundle is one text file holding text assets, each starting with a line "@@asset <name>"; a
 // text asset whose name is asked for as a GameObject is a prefab described in JSON
-// ({"name", "components": [type names], "children": [...]}). Missing art is a blank placeholder.
+// ({"name", "components": [type names], "children": [...], "active": false when hidden}). Missing art is a blank placeholder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -148,6 +148,7 @@ namespace UnityEngine
             foreach (JObject child in d["children"] ?? new JArray())
                 Make(child).transform.SetParent(go.transform, false);
             foreach (var c in go.components.ToList()) c.BuildDefault();
+            if (d["active"] != null) go.SetActive((bool)d["active"]);
             return go;
         }
     }
@@ -212,6 +213,7 @@ namespace UnityEngine
             if (type == typeof(TextAsset)) return null;
             return Engine.Blank(type == typeof(Object) ? typeof(GameObject) : type, path);
         }
+        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return new ResourceRequest(Load(path, typeof(T))); }
         public static void UnloadUnusedAssets() { }
     }
 }

@@ -25,6 +25,8 @@ namespace Game.Tests
             if (AssetBundlesLoader.AssetBundlesLoaded) return;
             File.Delete(Path.Combine(Application.persistentDataPath, "UserSettings.dat"));
             Server = global::Start.Program.StartServer();
+            // As the game server does, each player gets its faction id, none here.
+            Server.UserLoggedIn = user => Server.SetUserVariables(user, new Sfs2X.Entities.Variables.SFSUserVariable("facc_id", 0));
             Engine.Reset();
             global::Start.Scenes.Register();
             SceneManager.LoadScene("Splash");
@@ -48,9 +50,53 @@ namespace Game.Tests
             return Object.FindObjectOfType<Login>();
         }
 
-        public static T Field<T>(MonoBehaviour owner, string name) where T : Component
+        public static T Field<T>(Component owner, string name) where T : Component
         {
             return owner.transform.Find(name).GetComponent<T>();
+        }
+
+        /// <summary>A private field's value, such as an asset the scene gave a component.</summary>
+        public static T Private<T>(object owner, string name)
+        {
+            for (var type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                var field = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+                if (field != null) return (T)field.GetValue(owner);
+            }
+            throw new System.MissingFieldException(name);
+        }
+
+        /// <summary>Answers an extension command as the game server would.</summary>
+        public static void Answer(string cmd, System.Func<ISFSObject, ISFSObject> reply)
+        {
+            Server.AddExtensionHandler(cmd, (user, data, room) => Server.Send(cmd, reply(data), user));
+        }
+
+        public static ISFSObject Reply(bool resp, params (string key, object value)[] values)
+        {
+            ISFSObject data = new SFSObject();
+            data.PutBool("resp", resp);
+            foreach (var (key, value) in values)
+            {
+                switch (value)
+                {
+                    case int i: data.PutInt(key, i); break;
+                    case long l: data.PutLong(key, l); break;
+                    case double d: data.PutDouble(key, d); break;
+                    case bool b: data.PutBool(key, b); break;
+                    case string str: data.PutUtfString(key, str); break;
+                    case ISFSArray a: data.PutSFSArray(key, a); break;
+                    case ISFSObject o: data.PutSFSObject(key, o); break;
+                }
+            }
+            return data;
+        }
+
+        public static ISFSArray Array(params ISFSObject[] items)
+        {
+            ISFSArray array = new SFSArray();
+            foreach (ISFSObject item in items) array.AddSFSObject(item);
+            return array;
         }
 
         /// <summary>The newest pop-up on screen.</summary>
@@ -67,6 +113,37 @@ namespace Game.Tests
         public static Button[] Buttons(PopUp popUp)
         {
             return popUp.GetComponentsInChildren<Button>().Where(b => b.name != "Background").ToArray();
+        }
+
+        /// <summary>
+        /// Signs in as a guest who has played the tutorial and opens the Menu scene on the map;
+        /// handlers may be given to the server first.
+        /// </summary>
+        public static NewMenu EnterMenu(string account = null, string faction = null)
+        {
+            Server.LoginHandler = (name, password, inData, outData) =>
+            {
+                GiveStarterData(outData);
+                outData.PutBool("fbd", true);
+                outData.PutBool("fmpd", true);
+                if (faction != null) outData.PutUtfString("fn", faction);
+                return null;
+            };
+            Login login = OpenLogin();
+            if (account == null)
+            {
+                login.SignUpLater();
+            }
+            else
+            {
+                Server.AddAccount(account, "secret");
+                Field<InputField>(login, "UsernameInputField").text = account;
+                Field<InputField>(login, "PasswordInputField").text = "secret";
+                login.SignIn();
+            }
+            Assert.True(Engine.Run(20, () => ScreenManager.Instance != null && ScreenManager.Instance.CurrentScreen != null));
+            Engine.Run(3);
+            return NewMenu.Instance;
         }
 
         /// <summary>What the game server's login hands out: a Striker with no items and 500 virtcoins.</summary>

@@ -63,6 +63,9 @@ namespace Sfs2X.Server
         public List<string> DefaultGroups { get; private set; } = new List<string> { "default" };
         public LoginHandler LoginHandler { get; set; }
 
+        /// <summary>Runs after each login, as a zone's join handler would (to set the user's variables, say).</summary>
+        public Action<User> UserLoggedIn { get; set; }
+
         /// <summary>The outgoing login data key under which a login handler gives the user another name.</summary>
         public const string NewLoginName = "$FS_NEW_LOGIN_NAME";
         /// <summary>The sign-up service's commands.</summary>
@@ -337,6 +340,7 @@ namespace Sfs2X.Server
             evt.Rooms = rooms.Where(x => s.Groups.Contains(x.GroupId)).Select(x => x.Copy(false)).ToList();
             evt.Groups = s.Groups.ToList();
             s.Client.Post(evt);
+            UserLoggedIn?.Invoke(s.User);
         }
 
         /// <summary>

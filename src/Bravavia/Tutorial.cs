@@ -1,0 +1,27 @@
+using UnityEngine;
+
+namespace Bravavia
+{
+    /// <summary>
+    /// The tutorial screen's slides: the one shown is the player's step, the first battle, then
+    /// deploying a server, then the end.
+    /// </summary>
+    public class Tutorial : MonoBehaviour
+    {
+        [SerializeField] private GameObject[] slides;
+
+        public void SetActualSlide()
+        {
+            int actual = (UserManager.Instance.firstBattleDone ? 1 : 0) + (UserManager.Instance.firstMapDone ? 1 : 0);
+            for (int i = 0; i < slides.Length; i++)
+            {
+                slides[i].SetActive(i == Mathf.Min(actual, slides.Length - 1));
+            }
+        }
+
+        public void Close()
+        {
+            gameObject.SetActive(false);
+        }
+    }
+}

@@ -1,0 +1,76 @@
+// Stand-in for the Unity engine (UnityEngine): audio and animation. Nothing is heard or moved;
+// they keep the state that code sets and read it back (an AudioSource whether it plays, an
+// Animator its triggers and parameters).
+using System.Collections.Generic;
+using UnityEngine.Audio;
+
+namespace UnityEngine
+{
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip { get; set; }
+        public bool isPlaying { get; private set; }
+        public float time { get; set; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+        public AudioMixerGroup outputAudioMixerGroup { get; set; }
+        /// <summary>The clips played with PlayOneShot, oldest first.</summary>
+        public List<AudioClip> PlayedOneShots { get; } = new List<AudioClip>();
+
+        public void Play() { isPlaying = clip != null; time = 0; }
+        public void Stop() { isPlaying = false; }
+        public void Pause() { isPlaying = false; }
+        public void PlayOneShot(AudioClip clip) { PlayedOneShots.Add(clip); }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { PlayedOneShots.Add(clip); }
+    }
+
+    public class Animator : Behaviour
+    {
+        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+        /// <summary>The triggers set and not yet reset.</summary>
+        public HashSet<string> Triggers { get; } = new HashSet<string>();
+        public float speed { get; set; } = 1f;
+
+        public void SetTrigger(string name) { Triggers.Add(name); }
+        public void ResetTrigger(string name) { Triggers.Remove(name); }
+        public void SetBool(string name, bool value) { parameters[name] = value; }
+        public bool GetBool(string name) { return parameters.TryGetValue(name, out var v) && (bool)v; }
+        public void SetFloat(string name, float value) { parameters[name] = value; }
+        public float GetFloat(string name) { return parameters.TryGetValue(name, out var v) ? (float)v : 0f; }
+        public void SetInteger(string name, int value) { parameters[name] = value; }
+        public int GetInteger(string name) { return parameters.TryGetValue(name, out var v) ? (int)v : 0; }
+        public void Play(string stateName) { parameters["state"] = stateName; }
+    }
+
+    public class Renderer : Component
+    {
+        Material material_;
+        public bool enabled { get; set; } = true;
+        public Material sharedMaterial { get; set; } = new Material();
+        /// <summary>A material of this renderer's own, copied from the shared one on first use.</summary>
+        public Material material
+        {
+            get { return material_ ?? (material_ = new Material(sharedMaterial)); }
+            set { material_ = value; }
+        }
+        public Material[] materials { get { return new[] { material }; } set { if (value.Length > 0) material = value[0]; } }
+    }
+
+    public class ResourceRequest : AsyncOperation
+    {
+        internal ResourceRequest(Object asset) { this.asset = asset; Finish(); }
+        public Object asset { get; private set; }
+    }
+}
+
+namespace UnityEngine.Audio
+{
+    public class AudioMixerSnapshot : Object
+    {
+        /// <summary>The snapshot last transitioned to.</summary>
+        public static AudioMixerSnapshot Current { get; private set; }
+        public void TransitionTo(float timeToReach) { Current = this; }
+    }
+}
