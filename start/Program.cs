@@ -98,6 +98,10 @@ namespace Start
             });
             Root<MatchmakingManager>(m => Children<Text>(m, 1, "cancelButton"));
 
+            Root<AvatarManager>(avatars => Serialized(avatars, "avatars", new[] {
+                Add(avatars, "Striker", typeof(Animator), typeof(StrikerAvatar)), Add(avatars, "Fixer", typeof(Animator), typeof(FixerAvatar)),
+                Add(avatars, "Gunner", typeof(Animator), typeof(GunnerAvatar)) }));
+
             var screens = new GameObject("ScreenManager");
             var menu = AddScreen<NewMenu>(screens, ScreenId.ConquestMap);
             Icons(menu, 1, "battle", "deployServerButton", "smithButton", "infoButton", "indicatorItem", "settingsButton");
@@ -112,6 +116,11 @@ namespace Start
             AddScreen<ScreenCredits>(screens, ScreenId.ScreenCredits);
             AddScreen<MyAccounts>(screens, ScreenId.MyAccount);
             AddScreen<ChangePasswordScreen>(screens, ScreenId.ChangePasswordScreen);
+            Icons(AddScreen<CustomizeAvatar>(screens, ScreenId.Customize, "Screen_Customize"), 2, "headButton", "torsoButton", "handsButton", "legsButton", "weaponButton", "bodyColorButton");
+            var abilities = AddScreen<SelectAbilities>(screens, ScreenId.SelectAbilities);
+            var abilityItem = Add(abilities, "abilityItem", typeof(Toggle)).GetComponent<Toggle>();
+            abilityItem.graphic = Add(abilities, "abilityItem/Checkmark", typeof(Image)).GetComponent<Image>();
+            abilityItem.group = Add(abilities, "abilitiesList", typeof(ToggleGroup)).GetComponent<ToggleGroup>();
             AddScreen<FactionCreateJoin>(screens, ScreenId.FactionCreateJoin);
             AddScreen<SearchFaction>(screens, ScreenId.SearchFaction);
             AddScreen<CreatePrivateMatch>(screens, ScreenId.CreatePrivateMatch);
@@ -129,14 +138,24 @@ namespace Start
         }
 
         /// <summary>A screen, hidden until ScreenManager shows it, with its Id set as the scene sets it.</summary>
-        static T AddScreen<T>(GameObject screens, ScreenId id) where T : Bravavia.Screen
+        static T AddScreen<T>(GameObject screens, ScreenId id, string name = null) where T : Bravavia.Screen
         {
-            var go = new GameObject(typeof(T).Name);
+            var go = new GameObject(name ?? typeof(T).Name);
             go.SetActive(false);
             go.transform.SetParent(screens.transform, false);
             var screen = go.AddComponent<T>();
-            typeof(Bravavia.Screen).GetField("id", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(screen, id);
+            Serialized(screen, "id", id);
             return screen;
+        }
+
+        /// <summary>A serialized field's value, as the scene file gives it.</summary>
+        static void Serialized(Component component, string field, object value)
+        {
+            for (Type type = component.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo info = type.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+                if (info != null) { info.SetValue(component, value); return; }
+            }
         }
 
         /// <summary>Icon images under the named child objects, which the code finds by their order.</summary>

@@ -41,7 +41,7 @@ namespace Bravavia
         {
             GetComponent<Toggle>().image.sprite = AssetBundlesManager.GetAsset<Sprite>("menu/sprites", "ButtonListInactive");
             GetComponent<Toggle>().image.enabled = false;
-            GetComponent<Toggle>().graphic.sprite = AssetBundlesManager.GetAsset<Sprite>("menu/sprites", "HighlightBar"); ;
+            ((Image)GetComponent<Toggle>().graphic).sprite = AssetBundlesManager.GetAsset<Sprite>("menu/sprites", "HighlightBar"); ;
 
             line.gameObject.SetActive(false);
             isActivated = false;

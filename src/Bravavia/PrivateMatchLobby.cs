@@ -363,19 +363,19 @@ namespace Bravavia
 
             // An avatar type outside these four leaves the sprite name null.
             switch (user.GetVariable("avatarType").GetIntValue()) {
-                case (int)AvatarFactory.AvatarType.STRIKER:
+                case (int)AvatarType.Striker:
                     avatarImageName = "IconAvatarStrikerSmall";
                     break;
 
-                case (int)AvatarFactory.AvatarType.FIXER:
+                case (int)AvatarType.Fixer:
                     avatarImageName = "IconAvatarFixerSmall";
                     break;
 
-                case (int)AvatarFactory.AvatarType.GUNNER:
+                case (int)AvatarType.Gunner:
                     avatarImageName = "IconAvatarGunnerSmall";
                     break;
 
-                case (int)AvatarFactory.AvatarType.GUARDIAN:
+                case (int)AvatarType.Guardian:
                     avatarImageName = "IconAvatarGuardianSmall";
                     break;
             }

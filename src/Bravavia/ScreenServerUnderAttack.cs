@@ -692,7 +692,7 @@ namespace Bravavia
 					for (int i = 0; i < passive.Size (); i++) {
 						// Skill lists are appended to and never cleared, so a reused row gathers
 						// entries from each refresh.
-						item.pasiveSkill.Add (passive.GetSFSArray (i));
+						item.pasiveSkill.Add (passive.GetInt (i));
 					}
 				}
 

@@ -114,7 +114,7 @@ namespace Bravavia {
 
             this.currentAbilitySelected = ability;
             // The second argument is 1 for active abilities and 0 for passive ones.
-            this.detailStats.text = skillStats.getStringStats(user.CurrentAvatar.Type, ability.Type == AbilityType.Active ? 1 : 0, ability.Id);
+            this.detailStats.text = skillStats.getStringStats(user.CurrentAvatar.Type, ability.Type == AbilityType.Active ? 1 : 2, ability.Id);
             this.pcValue.text = user.CurrentAvatar.Level.ToString();
 
             activateToggle.isOn = user.CurrentAvatar.IsAbilityActivated(ability);

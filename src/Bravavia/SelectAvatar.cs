@@ -147,7 +147,7 @@ namespace Bravavia
                             // despite the variable name.
                             int hours = parameters.GetInt("cd") / 1000;
                             PopUp.Builder popUpBuilder = new PopUp.Builder(PopUpType.OneButton, "ErrorNombreFaccion");
-                            popUpBuilder.SetMessage(MLManager.GetString(error, Utils.Time.Format(hours)))
+                            popUpBuilder.SetMessage(MLManager.GetString(error, false, Utils.Time.Format(hours)))
                                 .SetButton(MLManager.GetString("accept"), () => { }).Build();
                             break;
                         case 220:
@@ -160,7 +160,7 @@ namespace Bravavia
 
                             // The prompt shows a heal cost of 300 per level. This figure is
                             // separate from the store price that is actually deducted on success.
-                            String message = MLManager.GetString(error, 300 * UserManager.Instance.CurrentAvatar.Level);
+                            String message = MLManager.GetString(error, false, 300 * UserManager.Instance.CurrentAvatar.Level);
 
                             GameObject popUp = new PopUp.Builder(PopUpType.TwoButtons, "Error")
                                 .SetMessage(message)
@@ -300,8 +300,8 @@ namespace Bravavia
             skillsTab.image.sprite = Utils.AssetBundles.Tab01;
             itemsTab.image.sprite = Utils.AssetBundles.Tab01;
 
-            skillsTab.graphic.sprite = Utils.AssetBundles.Tab02;
-            itemsTab.graphic.sprite = Utils.AssetBundles.Tab02;
+            ((Image)skillsTab.graphic).sprite = Utils.AssetBundles.Tab02;
+            ((Image)itemsTab.graphic).sprite = Utils.AssetBundles.Tab02;
 
             Sprite alertIcon = Utils.AssetBundles.AlertIcon;
 

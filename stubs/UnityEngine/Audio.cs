@@ -58,6 +58,15 @@ namespace UnityEngine
         public Material[] materials { get { return new[] { material }; } set { if (value.Length > 0) material = value[0]; } }
     }
 
+    public class ParticleSystemRenderer : Renderer { }
+
+    public class SkinnedMeshRenderer : Renderer { }
+
+    public class Animation : Behaviour
+    {
+        public bool Play(string animation) { return true; }
+    }
+
     public class ResourceRequest : AsyncOperation
     {
         internal ResourceRequest(Object asset) { this.asset = asset; Finish(); }

@@ -146,20 +146,29 @@ namespace Game.Tests
             return NewMenu.Instance;
         }
 
-        /// <summary>What the game server's login hands out: a Striker with no items and 500 virtcoins.</summary>
+        /// <summary>
+        /// What the game server's login hands out: 500 virtcoins, 10 computing power and a level 5
+        /// Striker with its default weapon, two active abilities (the first one on), one passive,
+        /// the armour set 1 and a heal.
+        /// </summary>
         public static void GiveStarterData(ISFSObject outData)
         {
-            ISFSObject avatar = new SFSObject();
-            avatar.PutInt("id", 1);
-            avatar.PutInt("ta", (int)AvatarType.Striker);
-            avatar.PutInt("ni", 1);
-            avatar.PutBool("ac", true);
-            foreach (string items in new[] { "consumibles", "habilidades", "habilidades_pasivas", "armaduras", "weapons" })
-                avatar.PutSFSArray(items, new SFSArray());
-            ISFSArray avatars = new SFSArray();
-            avatars.AddSFSObject(avatar);
-            outData.PutSFSArray("avatars", avatars);
+            outData.PutSFSArray("avatars", Array(NewAvatar(1, AvatarType.Striker, 1, true)));
             outData.PutLong("vc", 500);
+            outData.PutInt("pc", 10);
+        }
+
+        public static ISFSObject NewAvatar(int id, AvatarType type, int weapon, bool current)
+        {
+            int first = 1 + 20 * ((int)type - 1);
+            ISFSObject avatar = Reply(true, ("id", id), ("ta", (int)type), ("ni", 5), ("ac", current), ("we", weapon), ("bc", 1), ("no", type.ToString()));
+            avatar.PutFloat("vi", 1000);
+            avatar.PutSFSArray("consumibles", Array(Reply(true, ("cid", 1), ("ac", 1))));
+            avatar.PutSFSArray("habilidades", Array(Reply(true, ("tiha_id", first), ("haav_actual", true)), Reply(true, ("tiha_id", first + 1), ("haav_actual", false))));
+            avatar.PutSFSArray("habilidades_pasivas", Array(Reply(true, ("thpa_id", first), ("hapa_actual", false))));
+            avatar.PutSFSArray("armaduras", Array(Enumerable.Range(1, 4).Select(piece => Reply(true, ("armo_id", (int)type), ("arpi_id", piece))).ToArray()));
+            avatar.PutSFSArray("weapons", Array(Reply(true, ("weap_id", weapon))));
+            return avatar;
         }
     }
 }

@@ -1,0 +1,15 @@
+namespace Bravavia
+{
+    /// <summary>
+    /// The parts of an avatar that can be changed.
+    /// </summary>
+    public enum AvatarProperty
+    {
+        Head,
+        Body,
+        Arms,
+        Legs,
+        Weapon,
+        Color
+    }
+}
