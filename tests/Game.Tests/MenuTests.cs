@@ -61,10 +61,10 @@ namespace Game.Tests
 
             User me = Game.Server.GetUserByName(UserManager.Instance.Nickname);
             Game.Server.Send("consume_reward", Game.Reply(true, ("dailyRewards", Game.Array(Game.Reply(true, ("type", 2), ("cons_id", 4))))), me);
-            Game.Server.Send("consume_reward", Game.Reply(true, ("dailyRewards", Game.Array(Game.Reply(true, ("type", 3), ("armo_id", 1))))), me);
+            Game.Server.Send("consume_reward", Game.Reply(true, ("dailyRewards", Game.Array(Game.Reply(true, ("type", 3), ("armo_id", 4))))), me);
             Engine.Run(3);
             Assert.Contains(UserManager.Instance.CurrentAvatar.Consumables, c => c.Id == 4);
-            Assert.Equal(4, UserManager.Instance.CurrentAvatar.ArmorPieces.Count(a => a.ArmorId == 1));
+            Assert.Equal(4, UserManager.Instance.CurrentAvatar.ArmorPieces.Count(a => a.ArmorId == 4));
         }
 
         [Fact]
