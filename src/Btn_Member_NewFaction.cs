@@ -61,13 +61,13 @@ public class Btn_Member_NewFaction : SFSEventListener
     }
 
     /// <summary>
-    /// Only the sprite changes here; the alpha stays at 0 from desactivar_btn, which activeBtn in
-    /// AvatarListPrefab does reset.
+    /// The highlight sprite is shown at full alpha, as activeBtn in AvatarListPrefab does.
     /// </summary>
     public void activar_btn()
     {
         Img_Back.sprite =
             AssetBundlesManager.GetAsset<Sprite>("menu/sprites", "HighlightBar");
+        Img_Back.color = new Color(255, 255, 255, 255);
     }
 
     public void desactivar_btn()

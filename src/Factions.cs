@@ -8,7 +8,7 @@ using Sfs2X.Entities.Data;
 using Sfs2X.Entities;
 using Sfs2X.Core;
 using Bravavia;
-using Bravavia.Utils;
+using static Bravavia.Utils;
 using Facebook.Unity;
 using UnityEngine.EventSystems;
 
@@ -199,7 +199,7 @@ public class Factions : SFSEventListener, IScrollHandler{
 		mask_photofaction.sprite = AssetBundlesManager.GetAsset<Sprite>("menu/sprites","avPhotoMask");
 
 		//PopUp Aprovals-Reject
-		Back_AprovalsReject.sprite = AssetBundles.Panel01;
+		Back_AprovalsReject.sprite = Utils.AssetBundles.Panel01;
 		Back_AprovalsReject.type = Image.Type.Sliced;
 		Btn_PestanaAprovals.GetComponent<Image>().sprite = AssetBundlesManager.GetAsset<Sprite>("menu/sprites","TabMediumLeftInactive");
 		Btn_PestanaInvite.GetComponent<Image>().sprite = AssetBundlesManager.GetAsset<Sprite>("menu/sprites","TabMediumLeftInactive");
@@ -212,7 +212,7 @@ public class Factions : SFSEventListener, IScrollHandler{
 		textHolder.text = MLManager.GetString ("search");
 
 		//PopUp Donate
-		CuadroGral.sprite = AssetBundles.Panel01;
+		CuadroGral.sprite = Utils.AssetBundles.Panel01;
 		CuadroGral.type = Image.Type.Sliced;
 		VC_Logo.sprite = AssetBundlesManager.GetAsset<Sprite>("menu/sprites", "IconVirtcoinB");
 		ContenedorBarra.sprite = AssetBundlesManager.GetAsset<Sprite>("menu/sprites","ContainerFieldE");

@@ -72,7 +72,7 @@ public class PopUp_AprovalsReject : SFSEventListener, IScrollHandler
     /// </summary>
     int currentSearchOffset = 0;
 
-    string userSearch;
+    string userSearch = string.Empty;
 
     public GameObject PlayersAprovalsUIList;
     public GameObject PlayersInviteUIList;
@@ -81,7 +81,7 @@ public class PopUp_AprovalsReject : SFSEventListener, IScrollHandler
     {
         // The localPosition assignment right after this one overwrites the world position, so the
         // popup ends up centred on its parent.
-        this.gameObject.transform.position = Camera.main.ScreenToViewportPoint(new Vector3(Screen.width / 2, Screen.width / 2, 0));
+        this.gameObject.transform.position = Camera.main.ScreenToViewportPoint(new Vector3(UnityEngine.Screen.width / 2, UnityEngine.Screen.width / 2, 0));
 
         this.gameObject.transform.localPosition = new Vector3(0, 0, 0);
 
@@ -117,7 +117,7 @@ public class PopUp_AprovalsReject : SFSEventListener, IScrollHandler
         background.AddComponent<Image>();
         var bgButton = background.AddComponent<Button>();
         bgButton.image.color = new Color32(0, 0, 0, 130);
-        bgButton.image.rectTransform.sizeDelta = new Vector2(Screen.width, Screen.height);
+        bgButton.image.rectTransform.sizeDelta = new Vector2(UnityEngine.Screen.width, UnityEngine.Screen.height);
         bgButton.onClick.AddListener(() => { Destroy(this.gameObject); });
 
         // Loads the next search page when the list is scrolled near the bottom.
@@ -138,9 +138,8 @@ public class PopUp_AprovalsReject : SFSEventListener, IScrollHandler
         // one page request at a time.
         if (value.y <= 0.4f && !isFetching)
         {
-            // The next page is requested with an empty match string, not the text that was typed,
-            // because userSearch is not passed here.
-            UserSearchReq(string.Empty);
+            // The next page is requested with the text of the search it continues.
+            UserSearchReq(userSearch);
         }
     }
 
@@ -665,8 +664,8 @@ public class PopUp_AprovalsReject : SFSEventListener, IScrollHandler
                         if (resp)
                         {
                             // After an accept or reject, the approval rows are cleared, and the
-                            // faction's member list, join requests and faction data are all
-                            // fetched again.
+                            // join requests and faction data are fetched again; the faction data
+                            // reply asks for the member list.
                             if (ac.Equals("acceptJoin") || ac.Equals("rejectJoin"))
                             {
                                 MembersAprovalsReject[] unidadesMem = this.PlayersAprovalsUIList.GetComponentsInChildren<MembersAprovalsReject>();
@@ -680,8 +679,6 @@ public class PopUp_AprovalsReject : SFSEventListener, IScrollHandler
                                 GameObject _scriptFactions = GameObject.Find("ScreenMyFaction");
 
                                 _scriptFactions.GetComponent<MyFaction>().DestroyMembers();
-
-                                _scriptFactions.GetComponent<MyFaction>().AskForUsersFaction (UserManager.Instance.FactionName);
 
                                 this.AskForFactionsRequest();
 

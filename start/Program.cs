@@ -122,7 +122,17 @@ namespace Start
             abilityItem.graphic = Add(abilities, "abilityItem/Checkmark", typeof(Image)).GetComponent<Image>();
             abilityItem.group = Add(abilities, "abilitiesList", typeof(ToggleGroup)).GetComponent<ToggleGroup>();
             AddScreen<FactionCreateJoin>(screens, ScreenId.FactionCreateJoin);
-            AddScreen<SearchFaction>(screens, ScreenId.SearchFaction);
+            Icons(AddScreen<SearchFaction>(screens, ScreenId.SearchFaction), 1, "BtnSearch");
+            // The faction screens' pop-ups go under CanvasOverlay and find the faction screen by its name.
+            new GameObject("CanvasOverlay", typeof(Canvas));
+            var faction = AddScreen<MyFaction>(screens, ScreenId.MyFaction, "ScreenMyFaction");
+            Icons(faction, 1, "smithButton", "ImageVC", "ImagePC");
+            var prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+            Icons(Prefab<DonatePopUp>(prefabs, faction, "PopUpDonate"), 1, "VCLogo");
+            Prefab<LiderOptionsPopUp>(prefabs, faction, "PopUpOptionsLider");
+            Prefab<BannTransPopUp>(prefabs, faction, "PopUpBannearTransfer");
+            Prefab<PopUp_AprovalsReject>(prefabs, faction, "PopUpAprovalsInvites");
             AddScreen<CreatePrivateMatch>(screens, ScreenId.CreatePrivateMatch);
             AddScreen<ViewServerLocationMap>(screens, ScreenId.ViewServerLocationMap);
             screens.AddComponent<ScreenManager>();
@@ -146,6 +156,14 @@ namespace Start
             var screen = go.AddComponent<T>();
             Serialized(screen, "id", id);
             return screen;
+        }
+
+        /// <summary>A prefab with the component for the owner's field; prefabs wait out of play under a hidden root.</summary>
+        static T Prefab<T>(GameObject prefabs, Component owner, string field) where T : Component
+        {
+            var prefab = Add(prefabs.transform, field, typeof(T)).GetComponent<T>();
+            Serialized(owner, field, prefab.gameObject);
+            return prefab;
         }
 
         /// <summary>A serialized field's value, as the scene file gives it.</summary>

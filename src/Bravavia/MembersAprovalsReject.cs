@@ -37,6 +37,8 @@ namespace Bravavia
             rejecttext_btn.text = MLManager.GetString("reject", false);
             RejectButton.GetComponent<Image>().sprite = Utils.AssetBundles.Button01;
             ConfirmButton.GetComponent<Image>().sprite = Utils.AssetBundles.Button01;
+            ConfirmButton.GetComponent<Button>().onClick.AddListener(() => GetComponentInParent<PopUp_AprovalsReject>().Accept_Join_MyFaction(posicion));
+            RejectButton.GetComponent<Button>().onClick.AddListener(() => GetComponentInParent<PopUp_AprovalsReject>().Reject_Join_MyFaction(posicion));
         }
 
 

@@ -107,10 +107,10 @@ namespace UnityEngine
         {
             for (var t = transform; t != null; t = t.parent)
             {
-                var c = t.gameObject.GetComponent<T>();
-                if (c != null) return c;
+                var c = t.gameObject.components.FirstOrDefault(x => !x.destroyed && x is T);
+                if (c != null) return (T)(object)c;
             }
-            return default(T);
+            return placeholder ? GetComponent<T>() : default(T);
         }
 
         public void SetActive(bool value)

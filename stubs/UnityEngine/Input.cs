@@ -6,6 +6,11 @@ namespace UnityEngine
 {
     public enum KeyCode { None, Escape, Return, Space, Mouse0 }
 
+    public enum TouchScreenKeyboardType { Default, NumbersAndPunctuation, NumberPad }
+
+    /// <summary>The on-screen keyboard; none is open.</summary>
+    public class TouchScreenKeyboard { }
+
     public class LocationService
     {
         public bool isEnabledByUser { get; set; } = true;

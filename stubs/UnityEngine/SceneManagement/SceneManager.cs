@@ -25,6 +25,8 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(string sceneName) { Engine.LoadScene(sceneName, null); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { Engine.LoadScene(sceneName, null); }
+        /// <summary>No build list is kept: a scene asked for by its build index goes by the index as its name.</summary>
+        public static void LoadScene(int sceneBuildIndex) { Engine.LoadScene(sceneBuildIndex.ToString(), null); }
 
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {

@@ -156,6 +156,7 @@ namespace UnityEngine.UI
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public ContentType contentType { get; set; }
         public LineType lineType { get; set; }
+        public TouchScreenKeyboardType keyboardType { get; set; }
         public int characterLimit { get; set; }
         public Graphic placeholder { get; set; }
         public Text textComponent { get; set; }
