@@ -39,9 +39,9 @@ public class AvatarListPrefab : MonoBehaviour {
 
         avatarIcon.sprite = 
             AssetBundlesManager.GetAsset<Sprite>("menu/sprites",
-                "Icon" + Serializable.JsonAssets.GetStoreAvatar((int) type).name + "Small");
+                "Icon" + Bravavia.Serializable.JsonAssets.GetStoreAvatar((int) type).name + "Small");
 
-        text_Name.text = Serializable.JsonAssets.GetStoreAvatar((int)type).name.ToUpper();
+        text_Name.text = Bravavia.Serializable.JsonAssets.GetStoreAvatar((int)type).name.ToUpper();
 
     }
 

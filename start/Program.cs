@@ -118,13 +118,23 @@ namespace Start
             AddScreen<ChangePasswordScreen>(screens, ScreenId.ChangePasswordScreen);
             Icons(AddScreen<CustomizeAvatar>(screens, ScreenId.Customize, "Screen_Customize"), 2, "headButton", "torsoButton", "handsButton", "legsButton", "weaponButton", "bodyColorButton");
             var abilities = AddScreen<SelectAbilities>(screens, ScreenId.SelectAbilities);
-            var abilityItem = Add(abilities, "abilityItem", typeof(Toggle)).GetComponent<Toggle>();
-            abilityItem.graphic = Add(abilities, "abilityItem/Checkmark", typeof(Image)).GetComponent<Image>();
-            abilityItem.group = Add(abilities, "abilitiesList", typeof(ToggleGroup)).GetComponent<ToggleGroup>();
+            Row(abilities, "abilityItem", "abilitiesList");
             AddScreen<FactionCreateJoin>(screens, ScreenId.FactionCreateJoin);
             AddScreen<SearchFaction>(screens, ScreenId.SearchFaction);
             AddScreen<CreatePrivateMatch>(screens, ScreenId.CreatePrivateMatch);
             AddScreen<ViewServerLocationMap>(screens, ScreenId.ViewServerLocationMap);
+            var armor = AddScreen<ShopArmor>(screens, ScreenId.ShopArmor);
+            Row(armor, "armorGroupItem", "armorGroupList");
+            Row(armor, "armorColorItem", "armorColorList");
+            Tabs(armor, "armorToggle");
+            Tabs(AddScreen<ShopAvatar>(screens, ScreenId.ShopAvatars, "ScreenShopAvatars"), "avatarsToggle");
+            var software = AddScreen<ShopSoftware>(screens, ScreenId.ShopSoftware);
+            Row(software, "softwareItem", "softwareList");
+            Tabs(software, "softwareToggle");
+            var premium = AddScreen<ShopPremium>(screens, ScreenId.ShopPremium);
+            Add(premium, "storeItem", typeof(VirtcoinsStoreItem));
+            Group(premium, "premiumTabs", "virtcoinsToggle", "serversToggle");
+            Tabs(premium, "premiumToggle");
             screens.AddComponent<ScreenManager>();
         }
 
@@ -146,6 +156,31 @@ namespace Start
             var screen = go.AddComponent<T>();
             Serialized(screen, "id", id);
             return screen;
+        }
+
+        /// <summary>A list row prefab: a toggle with its highlight graphic, in the list's toggle group.</summary>
+        static void Row(Component owner, string item, string list)
+        {
+            Add(owner, item, typeof(Toggle)).GetComponent<Toggle>().graphic = Add(owner, item + "/Checkmark", typeof(Image)).GetComponent<Image>();
+            Group(owner, list, item);
+        }
+
+        /// <summary>The named toggles in one toggle group, on the named child.</summary>
+        static void Group(Component owner, string group, params string[] toggles)
+        {
+            var toggleGroup = Add(owner, group, typeof(ToggleGroup)).GetComponent<ToggleGroup>();
+            foreach (string toggle in toggles) owner.transform.Find(toggle).GetComponent<Toggle>().group = toggleGroup;
+        }
+
+        /// <summary>A shop's tab bar, with the shop's own tab on and the icon images its code finds by their order.</summary>
+        static void Tabs(Component shop, string tab)
+        {
+            var selector = Add(shop, "StoreSelector", typeof(StoreSelector)).GetComponent<StoreSelector>();
+            string[] tabs = { "softwareToggle", "avatarsToggle", "weaponsToggle", "armorToggle", "premiumToggle" };
+            Group(selector, "tabs", tabs);
+            selector.transform.Find(tab).GetComponent<Toggle>().isOn = true;
+            Icons(selector, 1, tabs);
+            Icons(selector, 4, "videoRewardButton");
         }
 
         /// <summary>A serialized field's value, as the scene file gives it.</summary>

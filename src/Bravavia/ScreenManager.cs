@@ -57,7 +57,8 @@ namespace Bravavia
 
         /// <summary>
         /// Hides the current screen and shows the asked one. With addToHistory the screen left is
-        /// the one that going back returns to.
+        /// the one that going back returns to. Asking for the screen shown does nothing, as when a
+        /// shop's tab bar lights that screen's own tab.
         /// </summary>
         public void GoToScreen(ScreenId id, Hashtable args = null, bool addToHistory = true)
         {
@@ -67,6 +68,7 @@ namespace Bravavia
                 Debug.LogWarning("No screen " + id + " in this scene");
                 return;
             }
+            if (next == CurrentScreen) return;
             Screen previous = CurrentScreen;
             if (previous != null)
             {

@@ -45,7 +45,7 @@ namespace Bravavia
         {
             GetComponent<Toggle>().image.sprite = AssetBundlesManager.GetAsset<Sprite>("menu/sprites", "ButtonListInactive");
             GetComponent<Toggle>().image.enabled = false;
-            GetComponent<Toggle>().graphic.sprite = AssetBundlesManager.GetAsset<Sprite>("menu/sprites", "HighlightBar");
+            ((Image)GetComponent<Toggle>().graphic).sprite = AssetBundlesManager.GetAsset<Sprite>("menu/sprites", "HighlightBar");
 
             line.sprite = AssetBundlesManager.GetAsset<Sprite>("menu/sprites", "Line");
         }

@@ -8,7 +8,6 @@ using UnityEngine.Analytics;
 using Sfs2X.Entities.Data;
 using Sfs2X.Core;
 using Sfs2X.Requests;
-using Utils;
 
 using Tapdaq;
 
@@ -66,18 +65,18 @@ namespace Bravavia
 		}
 
 		void Start () {
-			softwareToggle.image.sprite = AssetBundles.Panel03;
-				avatarsToggle.image.sprite = AssetBundles.Panel03;
-				weaponsToggle.image.sprite = AssetBundles.Panel03;
-				armorToggle.image.sprite = AssetBundles.Panel03;
-				premiumToggle.image.sprite = AssetBundles.Panel03;
+			softwareToggle.image.sprite = Utils.AssetBundles.Panel03;
+				avatarsToggle.image.sprite = Utils.AssetBundles.Panel03;
+				weaponsToggle.image.sprite = Utils.AssetBundles.Panel03;
+				armorToggle.image.sprite = Utils.AssetBundles.Panel03;
+				premiumToggle.image.sprite = Utils.AssetBundles.Panel03;
 
 			
-			((Image)softwareToggle.graphic).sprite = AssetBundles.Container01Highlight;
-				 ((Image)avatarsToggle.graphic).sprite = AssetBundles.Container01Highlight;
-				((Image)weaponsToggle.graphic).sprite = AssetBundles.Container01Highlight;
-				((Image)armorToggle.graphic).sprite = AssetBundles.Container01Highlight;
-				((Image)premiumToggle.graphic).sprite = AssetBundles.Container01Highlight;
+			((Image)softwareToggle.graphic).sprite = Utils.AssetBundles.Container01Highlight;
+				 ((Image)avatarsToggle.graphic).sprite = Utils.AssetBundles.Container01Highlight;
+				((Image)weaponsToggle.graphic).sprite = Utils.AssetBundles.Container01Highlight;
+				((Image)armorToggle.graphic).sprite = Utils.AssetBundles.Container01Highlight;
+				((Image)premiumToggle.graphic).sprite = Utils.AssetBundles.Container01Highlight;
 			
 			
 			// Index 2 depends on the order of Images under each toggle; reordering children
@@ -101,8 +100,8 @@ namespace Bravavia
 			armorToggle.onValueChanged.AddListener(delegate(bool isOn) { Select(isOn, ScreenId.ShopArmor); });
 			premiumToggle.onValueChanged.AddListener(delegate(bool isOn) { Select(isOn, ScreenId.ShopPremium); });
 
-			videoRewardButton.image.sprite = AssetBundles.Button01;
-			videoRewardButton.GetComponentsInChildren<Image>()[1].sprite = AssetBundles.VideoIcon;
+			videoRewardButton.image.sprite = Utils.AssetBundles.Button01;
+			videoRewardButton.GetComponentsInChildren<Image>()[1].sprite = Utils.AssetBundles.VideoIcon;
 				videoRewardButton.image.type = Image.Type.Sliced;
 				videoRewardButton.onClick.AddListener(ShowVideoAd);
 			videoRewardButton.GetComponentInChildren<Text>().text =  MLManager.GetString("txtWhatchVideo").ToUpper();

@@ -80,7 +80,7 @@ namespace Bravavia.Serializable
             }
         }
 
-        private static Store Store
+        public static Store Store
         {
             get
             {

@@ -115,6 +115,10 @@ namespace UnityEngine.UI
             set { if (group_ != null) group_.toggles.Remove(this); group_ = value; if (value != null) value.toggles.Add(this); }
         }
 
+        // As in Unity, an enabled toggle is a member of its group (a copy made by Instantiate too).
+        void OnEnable() { if (group_ != null && !group_.toggles.Contains(this)) group_.toggles.Add(this); }
+        void OnDisable() { if (group_ != null) group_.toggles.Remove(this); }
+
         public bool isOn
         {
             get { return on; }
