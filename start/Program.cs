@@ -62,7 +62,7 @@ namespace Start
             switch (scene)
             {
                 case "Splash":
-                    new GameObject("SFSManager", typeof(SFSManager), typeof(FacebookManager), typeof(LoginManager));
+                    new GameObject("SFSManager", typeof(SFSManager), typeof(FacebookManager), typeof(LoginManager), typeof(NotificationManager));
                     new GameObject("AssetBundlesLoader", typeof(AssetBundlesLoader), typeof(Splash));
                     break;
                 case "ToMenu":
@@ -106,9 +106,7 @@ namespace Start
             var menu = AddScreen<NewMenu>(screens, ScreenId.ConquestMap);
             Icons(menu, 1, "battle", "deployServerButton", "smithButton", "infoButton", "indicatorItem", "settingsButton");
             Icons(menu, 2, "menuButton");
-            var serverInfo = menu.transform.Find("serverInfo").GetComponent<ServerInfo>();
-            Icons(serverInfo, 1, "vcIcon", "pcIcon", "avatIcon");
-            Icons(serverInfo, 2, "hackButton");
+            ServerInfoIcons(menu);
             Icons(AddScreen<MainMenu>(screens, ScreenId.Menu), 1, "quickBattleButton", "conquestButton");
             var settings = AddScreen<Bravavia.Settings>(screens, ScreenId.Settings);
             Icons(settings, 1, "tutorialButton");
@@ -135,6 +133,28 @@ namespace Start
             Prefab<PopUp_AprovalsReject>(prefabs, faction, "PopUpAprovalsInvites");
             AddScreen<CreatePrivateMatch>(screens, ScreenId.CreatePrivateMatch);
             AddScreen<ViewServerLocationMap>(screens, ScreenId.ViewServerLocationMap);
+            // The player's servers: the list with a server's details and the totals, editing one, deploying one.
+            var myServers = AddScreen<MyServers>(screens, ScreenId.MyServers);
+            Icons(myServers, 1, "smithButton", "infoButton");
+            ServerInfoIcons(myServers);
+            Add(myServers, "InfoGralServer", typeof(InfoGralServers)).SetActive(false);
+            ListRow(Prefab<ServerItem>(prefabs, myServers, "serverItem"), Add(myServers, "serversList", typeof(ToggleGroup)).GetComponent<ToggleGroup>());
+            AddScreen<MyServerEdit>(screens, ScreenId.MyServerEdit);
+            var serverMap = AddScreen<MyServerMap>(screens, ScreenId.MyServerMap);
+            Add(serverMap, "Camera", typeof(Camera), typeof(GoShared.GOOrbit));
+            Icons(serverMap, 1, "shopButton");
+            ListRow(Prefab<PurchasedServerItem>(prefabs, serverMap, "purchasedServerItem"), Add(serverMap, "purchasedServersList", typeof(ToggleGroup)).GetComponent<ToggleGroup>());
+            // The conquest lobby keeps the older lobby's name, by which its player card finds it.
+            var lobby = AddScreen<ConquestMatchLobby>(screens, ScreenId.ConquestMatchLobby, "ScreenServerUnderAttack");
+            foreach (string team in new[] { "teamAttackerContainer", "teamDefenderContainer" })
+                foreach (string list in new[] { "/players", "/reserve" }) Add(lobby, team + list, typeof(VerticalLayoutGroup));
+            Prefab<PlayerItem>(prefabs, lobby, "playerItemPrefab");
+            Prefab<CheckItem>(prefabs, lobby, "checkPointPrefab");
+            Prefab<PopUpInfoServerUnderAttack>(prefabs, lobby, "PopUpInfoServerUnderAttack");
+            // The older map, which the older main menu opens.
+            var conquest = AddScreen<ConquestMap>(screens, ScreenId.Conquest);
+            Icons(conquest, 1, "deployServerButton", "infoButton", "smithButton", "indicatorItem");
+            ServerInfoIcons(conquest);
             screens.AddComponent<ScreenManager>();
         }
 
@@ -174,6 +194,24 @@ namespace Start
                 FieldInfo info = type.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
                 if (info != null) { info.SetValue(component, value); return; }
             }
+        }
+
+        /// <summary>The icons of a screen's server details panel.</summary>
+        static void ServerInfoIcons(Component screen)
+        {
+            var serverInfo = screen.transform.Find("serverInfo").GetComponent<ServerInfo>();
+            Icons(serverInfo, 1, "vcIcon", "pcIcon", "avatIcon");
+            Icons(serverInfo, 2, "hackButton");
+        }
+
+        /// <summary>A list row's toggle, with its highlight, in the list's toggle group.</summary>
+        static void ListRow(Component row, ToggleGroup group)
+        {
+            row.gameObject.AddComponent<RectTransform>();
+            row.gameObject.AddComponent<Image>();
+            var toggle = row.gameObject.AddComponent<Toggle>();
+            toggle.graphic = Add(row, "Checkmark", typeof(Image)).GetComponent<Image>();
+            toggle.group = group;
         }
 
         /// <summary>Icon images under the named child objects, which the code finds by their order.</summary>

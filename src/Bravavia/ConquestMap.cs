@@ -12,7 +12,6 @@ using System;
 using GoShared;
 using Sfs2X.Util;
 using UnityEngine.Analytics;
-using UnityEngine.Purchasing;
 using Sfs2X.Entities.Variables;
 
 namespace Bravavia

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Bravavia;
-using PopUp;
 using Sfs2X.Core;
 using Sfs2X.Entities;
 using Sfs2X.Entities.Data;
@@ -13,7 +12,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Utils;
+using static Bravavia.Utils;
 
 namespace Bravavia
 {
@@ -368,7 +367,7 @@ namespace Bravavia
                 }
                 else {
                     // Without the lobby room the screen leaves.
-                    DelayToBack();
+                    StartCoroutine(DelayToBack());
                 }
 
 
@@ -737,7 +736,7 @@ namespace Bravavia
            PlayerItem[] alternateDefenders = alternateDefenderUIList.GetComponentsInChildren<PlayerItem>();
            if (ConquestlobbyRoom == null)
            {
-               DelayToBack();
+               StartCoroutine(DelayToBack());
 
            }
           ISFSArray attackersInBattle = new SFSArray();
@@ -867,7 +866,7 @@ namespace Bravavia
            string serverOwnerName = string.Empty;
            if (ConquestlobbyRoom == null)
            {
-               DelayToBack();
+               StartCoroutine(DelayToBack());
 
            }
            int serverOwner = ConquestlobbyRoom.GetVariable("serverOwner").GetIntValue();
@@ -1513,8 +1512,7 @@ namespace Bravavia
         }
 
         /// <summary>
-        /// Shows the spinner for one second before backing out. Calls made without StartCoroutine
-        /// do not run this body.
+        /// Shows the spinner for one second before backing out.
         /// </summary>
         private IEnumerator DelayToBack()
         {
@@ -1674,7 +1672,7 @@ namespace Bravavia
 													   return;
 												   } };
 						string res1 = MLManager.GetString(errorCode, false, 300*UserManager.Instance.CurrentAvatar.Level);
-						GameObject popUp_alertBuy1 = new Builder(PopUpType.TwoButtons, "Error").SetMessage(res1)
+						GameObject popUp_alertBuy1 = new PopUp.Builder(PopUpType.TwoButtons, "Error").SetMessage(res1)
 							.SetButtons(lines1, actions1).Build();
 						break;
 					// Error 307 offers a remote attack for 5000 coins and enters the match if
@@ -1694,7 +1692,7 @@ namespace Bravavia
 													   buyRemoteAttackAndEnterMatch();
 													   return;
 												   } };
-						GameObject popUp_alertBuy = new Builder(PopUpType.TwoButtons, "Error").SetMessage(joinAttack)
+						GameObject popUp_alertBuy = new PopUp.Builder(PopUpType.TwoButtons, "Error").SetMessage(joinAttack)
 							.SetButtons(lines, actions).Build();
 						break;
 						// Error 20 also disables the start button.
@@ -2109,7 +2107,7 @@ namespace Bravavia
             }
             else  {
                 Debug.Log("LOBBY NULL");
-                DelayToBack();
+                StartCoroutine(DelayToBack());
                 return false;
             }
 
@@ -2137,7 +2135,7 @@ namespace Bravavia
             {
                 Debug.Log("Lobby null");
 
-                DelayToBack();
+                StartCoroutine(DelayToBack());
             }
 
             return isRemote;

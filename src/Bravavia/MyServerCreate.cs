@@ -1,4 +1,3 @@
-using PopUp;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -5,9 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Sfs2X.Entities.Data;
 using Sfs2X.Requests;
-using SmartFoxServer;
 using Sfs2X.Core;
-using Bravavia.Utils;
 
 namespace Bravavia
 {
@@ -163,7 +161,7 @@ namespace Bravavia
             // This limit is enforced only in the UI. The text is sent as typed in SaveChanges.
             nameInputField.characterLimit = 30;
 
-            panel1.sprite = AssetBundles.Panel01;
+            panel1.sprite = Utils.AssetBundles.Panel01;
             panel1.type = Image.Type.Sliced;
             nameContainer.sprite = AssetBundlesManager.GetAsset<Sprite>("menu/sprites", "ContainerFieldB");
 
@@ -177,11 +175,11 @@ namespace Bravavia
             cpIcon.sprite = AssetBundlesManager.GetAsset<Sprite>("menu/sprites", "IconPCB");
             cpTitle.text = MLManager.GetString("computePowerTitle");
 
-            panel2.sprite = AssetBundles.Panel01;
+            panel2.sprite = Utils.AssetBundles.Panel01;
             panel2.type = Image.Type.Sliced;
             selectArenaTitle.text = MLManager.GetString("selectArenaTitle");
 
-            panel3.sprite = AssetBundles.Panel01;
+            panel3.sprite = Utils.AssetBundles.Panel01;
             panel3.type = Image.Type.Sliced;
             viewLocationTitle.text = MLManager.GetString("viewLocationTitle");
             viewLocationButton.GetComponent<Image>().sprite = AssetBundlesManager.GetAsset<Sprite>("menu/sprites", "ButtonLocation");
@@ -248,7 +246,7 @@ namespace Bravavia
                             dataUpdated = true;
                             break;
 
-                        case "destroy_premium_server":
+                        case "destroy_server":
                             message = MLManager.GetString("destroyServerSuccess");
                             // After a destroy, accepting the pop-up returns to the server list,
                             // since this server no longer exists.
@@ -284,7 +282,7 @@ namespace Bravavia
             wc.UploadFileCompleted += new UploadFileCompletedEventHandler(UploadFileCallback);
             // The server id is appended to the upload URI, so the server can link the file to this
             // server.
-            System.Uri uri = new System.Uri(SmartFoxServerManager.sfsInstance.HttpUploadURI + "&__context=server&__serverId=" + serverData.GetInt("sid"));
+            System.Uri uri = new System.Uri(SFSManager.Instance.MainConnection.HttpUploadURI + "&__context=server&__serverId=" + serverData.GetInt("sid"));
             wc.UploadFileAsync(uri, path);
             // Yielding a non-yield-instruction object only waits one frame, not for the upload.
             // Completion is reported through UploadFileCallback.
@@ -337,7 +335,7 @@ namespace Bravavia
 			if(!string.IsNullOrEmpty(serverImageName))
 			{
 				// The image name is appended directly to the base address.
-				StartCoroutine(ImageDown(SmartFoxServerManager.serverImagesAddress + serverImageName));
+				StartCoroutine(ImageDown(SFSManager.serverImagesUrl + serverImageName));
 			}
         }
 
@@ -372,7 +370,7 @@ namespace Bravavia
                     // sends nothing.
                     SFSObject param = new SFSObject();
                     param.PutInt("sid", serverData.GetInt("sid"));
-                    SmartFoxServerManager.sfsInstance.Send(new ExtensionRequest("destroy_server", param, SmartFoxServerManager.sfsInstance.GetRoomByName("Menu")));
+                    SFSManager.Instance.MainConnection.Send(new ExtensionRequest("destroy_server", param, SFSManager.Instance.MainConnection.GetRoomByName("Menu")));
                 }
             };
             new PopUp.Builder(PopUpType.TwoButtons)
@@ -393,7 +391,7 @@ namespace Bravavia
                 param.PutUtfString("sn", nameInputField.text);
                 param.PutLong("sovc", (long)vcSlider.value);
                 param.PutLong("socp", (long)cpSlider.value);
-                SmartFoxServerManager.sfsInstance.Send(new ExtensionRequest("update_server", param, SmartFoxServerManager.sfsInstance.GetRoomByName("Menu")));
+                SFSManager.Instance.MainConnection.Send(new ExtensionRequest("update_server", param, SFSManager.Instance.MainConnection.GetRoomByName("Menu")));
             }
 
             // The image upload runs independently of the data update. It runs even when no other

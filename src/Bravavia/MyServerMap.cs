@@ -9,7 +9,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using PopUp;
 using UnityEngine.Events;
 using UnityEngine.Analytics;
 
@@ -225,7 +224,7 @@ namespace Bravavia
                                     {
                                         ActiveAllLater();
                                     };
-                                    PopUp.Builder popUp = new PopUp.Builder(PopUp.PopUpType.OneButton, "PopUp").SetMessage(MLManager.GetString("serverDeploymentSucceded")).SetButton(MLManager.GetString("accept"), action);
+                                    PopUp.Builder popUp = new PopUp.Builder(PopUpType.OneButton, "PopUp").SetMessage(MLManager.GetString("serverDeploymentSucceded")).SetButton(MLManager.GetString("accept"), action);
                                 }
                                 else
                                 {

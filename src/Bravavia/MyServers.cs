@@ -9,7 +9,6 @@ using Sfs2X.Requests;
 using Sfs2X.Core;
 using Sfs2X.Entities;
 using UnityEngine.EventSystems;
-using PopUp;
 using UnityEngine.Events;
 
 namespace Bravavia

@@ -51,7 +51,7 @@ public class PopUpInfoServerUnderAttack : MonoBehaviour {
     void Awake()
     {
         // The local position set next overrides this, leaving the pop-up centred on its parent.
-        gameObject.transform.position = Camera.main.ScreenToViewportPoint (new Vector3 (Screen.width / 2, Screen.width / 2, 0));
+        gameObject.transform.position = Camera.main.ScreenToViewportPoint (new Vector3 (UnityEngine.Screen.width / 2, UnityEngine.Screen.width / 2, 0));
 		gameObject.transform.localPosition = new Vector3 (0, 0, 0);
 
         GameObject background = new GameObject("Background");
@@ -65,7 +65,7 @@ public class PopUpInfoServerUnderAttack : MonoBehaviour {
         backgroundButton.image.color = new Color32(0, 0, 0, 130);
         // Sized to the screen in pixels at wake time, so a later resolution change leaves it at
         // the old size.
-        backgroundButton.image.rectTransform.sizeDelta = new Vector2(Screen.width, Screen.height);
+        backgroundButton.image.rectTransform.sizeDelta = new Vector2(UnityEngine.Screen.width, UnityEngine.Screen.height);
 
         // Tapping the darkened background destroys the whole pop-up, not just the background.
         backgroundButton.onClick.AddListener(() => 

@@ -244,7 +244,7 @@ namespace Bravavia
                     // Owners of the site, by faction name or own nickname, enter it directly;
                     // anyone else must first pass the server's proximity check.
                     if (ownerType == "faction" && ownerName == UserManager.Instance.FactionName ||
-                    ownerType == "user" && ownerName == UserManager.Instance.Nickname)
+                    ownerType == "hacker" && ownerName == UserManager.Instance.Nickname)
                     {
                         EnterServer();
                     }
@@ -259,14 +259,13 @@ namespace Bravavia
 
         public override void OnRoomJoin(BaseEvent evt)
         {
-            // Only joining a room of the "conquestLobby" group opens the match lobby; other rooms
-            // are ignored here.
+            // Only joining a room of the "conquestLobby" group opens the match lobby, and only once
+            // UpdateData has given this panel a site; other joins are left to their own callers.
             Room room = (Room)evt.Params["room"];
-            if (room.GroupId == "conquestLobby")
+            if (room.GroupId == "conquestLobby" && data != null)
             {
                 Hashtable parameters = new Hashtable();
-                // The lobby title is built from the stored site data, so UpdateData must have run
-                // before the room is joined.
+                // The lobby title is built from the stored site data.
                 parameters.Add("serverName", data.GetUtfString("sn") + " (" + MLManager.GetString("Level") +
                     ": " + data.GetInt("sbl") + "-" + data.GetInt("stl") + ") " + data.GetInt("mp") +
                     "vs" + data.GetInt("mp"));

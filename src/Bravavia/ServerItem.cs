@@ -51,7 +51,7 @@ namespace Bravavia
         {
             GetComponent<Toggle>().image.sprite = AssetBundlesManager.GetAsset<Sprite>("menu/sprites", "ButtonListInactive");
             GetComponent<Toggle>().image.enabled = false;
-            GetComponent<Toggle>().graphic.sprite = AssetBundlesManager.GetAsset<Sprite>("menu/sprites", "HighlightBar");
+            ((Image)GetComponent<Toggle>().graphic).sprite = AssetBundlesManager.GetAsset<Sprite>("menu/sprites", "HighlightBar");
 
             warningIcon.sprite = AssetBundlesManager.GetAsset<Sprite>("general/sprites", "IconWarning");
             premiumIcon.sprite = AssetBundlesManager.GetAsset<Sprite>("menu/sprites", "IconPremiumServer");

@@ -115,6 +115,11 @@ namespace UnityEngine.UI
             set { if (group_ != null) group_.toggles.Remove(this); group_ = value; if (value != null) value.toggles.Add(this); }
         }
 
+        // As in Unity, a toggle belongs to its group while enabled, so copies of a row join it.
+        void OnEnable() { if (group_ != null && !group_.toggles.Contains(this)) group_.toggles.Add(this); }
+
+        void OnDisable() { if (group_ != null) group_.toggles.Remove(this); }
+
         public bool isOn
         {
             get { return on; }
