@@ -74,6 +74,10 @@ namespace Start
                 case "Menu":
                     BuildMenu();
                     break;
+                // The loading screen before a battle; the "Arena" scene it loads holds nothing yet.
+                case "ChargeArena":
+                    new GameObject("ChargeArena", typeof(ChargeArena));
+                    break;
             }
         }
 
@@ -131,7 +135,11 @@ namespace Start
             Prefab<LiderOptionsPopUp>(prefabs, faction, "PopUpOptionsLider");
             Prefab<BannTransPopUp>(prefabs, faction, "PopUpBannearTransfer");
             Prefab<PopUp_AprovalsReject>(prefabs, faction, "PopUpAprovalsInvites");
+            AddScreen<BattleMenu>(screens, ScreenId.MatchMenu);
+            AddScreen<Matchmaking>(screens, ScreenId.Matchmaking);
             AddScreen<CreatePrivateMatch>(screens, ScreenId.CreatePrivateMatch);
+            AddScreen<JoinPrivateMatch>(screens, ScreenId.JoinPrivateMatch);
+            Icons(AddScreen<PrivateMatchLobby>(screens, ScreenId.PrivateMatchLobby), 3, "team1Container", "team2Container");
             AddScreen<ViewServerLocationMap>(screens, ScreenId.ViewServerLocationMap);
             var armor = AddScreen<ShopArmor>(screens, ScreenId.ShopArmor);
             Row(armor, "armorGroupItem", "armorGroupList");

@@ -203,7 +203,7 @@ namespace UnityEngine
                 CallMessage(mb, "OnDestroy", null);
             }
             c.destroyed = true;
-            if (mb != null) { behaviours.Remove(mb); StopCoroutines(mb, co => true); invokes.RemoveAll(i => i.owner == mb); }
+            if (!ReferenceEquals(mb, null)) { behaviours.Remove(mb); StopCoroutines(mb, co => true); invokes.RemoveAll(i => i.owner == mb); }
         }
         #endregion
 

@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using Bravavia;
 using Sfs2X.Entities.Data;
+using Sfs2X.Entities.Variables;
 using Sfs2X.Server;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -25,8 +26,10 @@ namespace Game.Tests
             if (AssetBundlesLoader.AssetBundlesLoaded) return;
             File.Delete(Path.Combine(Application.persistentDataPath, "UserSettings.dat"));
             Server = global::Start.Program.StartServer();
-            // As the game server does, each player gets its faction id, none here.
-            Server.UserLoggedIn = user => Server.SetUserVariables(user, new Sfs2X.Entities.Variables.SFSUserVariable("facc_id", 0));
+            // As the game server does, each player gets its faction id, none here, and its current
+            // avatar's type and level, the starter Striker's.
+            Server.UserLoggedIn = user => Server.SetUserVariables(user, new SFSUserVariable("facc_id", 0),
+                new SFSUserVariable("avatarType", (int)AvatarType.Striker), new SFSUserVariable("avatarLevel", 5));
             Engine.Reset();
             global::Start.Scenes.Register();
             SceneManager.LoadScene("Splash");

@@ -19,6 +19,7 @@
 // Error codes: login 2 unknown user, 3 wrong password, 6 already logged in; room creation 12 name taken or empty;
 // join 19 already joined, 20 full, 21 wrong password, 22 no such room (as JoinPrivateMatch reads them).
 // Rooms that clients create are removed once empty; rooms the server creates stay unless asked otherwise.
+// A room keeps the extension it was created with (GetRoomExtension); RoomCreated runs when a client creates a room.
 // Requests are handled at once, on the sender's thread; the events go to the clients' queues.
 using System;
 using System.Collections;
@@ -55,6 +56,7 @@ namespace Sfs2X.Server
         private readonly Dictionary<string, string> accounts = new Dictionary<string, string>();
         private readonly Dictionary<string, ExtensionHandler> handlers = new Dictionary<string, ExtensionHandler>();
         private readonly List<Room> rooms = new List<Room>();
+        private readonly Dictionary<int, RoomExtension> roomExtensions = new Dictionary<int, RoomExtension>();
         private int nextUserId = 1, nextRoomId = 1;
 
         public string Host { get; private set; }
@@ -65,6 +67,9 @@ namespace Sfs2X.Server
 
         /// <summary>Runs after each login, as a zone's join handler would (to set the user's variables, say).</summary>
         public Action<User> UserLoggedIn { get; set; }
+
+        /// <summary>Runs when a user creates a room, before the user joins it, as the room's extension would start (to set its variables, say).</summary>
+        public Action<Room, User> RoomCreated { get; set; }
 
         /// <summary>The outgoing login data key under which a login handler gives the user another name.</summary>
         public const string NewLoginName = "$FS_NEW_LOGIN_NAME";
@@ -131,6 +136,8 @@ namespace Sfs2X.Server
         public User GetUserByName(string name) { return Users.FirstOrDefault(u => u.Name == name); }
         public Room GetRoomById(int id) { return Rooms.FirstOrDefault(r => r.Id == id); }
         public Room GetRoomByName(string name) { return Rooms.FirstOrDefault(r => r.Name == name); }
+        /// <summary>The extension the room was created with (the handlers registered here play it); null when none.</summary>
+        public RoomExtension GetRoomExtension(Room room) { lock (sync) { roomExtensions.TryGetValue(room.Id, out RoomExtension x); return x; } }
 
         #endregion
 
@@ -271,6 +278,7 @@ namespace Sfs2X.Server
                             break;
                         }
                         Room created = AddRoom(c.settings, true, s);
+                        RoomCreated?.Invoke(created, s.User);
                         if (c.autoJoin) JoinRoom(s.User, created, c.roomToLeave == null ? null : GetRoomById(c.roomToLeave.Id));
                         break;
                     case SubscribeRoomGroupRequest g:
@@ -401,6 +409,7 @@ namespace Sfs2X.Server
                     IsGame = settings.IsGame, MaxUsers = settings.MaxUsers, password = settings.Password, removeWhenEmpty = removeWhenEmpty
                 };
                 room.IsPasswordProtected = !string.IsNullOrEmpty(settings.Password);
+                if (settings.Extension != null) roomExtensions[room.Id] = settings.Extension;
                 SetVariables(room.variables, settings.Variables ?? new List<RoomVariable>(), (n, v) => new SFSRoomVariable(n, v));
                 rooms.Add(room);
                 foreach (Session s in sessions.Where(x => x == creator || (x.User != null && x.Groups.Contains(room.GroupId))).ToList())
