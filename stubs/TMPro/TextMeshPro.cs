@@ -1,4 +1,5 @@
 // Stand-in for TextMesh Pro (TMPro): text components that keep their text.
+using UnityEngine;
 using UnityEngine.UI;
 
 namespace TMPro
@@ -23,5 +24,19 @@ namespace TMPro
             var label = Child(transform, "Placeholder");
             placeholder = label.GetComponent<TextMeshProUGUI>() ?? label.AddComponent<TextMeshProUGUI>();
         }
+    }
+}
+
+namespace TMPro
+{
+    public enum TextAlignmentOptions { Left, Center, Right }
+
+    /// <summary>TextMesh Pro's text in the 3D world.</summary>
+    public class TextMeshPro : Component
+    {
+        public string text { get; set; } = "";
+        public TextAlignmentOptions alignment { get; set; }
+        public float fontSize { get; set; }
+        public Color color { get; set; } = Color.white;
     }
 }

@@ -69,7 +69,10 @@ namespace UnityEngine
         public void EnableKeyword(string keyword) { }
     }
 
-    public sealed class Font : Object { }
+    public sealed class Font : Object
+    {
+        public Material material { get; } = new Material();
+    }
 
     public sealed class AudioClip : Object
     {

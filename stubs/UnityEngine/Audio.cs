@@ -62,6 +62,18 @@ namespace UnityEngine
 
     public class SkinnedMeshRenderer : Renderer { }
 
+    public class MeshRenderer : Renderer { }
+
+    [RequireComponent(typeof(MeshRenderer))]
+    public class TextMesh : Component
+    {
+        public string text { get; set; } = "";
+        public Font font { get; set; }
+        public TextAnchor anchor { get; set; }
+        public int fontSize { get; set; }
+        public Color color { get; set; } = Color.white;
+    }
+
     public class Animation : Behaviour
     {
         public bool Play(string animation) { return true; }

@@ -63,6 +63,8 @@ namespace UnityEngine
                 if (!(transform_ is RectTransform)) ReplaceTransform(new RectTransform());
                 return transform_;
             }
+            foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
+                if (GetComponent(required.type) == null) AddComponent(required.type);
             var c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
             Engine.Added(c);

@@ -76,6 +76,7 @@ namespace UnityEngine.UI
         public SpriteState spriteState { get; set; }
         public ColorBlock colors { get; set; }
         public Transition transition { get; set; }
+        public Animator animator { get { return GetComponent<Animator>(); } }
         public virtual void Select() { }
 
         internal override void BuildDefault() { if (GetComponent<Image>() == null) gameObject.AddComponent<Image>(); }
