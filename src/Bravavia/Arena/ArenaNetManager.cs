@@ -185,8 +185,8 @@ namespace Bravavia.Arena
 		{
 			instance = this;
 			// Keeps the screen on and forces landscape for the whole battle.
-			Screen.sleepTimeout = SleepTimeout.NeverSleep;
-			Screen.orientation  = ScreenOrientation.LandscapeLeft;
+			UnityEngine.Screen.sleepTimeout = SleepTimeout.NeverSleep;
+			UnityEngine.Screen.orientation  = ScreenOrientation.LandscapeLeft;
 		}
 
 		void Start() 
@@ -635,9 +635,9 @@ namespace Bravavia.Arena
 				if(skl=="H+"){
 					int fId = dt.GetInt("fId");
 					if(fId == myID)
-						PlayersManager.Instance.GetRecipient(id).GetComponent<NetPlayers>().SetHealPlus(true);
+						PlayersManager.Instance.GetRecipient(id)?.GetComponent<NetPlayers>().SetHealPlus(true);
 					else
-						PlayersManager.Instance.GetRecipient(id).GetComponent<NetPlayers>().SetHealPlus(false);
+						PlayersManager.Instance.GetRecipient(id)?.GetComponent<NetPlayers>().SetHealPlus(false);
 						// The name passed to EndMySkill is rewritten from H+ to HPlus.
 						skl="HPlus";
 				}
@@ -899,7 +899,7 @@ namespace Bravavia.Arena
 
 					float va = dt.GetFloat ("va");
 
-					PlayersManager.Instance.GetRecipient (id).GetComponent<NetPlayers> ().thisAvatar.range = PlayersManager.Instance.GetRecipient (id).GetComponent<NetPlayers> ().thisAvatar.range*va;
+					PlayersManager.Instance.GetRecipient (id).GetComponent<NetPlayers> ().thisAvatar.range = PlayersManager.Instance.GetRecipient (id).GetComponent<NetPlayers> ().thisAvatar.range/va;
 
 					if(PlayersManager.Instance.GetRecipient (id).GetComponent<NetPlayers>().thisAvatar.AvatarType==2){
 						
@@ -2017,7 +2017,7 @@ namespace Bravavia.Arena
 			{
 				AvatarArena avatar = PlayersManager.Instance.Avatar;
 				UserManager.Instance.CurrentAvatar.Health = heal;
-				UserManager.Instance.CurrentAvatar.Timestamp = Utils.Time.CurrentUnixTime * 1000;
+				UserManager.Instance.CurrentAvatar.Timestamp = (long)Utils.Time.CurrentUnixTime * 1000;
 			}
 
 				string rewardTipe = dt.GetUtfString("RT");
@@ -2411,8 +2411,8 @@ namespace Bravavia.Arena
 			yield return new WaitForSeconds (0.1f);
 			yield return new WaitForEndOfFrame();
 
-			int width 			= Screen.width;
-			int height 			= Screen.height;
+			int width 			= UnityEngine.Screen.width;
+			int height 			= UnityEngine.Screen.height;
 			Texture2D tex 		= new Texture2D(width, height, TextureFormat.RGB24, false);
 
 			tex.ReadPixels(new Rect(0, 0, width, height), 0, 0);
@@ -2604,7 +2604,7 @@ namespace Bravavia.Arena
 
 			if (room.IsGame)
 			{
-				UIManager.Instance.RemovePlayerFromBattleInfo(sfsUser.Name);
+				UIManager.Instance.RemovePlayerFromBattleInfo(sfsUser.ContainsVariable("isNpc") ? sfsUser.Name.Split(new string[] { "npc" }, StringSplitOptions.None)[0] : sfsUser.Name);
 				if (!sfsUser.IsItMe)
 				{
 					// Another player leaving is marked as a deserter before their avatar is

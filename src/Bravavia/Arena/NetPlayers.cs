@@ -50,6 +50,7 @@ namespace Bravavia.Arena
 			}
 			set
 			{
+				isLastHit = value;
 			}
 		}
 		StrikerParticlesFX StrikerFx;
