@@ -7,14 +7,17 @@ using System.Linq;
 using System.Reflection;
 using TMPro;
 using Bravavia;
+using Bravavia.Arena;
 using Newtonsoft.Json;
 using Sfs2X.Requests;
 using Sfs2X.Server;
 using UnityEngine;
+using UnityEngine.AI;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.Video;
+using UnityStandardAssets.Cameras;
 
 namespace Start
 {
@@ -74,11 +77,84 @@ namespace Start
                 case "Menu":
                     BuildMenu();
                     break;
-                // The loading screen before a battle; the "Arena" scene it loads holds nothing yet.
+                // The loading screen before a battle, which loads "Arena".
                 case "ChargeArena":
                     new GameObject("ChargeArena", typeof(ChargeArena));
                     break;
+                case "Arena":
+                    BuildArena();
+                    break;
             }
+        }
+
+        /// <summary>
+        /// The battle: the ground, the five checkpoints with their turrets, the other players'
+        /// avatars waiting as templates, the camera rig over my avatar, the HUD and the managers.
+        /// </summary>
+        static void BuildArena()
+        {
+            new GameObject("EventSystem", typeof(EventSystem));
+            new GameObject("Sounds", typeof(UIFXManager), typeof(AudioMixerManager));
+            new GameObject("ArenaSoundTrack", typeof(ArenaSoundTrack));
+            new GameObject("HashIDs", typeof(HashIDs));
+            new GameObject("TimeManager", typeof(TimeManager));
+            // The ground the avatars walk on, 100 units wide, its top at y = 0.
+            var ground = new GameObject("Ground", typeof(BoxCollider)) { layer = LayerMask.NameToLayer("Ground") };
+            ground.GetComponent<BoxCollider>().size = new Vector3(100, 1, 100);
+            ground.GetComponent<BoxCollider>().center = new Vector3(0, -0.5f, 0);
+            Root<UIManager>(ui =>
+            {
+                foreach (string field in new[] { "skillsButon", "numberCD", "skillsButonShadow", "cancelButton", "selectionsSkills" }) Many(ui, field, 18);
+                Many(ui, "skillsButonPosition", 6);
+                foreach (string field in new[] { "checkpoints", "turrets", "checkpointsMSM", "checkpointsEnd", "checkpointsEndConqquer" }) Many(ui, field, 5);
+                Icons(ui, 1, "battleInfoButton", "rewardImageContainer", "rewardTypeImageContainer");
+                Icons(ui, 2, "videoAdButton");
+                Add(ui, "videoAdButton/Text", typeof(Text));
+            });
+            Root<MessageInGameButton>(m => { });
+            Root<ArenaTutorialManager>(m => { });
+            Root<PlayersManager>(players =>
+            {
+                Many(players.transform.Find("checkpointsManager").GetComponent<CheckpoinManager>(), "captureBars", 5);
+                var checkpoints = new CheckpointTurret[5];
+                for (int i = 0; i < 5; i++)
+                {
+                    // In a ring 15 units from the centre; hidden until the server spawns them.
+                    var point = Add(players, "Checkpoint" + (i + 1), typeof(BoxCollider), typeof(Animator), typeof(AudioSource));
+                    point.transform.position = Quaternion.Euler(0, 72 * i, 0) * new Vector3(0, 0, 15);
+                    point.GetComponent<BoxCollider>().size = new Vector3(2, 3, 2);
+                    point.GetComponent<BoxCollider>().center = new Vector3(0, 1.5f, 0);
+                    checkpoints[i] = point.AddComponent<CheckpointTurret>();
+                    Add(checkpoints[i], "turretscanvas", typeof(Canvas));
+                    point.SetActive(false);
+                }
+                Replace(players, "turretChck", checkpoints);
+                var prefabs = Add(players, "Prefabs");
+                prefabs.SetActive(false);
+                Replace(players, "strikerNetPlayer", NetPlayer(prefabs, "Striker", typeof(NetPlayers)));
+                Replace(players, "fixerNetPlayer", NetPlayer(prefabs, "Fixer", typeof(FixerSkills)));
+                Replace(players, "gunnerNetPlayer", NetPlayer(prefabs, "Gunner", typeof(GunnerSkills)));
+                // The camera looks straight down on my avatar from 20 units up.
+                Transform pivot = Add(players.transform.Find("cameraFollow").GetComponent<FreeLookCam>(), "Pivot").transform;
+                pivot.localRotation = Quaternion.Euler(90, 0, 0);
+                Camera camera = Camera.main;
+                camera.transform.SetParent(pivot, false);
+                camera.transform.localPosition = new Vector3(0, 0, -20);
+                camera.orthographic = true;
+                camera.orthographicSize = 6;
+            });
+            new GameObject("ArenaNetManager", typeof(ArenaNetManager));
+        }
+
+        /// <summary>Another player's avatar of a type, as the scene keeps it to copy: its presenter, effects and sounds, upright collider.</summary>
+        static GameObject NetPlayer(GameObject prefabs, string type, Type presenter)
+        {
+            var avatar = Add(prefabs.transform, type + "NetPlayer", typeof(Animator), typeof(AudioSource), typeof(NavMeshObstacle), typeof(CapsuleCollider),
+                Type.GetType("Bravavia." + type + "Avatar, Game"), typeof(NetworkTransformReceiver),
+                Type.GetType("Bravavia.Arena." + type + "ParticlesFX, Game"), Type.GetType("Bravavia.Arena." + type + "FXSound, Game"), presenter);
+            avatar.GetComponent<CapsuleCollider>().center = new Vector3(0, 1, 0);
+            Add(avatar.transform, "netCanvas", typeof(Canvas));
+            return avatar;
         }
 
         static void BuildMenu()
@@ -237,6 +313,32 @@ namespace Start
                 FieldInfo info = type.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
                 if (info != null) { info.SetValue(component, value); return; }
             }
+        }
+
+        /// <summary>A field that the scene gives objects of its own, in place of those the engine wired.</summary>
+        static void Replace(Component owner, string field, object value)
+        {
+            object wired = null;
+            for (Type type = owner.GetType(); wired == null && type != null; type = type.BaseType)
+                wired = type.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)?.GetValue(owner);
+            foreach (UnityEngine.Object o in wired as UnityEngine.Object[] ?? new[] { (UnityEngine.Object)wired })
+                UnityEngine.Object.DestroyImmediate(o is Component c ? c.gameObject : o);
+            Serialized(owner, field, value);
+        }
+
+        /// <summary>An array field of as many children, named like it as the engine names wired ones, each carrying the element's component.</summary>
+        static void Many(Component owner, string field, int count)
+        {
+            Type element = null;
+            for (Type type = owner.GetType(); element == null && type != null; type = type.BaseType)
+                element = type.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)?.FieldType.GetElementType();
+            Array items = Array.CreateInstance(element, count);
+            for (int i = 0; i < count; i++)
+            {
+                GameObject child = Add(owner, field + i);
+                items.SetValue(element == typeof(GameObject) ? child : (object)(child.GetComponent(element) ?? child.AddComponent(element)), i);
+            }
+            Serialized(owner, field, items);
         }
 
         /// <summary>The icons of a screen's server details panel.</summary>

@@ -21,9 +21,16 @@ namespace UnityEngine
     {
         internal Texture2D() { }
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
         public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
         public void Apply() { }
+        /// <summary>Nothing is drawn: the pixels read are blank.</summary>
+        public void ReadPixels(Rect source, int destX, int destY) { }
+        /// <summary>A PNG file's signature only: nothing is drawn.</summary>
+        public byte[] EncodeToPNG() { return new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }; }
     }
+
+    public enum TextureFormat { RGB24, RGBA32, ARGB32 }
 
     public sealed class Sprite : Object
     {
@@ -148,6 +155,7 @@ namespace UnityEngine
             foreach (JObject child in d["children"] ?? new JArray())
                 Make(child).transform.SetParent(go.transform, false);
             foreach (var c in go.components.ToList()) c.BuildDefault();
+            foreach (var mb in go.components.OfType<MonoBehaviour>().ToList()) Engine.Wire(mb);
             if (d["active"] != null) go.SetActive((bool)d["active"]);
             return go;
         }
@@ -204,13 +212,33 @@ namespace UnityEngine
         public void Dispose() { }
     }
 
+    /// <summary>Form data for a web request: its fields and files.</summary>
+    public class WWWForm
+    {
+        public Dictionary<string, object> Fields { get; } = new Dictionary<string, object>();
+        public void AddField(string fieldName, string value) { Fields[fieldName] = value; }
+        public void AddBinaryData(string fieldName, byte[] contents, string fileName) { Fields[fieldName] = contents; }
+    }
+
+    /// <summary>
+    /// The game's Resources: a prefab is a JSON file in data/Resources named by its path (as in the
+    /// bundles); anything else is missing art.
+    /// </summary>
     public static class Resources
     {
+        static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
         public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static Object Load(string path, Type type)
         {
             if (type == typeof(TextAsset)) return null;
+            string file = Path.Combine(AppContext.BaseDirectory, "data", "Resources", path);
+            if ((type == typeof(GameObject) || type == typeof(Object)) && File.Exists(file))
+            {
+                if (!prefabs.TryGetValue(path, out var prefab)) prefabs[path] = prefab = Prefab.Build(JObject.Parse(File.ReadAllText(file)));
+                return prefab;
+            }
             return Engine.Blank(type == typeof(Object) ? typeof(GameObject) : type, path);
         }
         public static ResourceRequest LoadAsync<T>(string path) where T : Object { return new ResourceRequest(Load(path, typeof(T))); }

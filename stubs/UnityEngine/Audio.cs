@@ -28,10 +28,29 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
+        static readonly Dictionary<int, string> names = new Dictionary<int, string>();
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         /// <summary>The triggers set and not yet reset.</summary>
         public HashSet<string> Triggers { get; } = new HashSet<string>();
         public float speed { get; set; } = 1f;
+
+        /// <summary>A parameter's id; the parameter keeps its name here.</summary>
+        public static int StringToHash(string name)
+        {
+            int hash = name.GetHashCode();
+            names[hash] = name;
+            return hash;
+        }
+        static string Name(int id) { return names.TryGetValue(id, out var name) ? name : id.ToString(); }
+        public void SetTrigger(int id) { SetTrigger(Name(id)); }
+        public void ResetTrigger(int id) { ResetTrigger(Name(id)); }
+        public void SetBool(int id, bool value) { SetBool(Name(id), value); }
+        public bool GetBool(int id) { return GetBool(Name(id)); }
+        public void SetFloat(int id, float value) { SetFloat(Name(id), value); }
+        public float GetFloat(int id) { return GetFloat(Name(id)); }
+        public void SetInteger(int id, int value) { SetInteger(Name(id), value); }
+        /// <summary>No clip plays: the state is the one Play last named, at its start.</summary>
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(parameters.TryGetValue("state", out var s) ? (string)s : ""); }
 
         public void SetTrigger(string name) { Triggers.Add(name); }
         public void ResetTrigger(string name) { Triggers.Remove(name); }
@@ -42,6 +61,16 @@ namespace UnityEngine
         public void SetInteger(string name, int value) { parameters[name] = value; }
         public int GetInteger(string name) { return parameters.TryGetValue(name, out var v) ? (int)v : 0; }
         public void Play(string stateName) { parameters["state"] = stateName; }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        readonly string name;
+        internal AnimatorStateInfo(string name) { this.name = name; }
+        public bool IsName(string name) { return this.name == name; }
+        /// <summary>The states carry no tags.</summary>
+        public bool IsTag(string tag) { return false; }
+        public float normalizedTime { get { return 0f; } }
     }
 
     public class Renderer : Component
@@ -61,6 +90,8 @@ namespace UnityEngine
     public class ParticleSystemRenderer : Renderer { }
 
     public class SkinnedMeshRenderer : Renderer { }
+
+    public class MeshRenderer : Renderer { }
 
     public class Animation : Behaviour
     {

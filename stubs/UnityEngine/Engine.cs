@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): the player loop, headless, on a simulated clock.
-// The start program and the tests drive it: Engine.Step() runs one frame (Start, Update,
+// The start program and the tests drive it: Engine.Step() runs one frame (Start, FixedUpdate, Update,
 // Invoke, coroutines, LateUpdate, then the end of the frame with Destroy and scene loads).
 // It also sends the lifecycle messages and fills the fields that a scene or prefab would wire.
 using System;
@@ -39,6 +39,9 @@ namespace UnityEngine
             FrameCount++;
             foreach (var b in behaviours.ToList())
                 if (!b.started && b.isActiveAndEnabled) { b.started = true; CallMessage(b, "Start", null); }
+            // One physics step per frame.
+            foreach (var b in behaviours.ToList())
+                if (b.started && b.isActiveAndEnabled) CallMessage(b, "FixedUpdate", null);
             foreach (var b in behaviours.ToList())
                 if (b.started && b.isActiveAndEnabled) CallMessage(b, "Update", null);
             foreach (var call in invokes.ToList())
@@ -53,6 +56,7 @@ namespace UnityEngine
             foreach (var b in behaviours.ToList())
                 if (b.started && b.isActiveAndEnabled) CallMessage(b, "LateUpdate", null);
             EndOfFrame();
+            Input.EndFrame();
             Time.Advance(FrameTime);
         }
 
@@ -75,6 +79,7 @@ namespace UnityEngine
             pendingScene = null; pendingOperation = null;
             SceneManagement.SceneManager.Clear();
             Time.ResetClock();
+            Input.EndFrame();
         }
 
         static void EndOfFrame()
@@ -258,7 +263,7 @@ namespace UnityEngine
                 if (c is Transform || c.destroyed) continue;
                 var copy = (Component)c.ShallowCopy();
                 var mb = copy as MonoBehaviour;
-                if (mb != null) { mb.awoken = false; mb.started = false; }
+                if (mb != null) { mb.awoken = false; mb.started = false; ResetUnserialized(mb); }
                 go.Attach(copy);
                 map[c] = copy;
             }
@@ -269,6 +274,23 @@ namespace UnityEngine
                 go.transform.children.Add(childClone.transform);
             }
             return go;
+        }
+
+        /// <summary>
+        /// As Unity makes a copy anew and copies only what it serializes, a copy's fields that are
+        /// neither public nor [SerializeField] take their initial values.
+        /// </summary>
+        static void ResetUnserialized(MonoBehaviour copy)
+        {
+            var stubs = typeof(Engine).Assembly;
+            object fresh = null;
+            for (var type = copy.GetType(); type != null && type.Assembly != stubs; type = type.BaseType)
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (field.IsDefined(typeof(SerializeField)) && !field.IsNotSerialized) continue;
+                    fresh = fresh ?? Activator.CreateInstance(copy.GetType(), true);
+                    field.SetValue(copy, field.GetValue(fresh));
+                }
         }
 
         static void Remap(Object target, Dictionary<Object, Object> map)
@@ -310,7 +332,7 @@ namespace UnityEngine
         /// engine object types, and arrays and lists of them) that are still empty: a child object
         /// carrying the asked component, or a blank asset.
         /// </summary>
-        static void Wire(MonoBehaviour mb)
+        internal static void Wire(MonoBehaviour mb)
         {
             if (wiringDepth > 3) return;
             wiringDepth++;

@@ -68,6 +68,13 @@ namespace UnityEngine
 
     public static class SleepTimeout { public const int NeverSleep = -1; }
 
+    /// <summary>The device's vibrator: it keeps how many times it was asked to vibrate.</summary>
+    public static class Handheld
+    {
+        public static int Vibrations { get; private set; }
+        public static void Vibrate() { Vibrations++; }
+    }
+
     public static class SystemInfo
     {
         public static int systemMemorySize { get { return 4096; } }

@@ -53,6 +53,16 @@ namespace Game.Tests
             return Object.FindObjectOfType<Login>();
         }
 
+        /// <summary>
+        /// Leaves the scene a test ended in for an empty one while still connected, so that its
+        /// objects do not wake up disconnected in the next test.
+        /// </summary>
+        public static void LeaveScene()
+        {
+            SceneManager.LoadScene("Empty");
+            Engine.Run(1);
+        }
+
         public static T Field<T>(Component owner, string name) where T : Component
         {
             return owner.transform.Find(name).GetComponent<T>();

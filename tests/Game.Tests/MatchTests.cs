@@ -27,6 +27,7 @@ namespace Game.Tests
 
         public void Dispose()
         {
+            Game.LeaveScene();
             foreach (SmartFox other in others) other.Disconnect();
         }
 
@@ -112,7 +113,7 @@ namespace Game.Tests
             Assert.InRange(MatchmakingManager.Instance.Countdown, 9, 10);
             Assert.Equal(MLManager.GetString("startsIn", true, MatchmakingManager.Instance.Countdown), Game.Field<Text>(matchmaking, "searchingText").text);
 
-            Room game = Game.Server.CreateRoom(new RoomSettings("quick game") { IsGame = true }, true);
+            Room game = Game.Server.CreateRoom(new RoomSettings("quick game") { IsGame = true, Variables = { new SFSRoomVariable("gameType", "QuickBattle") } }, true);
             foreach (User player in new[] { rival, mate, Me }) Game.Server.JoinRoom(player, game, lobby);
             Assert.True(Engine.Run(10, () => Game.Scene == "ChargeArena"));
             Assert.True(Engine.Run(30, () => Game.Scene == "Arena"));
@@ -185,7 +186,7 @@ namespace Game.Tests
             Game.Server.SetUserVariables(rival, new SFSUserVariable("team", 2));
             Game.Server.AddExtensionHandler("startMatch", (user, p, lobbyRoom) =>
             {
-                Room game = Game.Server.CreateRoom(new RoomSettings("duel game") { IsGame = true }, true);
+                Room game = Game.Server.CreateRoom(new RoomSettings("duel game") { IsGame = true, Variables = { new SFSRoomVariable("gameType", "PrivateMatch") } }, true);
                 foreach (User player in lobbyRoom.UserList.Where(u => u.ContainsVariable("team")).ToList()) Game.Server.JoinRoom(player, game);
             });
             PrivateMatchLobby lobby = JoinLobby("duel", "secret");

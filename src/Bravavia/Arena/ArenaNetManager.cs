@@ -185,8 +185,8 @@ namespace Bravavia.Arena
 		{
 			instance = this;
 			// Keeps the screen on and forces landscape for the whole battle.
-			Screen.sleepTimeout = SleepTimeout.NeverSleep;
-			Screen.orientation  = ScreenOrientation.LandscapeLeft;
+			UnityEngine.Screen.sleepTimeout = SleepTimeout.NeverSleep;
+			UnityEngine.Screen.orientation  = ScreenOrientation.LandscapeLeft;
 		}
 
 		void Start() 
@@ -2411,8 +2411,8 @@ namespace Bravavia.Arena
 			yield return new WaitForSeconds (0.1f);
 			yield return new WaitForEndOfFrame();
 
-			int width 			= Screen.width;
-			int height 			= Screen.height;
+			int width 			= UnityEngine.Screen.width;
+			int height 			= UnityEngine.Screen.height;
 			Texture2D tex 		= new Texture2D(width, height, TextureFormat.RGB24, false);
 
 			tex.ReadPixels(new Rect(0, 0, width, height), 0, 0);

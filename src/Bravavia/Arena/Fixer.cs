@@ -7,7 +7,6 @@ using Facebook.Unity;
 using Sfs2X.Entities.Data;
 using Sfs2X.Util;
 using Bravavia.Arena;
-using Utils;
 namespace Bravavia.Arena {
 /// <summary>
 /// Player-controlled support avatar. FixedUpdate runs a state machine over FixerState, and each
@@ -512,7 +511,7 @@ public sealed class Fixer : AvatarArena
 
 				float jafa;
 
-				if(Settings.autoZoon)
+				if(Utils.Settings.autoZoon)
 				{
 					jafa = 9;
 				} else {

@@ -1,10 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Bravavia.Manager.Arena;
 using Sfs2X.Entities.Data;
 using UnityEngine;
-using Utils;
 
 namespace Bravavia.Arena
 {
@@ -454,7 +452,7 @@ namespace Bravavia.Arena
                     MouseMovement.Instance.isOnliTouchField = true;
 
                     float currentZoomBazooka;
-                    if (Settings.autoZoon)
+                    if (Utils.Settings.autoZoon)
                         currentZoomBazooka = 9;
                     else
                         currentZoomBazooka = SkillButtons.Intance.isZoon ? 9 : 6;

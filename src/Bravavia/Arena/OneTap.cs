@@ -95,7 +95,7 @@ namespace Bravavia.Arena
 		/// </summary>
 		bool insideMinimap()
 		{
-			if (Input.mousePosition.x > Screen.width * 0.7f && Input.mousePosition.y > Screen.height * 0.7f)
+			if (Input.mousePosition.x > UnityEngine.Screen.width * 0.7f && Input.mousePosition.y > UnityEngine.Screen.height * 0.7f)
 			{
 				return UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject();
 

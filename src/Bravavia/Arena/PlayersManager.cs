@@ -1,7 +1,6 @@
 using Bravavia.Arena;
 using Bravavia.Serializable;
 using Sfs2X.Entities.Data;
-using Stores;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

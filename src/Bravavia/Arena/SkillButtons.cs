@@ -1,4 +1,3 @@
-using Bravavia.Core;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -4,7 +4,6 @@ using UnityEngine;
 using System;
 using UnityEngine.AI;
 using Sfs2X.Entities.Data;
-using Common;
 
 namespace Bravavia.Arena
 {

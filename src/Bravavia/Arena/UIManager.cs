@@ -499,8 +499,8 @@ namespace Bravavia.Arena
             // Converts screen size to inches and scales it by 0.285 to get the world-to-minimap
             // factors. dY comes from the width and dX from the height. For example, 1080x1920 at
             // 480 dpi gives dY = 2.25 * 0.285 ≈ 0.641 and dX = 4 * 0.285 = 1.14.
-            dY = Screen.width / Screen.dpi;
-            dX = Screen.height / Screen.dpi;
+            dY = UnityEngine.Screen.width / UnityEngine.Screen.dpi;
+            dX = UnityEngine.Screen.height / UnityEngine.Screen.dpi;
             dX = dX * 0.285f;
             dY = dY * 0.285f;
 

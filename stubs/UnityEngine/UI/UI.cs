@@ -330,7 +330,7 @@ namespace UnityEngine.UI
 
     public class GraphicRaycaster : UIBehaviour { }
     public class Mask : UIBehaviour { public bool showMaskGraphic { get; set; } = true; }
-    public class Outline : UIBehaviour { public Color effectColor { get; set; } }
+    public class Outline : UIBehaviour { public Color effectColor { get; set; } public Vector2 effectDistance { get; set; } }
 
     public static class LayoutRebuilder
     {

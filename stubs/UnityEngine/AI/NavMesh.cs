@@ -1,0 +1,42 @@
+// Stand-in for the Unity engine's navigation (UnityEngine.AI). There is no navmesh: an enabled
+// agent walks straight toward its destination at its speed each frame, stopping within its
+// stopping distance; an obstacle keeps the state code sets.
+namespace UnityEngine.AI
+{
+    public class NavMeshAgent : MonoBehaviour
+    {
+        Vector3 destination_;
+        bool hasPath;
+
+        public float speed { get; set; } = 3.5f;
+        public float acceleration { get; set; } = 8f;
+        public float stoppingDistance { get; set; }
+        public float baseOffset { get; set; }
+        public bool isStopped { get; set; }
+        public Vector3 velocity { get; set; }
+        public Vector3 destination { get { return hasPath ? destination_ : transform.position; } set { SetDestination(value); } }
+        public float remainingDistance { get { return hasPath ? Vector3.Distance(transform.position, destination_) : 0f; } }
+
+        public bool SetDestination(Vector3 target)
+        {
+            if (!enabled) return false;
+            destination_ = target;
+            hasPath = true;
+            return true;
+        }
+
+        void Update()
+        {
+            if (!hasPath || isStopped || remainingDistance <= stoppingDistance) { velocity = Vector3.zero; return; }
+            Vector3 next = Vector3.MoveTowards(transform.position, destination_, speed * Time.deltaTime);
+            velocity = (next - transform.position) / Time.deltaTime;
+            transform.position = next;
+        }
+    }
+
+    public class NavMeshObstacle : Behaviour
+    {
+        public float radius { get; set; } = 0.5f;
+        public bool carving { get; set; }
+    }
+}
