@@ -209,6 +209,15 @@ namespace Start
             Prefab<LiderOptionsPopUp>(prefabs, faction, "PopUpOptionsLider");
             Prefab<BannTransPopUp>(prefabs, faction, "PopUpBannearTransfer");
             Prefab<PopUp_AprovalsReject>(prefabs, faction, "PopUpAprovalsInvites");
+            // The avatar carousel: its tabs in their group, each list in the scroll container it toggles, the rows it copies.
+            var selectAvatar = AddScreen<SelectAvatar>(screens, ScreenId.SelectAvatar);
+            Icons(selectAvatar, 1, "smithButton", "leftArrow", "rigthArrow");
+            var tabs = Under(selectAvatar, "tabs", typeof(ToggleGroup), "skillsTab", "itemsTab").GetComponent<ToggleGroup>();
+            foreach (Toggle tab in tabs.GetComponentsInChildren<Toggle>(true)) tab.group = tabs;
+            Under(selectAvatar, "skillsContainer", typeof(ScrollRect), "skillsTable");
+            Under(selectAvatar, "itemsContainer", typeof(ScrollRect), "itemsList");
+            Add(Prefab<Image>(prefabs, selectAvatar, "skillItem"), "Lock", typeof(Image));
+            Prefab<ConsumableItem>(prefabs, selectAvatar, "consumableItem");
             AddScreen<BattleMenu>(screens, ScreenId.MatchMenu);
             AddScreen<Matchmaking>(screens, ScreenId.Matchmaking);
             AddScreen<CreatePrivateMatch>(screens, ScreenId.CreatePrivateMatch);
@@ -347,6 +356,14 @@ namespace Start
             var serverInfo = screen.transform.Find("serverInfo").GetComponent<ServerInfo>();
             Icons(serverInfo, 1, "vcIcon", "pcIcon", "avatIcon");
             Icons(serverInfo, 2, "hackButton");
+        }
+
+        /// <summary>Named children moved under a new child carrying the component, which the code finds as their parent.</summary>
+        static GameObject Under(Component owner, string parent, Type component, params string[] children)
+        {
+            var go = Add(owner, parent, component);
+            foreach (string child in children) owner.transform.Find(child).SetParent(go.transform, false);
+            return go;
         }
 
         /// <summary>A list row's toggle, with its highlight, in the list's toggle group.</summary>

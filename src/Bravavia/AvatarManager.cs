@@ -13,6 +13,9 @@ namespace Bravavia
 
         [SerializeField] private GameObject[] avatars;
 
+        // The place in the player's list of the avatar shown.
+        private int shown;
+
         public GameObject[] Avatars
         {
             get { return avatars; }
@@ -72,6 +75,11 @@ namespace Bravavia
             var all = UserManager.Instance.Avatars;
             if (all.Count == 0) return null;
             int index = all.IndexOf(UserManager.Instance.CurrentAvatar);
+            if (index < 0)
+            {
+                // The current avatar was removed: the next one now holds its place.
+                index = shown - (step > 0 ? 1 : 0);
+            }
             UserManager.Instance.CurrentAvatar = all[((index + step) % all.Count + all.Count) % all.Count];
             return UserManager.Instance.CurrentAvatar;
         }
@@ -89,6 +97,7 @@ namespace Bravavia
         private void Show(Avatar avatar)
         {
             if (avatar == null) return;
+            shown = UserManager.Instance.Avatars.IndexOf(avatar);
             for (int i = 0; i < avatars.Length; i++)
             {
                 avatars[i].SetActive(i == Index(avatar));

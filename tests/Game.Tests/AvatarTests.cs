@@ -1,6 +1,8 @@
 using System.Linq;
 using Bravavia;
+using Sfs2X.Entities;
 using Sfs2X.Entities.Data;
+using Sfs2X.Requests;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -86,6 +88,86 @@ namespace Game.Tests
             Assert.True(avatar.Abilities[0].IsActivated);
             Assert.False(avatar.PassiveAbilities[0].IsActivated);
             Assert.Equal(ScreenId.ConquestMap, ScreenManager.Instance.CurrentScreen.Id);
+        }
+
+        /// <summary>The menu with the starter Striker and these avatars, on SelectAvatar opened by the menu's avatar button.</summary>
+        static SelectAvatar OpenSelectAvatar(params ISFSObject[] avatars)
+        {
+            Game.EnterMenu(null, null, avatars);
+            NewMenu.Instance.AvatarButton();
+            Engine.Run(5);
+            return (SelectAvatar)ScreenManager.Instance.CurrentScreen;
+        }
+
+        [Fact]
+        public void BrowsingTheAvatarsShowsTheirStatsAndPreview()
+        {
+            ISFSObject fixer = Game.NewAvatar(2, AvatarType.Fixer, 2, false);
+            fixer.PutLong("xp", 10500);
+            var select = OpenSelectAvatar(fixer, Game.NewAvatar(3, AvatarType.Gunner, 3, false));
+            Text stats = Game.Field<Text>(select, "statsText");
+            GameObject[] previews = AvatarManager.Instance.Avatars;
+
+            select.Next();
+            Engine.Run(2);
+            Assert.Equal(AvatarType.Fixer, UserManager.Instance.CurrentAvatar.Type);
+            Assert.Equal(new[] { false, true, false }, previews.Select(a => a.activeSelf));
+            Assert.Contains("XP:</color> 200/10000", stats.text);
+            Assert.Contains("Health:</color> 1620/1620", stats.text);
+
+            select.Previous();
+            select.Previous();
+            Engine.Run(2);
+            Assert.Equal(AvatarType.Gunner, UserManager.Instance.CurrentAvatar.Type);
+            Assert.True(previews[2].activeSelf);
+            Assert.StartsWith("<color=#F07000>Level:</color> 5", stats.text);
+        }
+
+        [Fact]
+        public void DeletingAnAvatarOnConfirmShowsTheNextOne()
+        {
+            Game.Answer("delete_avatar", p => Game.Reply(true));
+            var select = OpenSelectAvatar(Game.NewAvatar(2, AvatarType.Fixer, 2, false), Game.NewAvatar(3, AvatarType.Gunner, 3, false));
+            select.Next();
+            select.DeleteAvatar();
+            PopUp popUp = Game.PopUp();
+            Assert.Equal(MLManager.GetString("deleteAvatarWarning"), Game.Message(popUp));
+
+            Game.Buttons(popUp)[0].onClick.Invoke();
+            Engine.Run(3);
+            Assert.Equal(new[] { AvatarType.Striker, AvatarType.Gunner }, UserManager.Instance.Avatars.Select(a => a.Type));
+            Assert.Equal(AvatarType.Gunner, UserManager.Instance.CurrentAvatar.Type);
+            Assert.True(AvatarManager.Instance.Avatars[2].activeSelf);
+        }
+
+        [Fact]
+        public void BattleSearchesAMatchOrConquersTheServerAfterARepair()
+        {
+            Room lobby = Game.Server.CreateRoom(new RoomSettings("waiting") { GroupId = "lobby" }, true);
+            Game.Server.AddExtensionHandler("quick_battle", (user, p, room) => Game.Server.JoinRoom(user, lobby));
+            var conquests = new System.Collections.Generic.List<ISFSObject>();
+            Game.Answer("conquest", p => { conquests.Add(p); return conquests.Count == 1 ? Game.Reply(false, ("er", 220)) : Game.Reply(true); });
+            Game.Answer("store_buy_item", p => Game.Reply(true));
+            OpenSelectAvatar().Battle();
+            Engine.Run(3);
+            Assert.Equal(ScreenId.Matchmaking, ScreenManager.Instance.CurrentScreen.Id);
+
+            ScreenManager.Instance.GoToScreen(ScreenId.SelectAvatar, new System.Collections.Hashtable { { "toConquer", true }, { "serverId", 7 }, { "lat", 1.5 }, { "lon", 2.5 } });
+            Engine.Run(5);
+            Avatar avatar = UserManager.Instance.CurrentAvatar;
+            avatar.Timestamp = StaticBar.DateTimeHelpers.ToMillisecondsSinceUnixEpoch(System.DateTime.Now);
+            avatar.Health = 100;
+            UserManager.Instance.Virtcoins = 8000;
+            ((SelectAvatar)ScreenManager.Instance.CurrentScreen).Battle();
+            Engine.Run(3);
+            Assert.Equal(MLManager.GetString(220, false, 1500), Game.Message(Game.PopUp()));
+
+            Game.Buttons(Game.PopUp())[1].onClick.Invoke();
+            Engine.Run(3);
+            Assert.Equal(avatar.MaxHealth, avatar.Health);
+            Assert.Equal(8000 - 300 * 5, UserManager.Instance.Virtcoins);
+            Assert.Equal(2, conquests.Count);
+            Assert.Equal((7, 1.5, 2.5), (conquests[1].GetInt("server_id"), conquests[1].GetDouble("lat"), conquests[1].GetDouble("lon")));
         }
     }
 }

@@ -130,13 +130,14 @@ namespace Game.Tests
 
         /// <summary>
         /// Signs in as a guest who has played the tutorial and opens the Menu scene on the map;
-        /// handlers may be given to the server first.
+        /// handlers may be given to the server first, and more avatars after the starter one.
         /// </summary>
-        public static NewMenu EnterMenu(string account = null, string faction = null)
+        public static NewMenu EnterMenu(string account = null, string faction = null, params ISFSObject[] avatars)
         {
             Server.LoginHandler = (name, password, inData, outData) =>
             {
                 GiveStarterData(outData);
+                foreach (ISFSObject avatar in avatars) outData.GetSFSArray("avatars").AddSFSObject(avatar);
                 outData.PutBool("fbd", true);
                 outData.PutBool("fmpd", true);
                 if (faction != null) outData.PutUtfString("fn", faction);

@@ -240,6 +240,11 @@ namespace Game.Tests
             Engine.Run(3);
             Assert.True(team1.interactable);
             Assert.True(changeAvatar.interactable);
+            lobby.ChangeAvatar();
+            Engine.Run(3);
+            Assert.False(Game.Private<Button>(Current, "battleButton").gameObject.activeSelf);
+            BackButton.Instance.Back();
+            Engine.Run(3);
 
             Game.Server.SetUserVariables(Me, new SFSUserVariable("avatarType", (int)AvatarType.Gunner), new SFSUserVariable("avatarLevel", 7));
             Engine.Run(3);
