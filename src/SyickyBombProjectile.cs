@@ -96,7 +96,7 @@ public class SyickyBombProjectile : MonoBehaviour {
 
         for (int i = 0; i < cds.Length - 1; i++)
         {
-            var fxMain = FXboom.main;
+            var fxMain = cds[i].main;
             fxMain.startSize = range;
         }
         FXboom.transform.position = transform.position;

@@ -1,7 +1,9 @@
 // Stand-in for the Unity engine (UnityEngine): assets, asset bundles, Resources and WWW.
 // A bundle is one text file holding text assets, each starting with a line "@@asset <name>"; a
 // text asset whose name is asked for as a GameObject is a prefab described in JSON
-// ({"name", "components": [type names], "children": [...], "active": false when hidden}). Missing art is a blank placeholder.
+// ({"name", "components": [type names], "fields": {type name: {field: value, or the path of the
+// child an object field holds}}, "children": [...], "active": false when hidden}). Missing art is
+// a blank placeholder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -72,6 +74,9 @@ namespace UnityEngine
         public Texture GetTexture(string property) { return properties.TryGetValue(property, out var v) ? (Texture)v : null; }
         public void SetFloat(string property, float value) { properties[property] = value; }
         public float GetFloat(string property) { return properties.TryGetValue(property, out var v) ? (float)v : 0f; }
+        public Vector2 mainTextureOffset { get { return properties.TryGetValue("_MainTex_ST.offset", out var v) ? (Vector2)v : Vector2.zero; } set { SetTextureOffset("_MainTex", value); } }
+        public void SetTextureOffset(string property, Vector2 value) { properties[property + "_ST.offset"] = value; }
+        public void SetTextureScale(string property, Vector2 value) { properties[property + "_ST.scale"] = value; }
         public bool HasProperty(string property) { return true; }
         public void EnableKeyword(string keyword) { }
     }
@@ -159,8 +164,28 @@ namespace UnityEngine
                 Make(child).transform.SetParent(go.transform, false);
             foreach (var c in go.components.ToList()) c.BuildDefault();
             foreach (var mb in go.components.OfType<MonoBehaviour>().ToList()) Engine.Wire(mb);
+            // The values the prefab gives, after the wiring: a field given as null holds nothing.
+            foreach (var component in (JObject)d["fields"] ?? new JObject())
+            {
+                var c = go.components.First(x => x.GetType().FullName == component.Key);
+                foreach (var field in (JObject)component.Value)
+                {
+                    var info = c.GetType().GetField(field.Key, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                    var wired = (info.GetValue(c) as Component)?.gameObject ?? info.GetValue(c) as GameObject;
+                    if (wired != null && wired.placeholder) wired.transform.SetParent(null);
+                    // An object field names the child that holds it.
+                    bool child = typeof(Object).IsAssignableFrom(info.FieldType) && field.Value.Type == JTokenType.String;
+                    info.SetValue(c, child ? Child(go, (string)field.Value, info.FieldType) : field.Value.ToObject(info.FieldType));
+                }
+            }
             if (d["active"] != null) go.SetActive((bool)d["active"]);
             return go;
+        }
+
+        static Object Child(GameObject go, string path, Type type)
+        {
+            var child = go.transform.Find(path).gameObject;
+            return type == typeof(GameObject) ? child : type == typeof(Transform) ? child.transform : (Object)child.GetComponent(type);
         }
     }
 
@@ -224,8 +249,8 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// The game's Resources: a prefab is a JSON file in data/Resources named by its path (as in the
-    /// bundles); anything else is missing art.
+    /// The game's Resources: a prefab (or a component of it) is a JSON file in data/Resources named
+    /// by its path (as in the bundles); anything else is missing art.
     /// </summary>
     public static class Resources
     {
@@ -237,10 +262,10 @@ namespace UnityEngine
         {
             if (type == typeof(TextAsset)) return null;
             string file = Path.Combine(AppContext.BaseDirectory, "data", "Resources", path);
-            if ((type == typeof(GameObject) || type == typeof(Object)) && File.Exists(file))
+            if ((type == typeof(GameObject) || type == typeof(Object) || typeof(Component).IsAssignableFrom(type)) && File.Exists(file))
             {
                 if (!prefabs.TryGetValue(path, out var prefab)) prefabs[path] = prefab = Prefab.Build(JObject.Parse(File.ReadAllText(file)));
-                return prefab;
+                return typeof(Component).IsAssignableFrom(type) ? prefab.GetComponent(type) : prefab;
             }
             return Engine.Blank(type == typeof(Object) ? typeof(GameObject) : type, path);
         }

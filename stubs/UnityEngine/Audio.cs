@@ -1,6 +1,6 @@
-// Stand-in for the Unity engine (UnityEngine): audio and animation. Nothing is heard or moved;
-// they keep the state that code sets and read it back (an AudioSource whether it plays, an
-// Animator its triggers and parameters).
+// Stand-in for the Unity engine (UnityEngine): audio, animation, renderers and meshes. Nothing is
+// heard, moved or drawn; they keep the state that code sets and read it back (an AudioSource
+// whether it plays, an Animator its triggers and parameters).
 using System.Collections.Generic;
 using UnityEngine.Audio;
 
@@ -92,6 +92,21 @@ namespace UnityEngine
     public class SkinnedMeshRenderer : Renderer { }
 
     public class MeshRenderer : Renderer { }
+
+    /// <summary>A mesh keeps its vertices and triangles; nothing is drawn.</summary>
+    public sealed class Mesh : Object
+    {
+        public Vector3[] vertices { get; set; } = new Vector3[0];
+        public int[] triangles { get; set; } = new int[0];
+        public void RecalculateBounds() { }
+        public void RecalculateNormals() { }
+        public void RecalculateTangents() { }
+    }
+
+    public class MeshFilter : Component
+    {
+        public Mesh mesh { get; set; }
+    }
 
     [RequireComponent(typeof(MeshRenderer))]
     public class TextMesh : Component

@@ -94,6 +94,7 @@ namespace UnityEngine
                 pendingScene = null; pendingOperation = null;
                 foreach (var go in objects.ToList())
                     if (go.transform.parent == null && !go.keptOnLoad && !go.isAsset) DestroyNow(go);
+                Time.levelLoaded = Time.time;
                 SceneManagement.SceneManager.Loaded(scene);
                 if (op != null) op.Finish();
             }

@@ -18,9 +18,12 @@ namespace UnityEngine
         public static float realtimeSinceStartup { get { return unscaled; } }
         public static float unscaledTime { get { return unscaled; } }
         public static int frameCount { get { return Engine.FrameCount; } }
+        /// <summary>The time since the last scene finished loading.</summary>
+        public static float timeSinceLevelLoad { get { return time - levelLoaded; } }
+        internal static float levelLoaded;
 
         internal static void Advance(float seconds) { unscaled += seconds; time += seconds * timeScale; }
-        internal static void ResetClock() { unscaled = 0; time = 0; timeScale = 1f; }
+        internal static void ResetClock() { unscaled = 0; time = 0; levelLoaded = 0; timeScale = 1f; }
     }
 
     public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hindi = 100 }

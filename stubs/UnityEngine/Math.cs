@@ -128,6 +128,18 @@ namespace UnityEngine
             return Euler(pitch, yaw, 0);
         }
 
+        static float Angle(Quaternion a, Quaternion b)
+        {
+            float dot = Math.Min(Math.Abs(a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w), 1f);
+            return (float)Math.Acos(dot) * 2f * Mathf.Rad2Deg;
+        }
+        /// <summary>Turns from toward to by at most maxDegreesDelta.</summary>
+        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
+        {
+            float angle = Angle(from, to);
+            return angle == 0f ? to : Slerp(from, to, Math.Min(1f, maxDegreesDelta / angle));
+        }
+
         public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
         public static Quaternion Lerp(Quaternion a, Quaternion b, float t) { return Slerp(a, b, t); }

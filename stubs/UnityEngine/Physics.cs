@@ -122,6 +122,7 @@ namespace UnityEngine
         public float mass { get; set; } = 1f;
         public CollisionDetectionMode collisionDetectionMode { get; set; }
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { }
+        public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
         public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force) { }
     }
 

@@ -9,6 +9,7 @@ using Sfs2X.Entities.Data;
 using Sfs2X.Entities.Variables;
 using Sfs2X.Requests;
 using UnityEngine;
+using UnityEngine.AI;
 using UnityEngine.UI;
 using Xunit;
 
@@ -57,29 +58,43 @@ namespace Game.Tests
             return Game.Reply(true, ("x", x), ("y", 0.0), ("z", z), ("rx", 0.0), ("ry", ry), ("rz", 0.0), ("t", 0L));
         }
 
-        /// <summary>A player's spawn as the server sends it: a level 5 avatar at (x, 0, z) with its skills 1 and 2.</summary>
-        static ISFSObject Spawn(User user, int type, int team, double x, double z)
+        /// <summary>A player's spawn as the server sends it: a level 5 avatar at (x, 0, z) with its skills (1 and 2 unless given).</summary>
+        static ISFSObject Spawn(User user, int type, int team, double x, double z, params int[] skills)
         {
+            if (skills.Length == 0) skills = new[] { 1, 2 };
             ISFSObject player = Data(("ti", type), ("id", user.Id), ("fc", (long)team), ("dr", 1), ("arC", 1), ("arT", 1), ("arB", 1), ("arP", 1),
                 ("we", 1), ("wc", 1), ("bc", 1), ("ni", 5), ("transform", At(x, z)), ("ra", 1.0), ("vM", 1.0), ("vA", 1.0), ("vi", 1.0), ("es", 1.0), ("ia", 1.0),
-                ("habilidades", Game.Array(Data(("tiha_id", 1), ("tiha_rango", 2.5)), Data(("tiha_id", 2), ("tiha_rango", 2.5)))), ("habilidades_pasivas", Game.Array()));
+                ("habilidades", Game.Array(skills.Select(s => Data(("tiha_id", s), ("tiha_rango", 2.5))).ToArray())), ("habilidades_pasivas", Game.Array()));
             return Game.Reply(true, ("player", player));
         }
 
-        /// <summary>Enters a battle of the given type; every request the game sends is kept in sent.</summary>
-        void EnterArena(string gameType = "QuickBattle", bool tutorial = false)
+        /// <summary>
+        /// The room's list of each player's ability ids: the skill number, plus 20 for a Fixer's and
+        /// 40 for a Gunner's.
+        /// </summary>
+        static SFSRoomVariable Abilities(params (User user, int type, int[] skills)[] players)
         {
+            return new SFSRoomVariable("usersAbilities", Game.Array(players.Select(p =>
+            {
+                ISFSArray ids = new SFSArray();
+                foreach (int skill in p.skills) ids.AddInt(skill + 20 * (p.type - 1));
+                return Game.Reply(true, ("id", p.user.Id), ("abilities", ids));
+            }).ToArray()));
+        }
+
+        /// <summary>
+        /// Enters a battle of the given type as a fighter of the given type (a Striker unless given)
+        /// with its skills (1 and 2 unless given), beside an ally Fixer with its skills 1 and 2 and
+        /// against a Gunner with its skills 2 and 12. Every request the game sends is kept in sent.
+        /// </summary>
+        void EnterArena(string gameType = "QuickBattle", bool tutorial = false, int type = 1, params int[] skills)
+        {
+            if (skills.Length == 0) skills = new[] { 1, 2 };
             Game.EnterMenu();
             ally = Player();
             enemy = Player();
-            var abilities = Game.Array(new[] { Me, ally, enemy }.Select(u =>
-            {
-                ISFSArray ids = new SFSArray();
-                ids.AddInt(1);
-                ids.AddInt(2);
-                return Game.Reply(true, ("id", u.Id), ("abilities", ids));
-            }).ToArray());
-            game = Game.Server.CreateRoom(new RoomSettings("battle") { IsGame = true, Variables = { new SFSRoomVariable("gameType", gameType), new SFSRoomVariable("isTutorial", tutorial), new SFSRoomVariable("usersAbilities", abilities) } }, true);
+            var abilities = Abilities((Me, type, skills), (ally, 2, new[] { 1, 2 }), (enemy, 3, new[] { 2, 12 }));
+            game = Game.Server.CreateRoom(new RoomSettings("battle") { IsGame = true, Variables = { new SFSRoomVariable("gameType", gameType), new SFSRoomVariable("isTutorial", tutorial), abilities } }, true);
             foreach (var (user, team) in new[] { (Me, 1), (ally, 1), (enemy, 2) })
                 Game.Server.SetUserVariables(user, new SFSUserVariable("team", team), new SFSUserVariable("facc_id", team), new SFSUserVariable("respawnTime", 5));
             foreach (string cmd in new[] { "sD", "sM", "qT", "gT", "sT", "sA", "sG", "aA", "aH", "sH", "cP", "cH", "mS" })
@@ -87,8 +102,8 @@ namespace Game.Tests
             Game.Server.AddExtensionHandler("sM", (user, data, room) =>
             {
                 sent.Add(("sM", data));
-                Game.Server.Send("sP", Spawn(user, 1, 1, 0, 0), user);
-                Game.Server.Send("sP", Spawn(enemy, 3, 2, 0, 4), user);
+                Game.Server.Send("sP", Spawn(user, type, 1, 0, 0, skills), user);
+                Game.Server.Send("sP", Spawn(enemy, 3, 2, 0, 4, 2, 12), user);
                 Game.Server.Send("sP", Spawn(ally, 2, 1, 2, 0), user);
             });
             foreach (User player in new[] { ally, enemy }) Game.Server.JoinRoom(player, game);
@@ -461,6 +476,193 @@ namespace Game.Tests
             Game.Server.LeaveRoom(npc, game);
             Engine.Run(3);
             Assert.DoesNotContain("Bot ", enemies.GetComponentsInChildren<BattleInfoItem>().Select(i => i.getAvatarName()));
+        }
+
+        /// <summary>The request of the command the game sent last, with its skill, target and target type.</summary>
+        (int, int, string) Request(string cmd, string target)
+        {
+            ISFSObject data = sent.Last(r => r.cmd == cmd).data;
+            return (data.GetInt("h"), data.GetInt(target), data.GetUtfString("tp"));
+        }
+
+        /// <summary>The fighter's sound source playing the clip whose path ends with the given one, if any.</summary>
+        static AudioSource Playing(Component fighter, string clip)
+        {
+            return fighter.GetComponentsInChildren<AudioSource>().FirstOrDefault(a => a.isPlaying && a.clip.name.EndsWith("/" + clip));
+        }
+
+        [Fact]
+        public void TheStrikersRageGoesToTheServerAndPlaysFromItsStartToItsEnd()
+        {
+            EnterArena(skills: 4);
+            AvatarArena me = PlayersManager.Instance.Avatar;
+            SkillButtons.Intance.Skill(5);
+            Engine.Run(1);
+            Assert.Equal((4, Me.Id, "av"), Request("aH", "oI"));
+            Assert.Equal((4, Me.Id, "av"), Request("sH", "id"));
+
+            Push("rH", ("id", Me.Id), ("h", 4), ("ly", 1), ("cd", 20.0), ("du", 8.0));
+            Assert.NotNull(Playing(me, "Stereo/Rage 13-06"));
+            Assert.True(Playing(me, "Rage Loop 23-06").loop);
+            Push("iS", ("id", Me.Id), ("sk", "RG"));
+            Transform rage = Game.Private<Transform>(me.GetComponent<StrikerParticlesFX>(), "ragePosition");
+            Assert.Equal(1, rage.childCount);
+            Push("eS", ("id", Me.Id), ("sk", "RG"), ("cd", 20.0));
+            Assert.Equal("20", Game.Private<Text[]>(Hud, "numberCD")[3].text);
+            Assert.NotNull(Playing(me, "Rage final loop 23-06"));
+            Assert.Equal(0, rage.childCount);
+
+            // A hit plays either clip of its weapon's pair of impacts (weapon 1's sound is the pair 2 and 3).
+            AudioClip[] impacts = Game.Private<AudioClip[]>(me.GetComponent<StrikerFXSound>(), "inpac1");
+            AudioSource impact = Game.Private<AudioSource>(me.GetComponent<StrikerFXSound>(), "impactAudio");
+            var heard = Enumerable.Range(0, 30).Select(i => { me.SendMessage("InpactSoundFx"); return impact.clip; }).ToList();
+            Assert.Equal(new[] { impacts[2], impacts[3] }, heard.Distinct().OrderBy(c => System.Array.IndexOf(impacts, c)));
+        }
+
+        [Fact]
+        public void TheFixersReboundGoesToTheServerAndPlaysFromItsStartToItsEnd()
+        {
+            EnterArena(type: 2, skills: 18);
+            Fixer me = (Fixer)PlayersManager.Instance.Avatar;
+            SkillButtons.Intance.Skill(19);
+            Engine.Run(1);
+            Assert.Equal((18, Me.Id, "av"), Request("aH", "oI"));
+            Assert.Equal((18, Me.Id, "av"), Request("sH", "id"));
+            Assert.True(me.skills);
+            Assert.Contains("Skill 18", me.GetComponent<Animator>().Triggers);
+
+            Push("rH", ("id", Me.Id), ("h", 18), ("ly", 1), ("cd", 20.0));
+            Push("iS", ("id", Me.Id), ("sk", "RE"), ("idc", Me.Id));
+            ParticleSystem rebound = Game.Private<ParticleSystem>(me.GetComponent<FixerParticlesFX>(), "reB");
+            Assert.Same(me.transform, rebound.transform.parent);
+            AudioSource loop = Playing(me, "Stereo/Rebound Loop Fixer");
+            Assert.True(loop.loop);
+            Engine.Run(30);
+            Assert.False(me.skills);
+            Push("eS", ("id", Me.Id), ("sk", "RE"), ("cd", 20.0), ("idc", Me.Id));
+            Assert.Equal("20", Game.Private<Text[]>(Hud, "numberCD")[17].text);
+            Assert.True(rebound == null);
+            Assert.True(Engine.Run(30, () => !loop.isPlaying));
+        }
+
+        [Fact]
+        public void TheGunnersTriggerHappyAndFlameThrowerGoToTheServerAndPlayFromTheirStartToTheirEnd()
+        {
+            EnterArena(type: 3, skills: new[] { 1, 2 });
+            Gunner me = (Gunner)PlayersManager.Instance.Avatar;
+            GameObject triggerHappy = Game.Private<GameObject>(me.GetComponent<GunnerParticlesFX>(), "triggerHappy");
+            SkillButtons.Intance.Skill(2);
+            Engine.Run(1);
+            Assert.Equal((1, Me.Id, "av"), Request("aH", "oI"));
+            Assert.Equal((1, Me.Id, "av"), Request("sH", "id"));
+            Push("rH", ("id", Me.Id), ("h", 1), ("ly", 1), ("cd", 20.0));
+            Push("iS", ("id", Me.Id), ("sk", "TH"), ("va", 1.5));
+            Assert.Equal(0.5f, me.attackRate);
+            Assert.True(triggerHappy.activeSelf);
+            Assert.NotNull(Playing(me, "Gunner Trigger happy in 22-02"));
+            Assert.True(Playing(me, "Gunner Trigger Happy loop 26-01").loop);
+            Push("eS", ("id", Me.Id), ("sk", "TH"), ("va", 1.5), ("cd", 20.0));
+            Assert.Equal(1f, me.attackRate);
+            Assert.False(triggerHappy.activeSelf);
+            Assert.NotNull(Playing(me, "Gunner Trigger happy out 22-02"));
+
+            SkillButtons.Intance.Skill(3);
+            Engine.Run(2);
+            Assert.Equal((2, Me.Id, "av"), Request("sH", "id"));
+            Push("rH", ("id", Me.Id), ("h", 2), ("ly", 1), ("cd", 20.0));
+            Push("iS", ("id", Me.Id), ("sk", "FT"));
+            Assert.Equal(Gunner.GunnerState.FlameTower, me.currentState);
+            Assert.True(Game.Private<GameObject[]>(Hud, "cancelButton")[1].activeSelf);
+            Assert.NotNull(Playing(me, "Gunner Flamethrower in 17-01"));
+            Push("eS", ("id", Me.Id), ("sk", "FT"), ("cd", 20.0));
+            Assert.Equal(Gunner.GunnerState.Idle, me.currentState);
+            Assert.Equal("20", Game.Private<Text[]>(Hud, "numberCD")[1].text);
+        }
+
+        [Fact]
+        public void RemoteFightersShowTheSkillsTheServerSaysTheyUse()
+        {
+            EnterArena();
+            User striker = Player();
+            Game.Server.JoinRoom(striker, game);
+            Game.Server.SetRoomVariables(game, Abilities((Me, 1, new[] { 1, 2 }), (ally, 2, new[] { 1, 2 }), (enemy, 3, new[] { 2, 12 }), (striker, 1, new[] { 4 })));
+            Game.Server.Send("sP", Spawn(striker, 1, 2, -3, 3, 4), Me);
+            Engine.Run(2);
+            NetPlayers remote = Net(striker);
+            Push("rH", ("id", striker.Id), ("h", 4), ("ly", 1), ("cd", 20.0), ("du", 8.0));
+            Assert.NotNull(Playing(remote, "Mono/Rage 13-06"));
+            Push("iS", ("id", striker.Id), ("sk", "RG"));
+            Assert.Equal(1, Game.Private<Transform>(remote.GetComponent<StrikerParticlesFX>(), "ragePosition").childCount);
+
+            Push("rH", ("id", ally.Id), ("h", 1), ("ly", 1), ("cd", 20.0));
+            ParticleSystem vampiric = Game.Private<ParticleSystem>(Net(ally).GetComponent<FixerParticlesFX>(), "av");
+            Assert.Same(Net(ally).transform, vampiric.transform.parent);
+            Assert.NotNull(Playing(Net(ally), "Mono/Fixer Life Vampiric Attack Loop 24-01 02"));
+            Push("eS", ("id", ally.Id), ("sk", "VA"), ("cd", 20.0));
+            Assert.True(vampiric == null);
+
+            Push("iS", ("id", enemy.Id), ("sk", "FT"));
+            Assert.True(Net(enemy).GetComponent<Animator>().GetBool("Skill 2"));
+            Assert.NotNull(Playing(Net(enemy), "Mono/Gunner Flamethrower in 17-01"));
+            Push("eS", ("id", enemy.Id), ("sk", "FT"), ("cd", 20.0));
+            Assert.False(Net(enemy).GetComponent<Animator>().GetBool("Skill 2"));
+
+            // The enemy's sticky bomb, thrown at me by its animation, explodes when the server ends it, every part sized to its range.
+            Push("aN", ("id", enemy.Id), ("msg", 8), ("ly", Me.Id));
+            Net(enemy).SendMessage("StickyBomb");
+            Push("eS", ("id", enemy.Id), ("sk", "SB"), ("cd", 20.0));
+            ParticleSystem explosion = GameObject.Find("Explosion(Clone)").GetComponent<ParticleSystem>();
+            Assert.NotEqual(1f, explosion.main.startSize.constant);
+            Assert.Equal(explosion.main.startSize.constant, explosion.transform.Find("Sparks").GetComponent<ParticleSystem>().main.startSize.constant);
+        }
+
+        [Fact]
+        public void StunKnockBackRageAndSilenceChangeTheStrikersState()
+        {
+            EnterArena(skills: 4);
+            Striker me = (Striker)PlayersManager.Instance.Avatar;
+            NavMeshAgent agent = me.GetComponent<NavMeshAgent>();
+            Push("iS", ("id", Me.Id), ("sk", "ST"));
+            Assert.Equal((Striker.StrikerState.Stun, false), (Game.Private<Striker.StrikerState>(me, "currentState"), agent.enabled));
+            Assert.Same(Game.Private<UnityEngine.Audio.AudioMixerSnapshot>(AudioMixerManager.Instance, "stun"), UnityEngine.Audio.AudioMixerSnapshot.Current);
+            Assert.NotNull(Game.Private<ParticleSystem>(me.GetComponent<StrikerParticlesFX>(), "stumP"));
+            Push("eS", ("id", Me.Id), ("sk", "ST"), ("cd", 0.0));
+            Assert.Equal((Striker.StrikerState.Idle, true), (Game.Private<Striker.StrikerState>(me, "currentState"), agent.enabled));
+            Assert.Same(Game.Private<UnityEngine.Audio.AudioMixerSnapshot>(AudioMixerManager.Instance, "normal"), UnityEngine.Audio.AudioMixerSnapshot.Current);
+
+            Game.Server.Send("ti", Game.Reply(true, ("ha", 3), ("id", Me.Id), ("transform", At(1, -2))), Me);
+            Engine.Run(2);
+            Assert.Equal((Striker.StrikerState.AlteredState, false), (Game.Private<Striker.StrikerState>(me, "currentState"), agent.enabled));
+            Assert.Equal((9, 0), (sent.Last(r => r.cmd == "sA").data.GetInt("msg"), sent.Last(r => r.cmd == "sA").data.GetInt("ly")));
+            Assert.Equal(new Vector3(1, 0, -2), me.transform.position);
+            Assert.True(Engine.Run(30, () => agent.enabled));
+            Assert.Equal(Striker.StrikerState.Idle, Game.Private<Striker.StrikerState>(me, "currentState"));
+
+            Push("aP", ("id", Me.Id), ("hp", 3), ("du", 5.0));
+            Assert.True(Playing(me, "Rage Loop 23-06").loop);
+
+            Push("iS", ("id", Me.Id), ("sk", "SI"), ("idc", enemy.Id));
+            Assert.True(Game.Private<bool>(me, "silence"));
+            Assert.True(Game.Private<GameObject>(me.GetComponent<StrikerParticlesFX>(), "silentICON").activeSelf);
+            Assert.Equal(0f, Game.Private<Image[]>(Hud, "skillsButon")[3].fillAmount);
+            Push("eS", ("id", Me.Id), ("sk", "SI"), ("idc", enemy.Id), ("cd", 0.0));
+            Assert.False(Game.Private<bool>(me, "silence"));
+            Assert.Equal(1f, Game.Private<Image[]>(Hud, "skillsButon")[3].fillAmount);
+        }
+
+        [Fact]
+        public void AKnockedGunnerReportsNoSpeedUntilItStandsAgain()
+        {
+            EnterArena(type: 3);
+            Gunner me = (Gunner)PlayersManager.Instance.Avatar;
+            Tap(new Vector3(0, 0, -5));
+            Engine.Run(5);
+            Assert.NotEqual(0, sent.Last(r => r.cmd == "sA" && r.data.GetInt("msg") == 1).data.GetInt("ly"));
+            sent.Clear();
+            Game.Server.Send("ti", Game.Reply(true, ("ha", 3), ("id", Me.Id), ("transform", At(0, -1))), Me);
+            Engine.Run(10);
+            Assert.Equal(Gunner.GunnerState.AlteredState, me.currentState);
+            Assert.Single(sent, r => r.cmd == "sA" && r.data.GetInt("msg") == 1);
         }
     }
 }

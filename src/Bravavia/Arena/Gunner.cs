@@ -388,7 +388,7 @@ namespace Bravavia.Arena
             float targetSpeed = gunnerAnimControl.GetFloat(HashIDs.Instance._speed);
             if (Mathf.Abs(lastSpeed - targetSpeed) > 0.25f)
             {
-                if (currentState != GunnerState.AlteredState || currentState != GunnerState.AerialShot)
+                if (currentState != GunnerState.AlteredState && currentState != GunnerState.AerialShot)
                 {
                     if (targetSpeed < 0.15f)
                         targetSpeed = 0f;

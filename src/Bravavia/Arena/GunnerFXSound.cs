@@ -156,10 +156,10 @@ namespace Bravavia.Arena
                     AerealLoop = Resources.Load<AudioClip>(steroOrMono + "Gunner Aereal Shots Loop 17-01");
                     AerealOut = Resources.Load<AudioClip>(steroOrMono + "Gunner Aereal Shots Out 17-01");
                 }
-                // Ids 41, 43 and 46 are never put into soundFX. The shotgun and mortar clips live
+                // Ids 43 and 46 are never put into soundFX. The shotgun and mortar clips live
                 // only in their own fields. Every other id, including ones NameSoundSkill does not
                 // know, gets an entry.
-                if (i != 41 && i != 43 && i != 46)
+                if (i != 43 && i != 46)
                 {
                     // Dictionary.Add throws on a key that is already present. An ability list
                     // holding the same id twice stops the rest of the loop from loading.
@@ -222,7 +222,7 @@ namespace Bravavia.Arena
                     AerealLoop = Resources.Load<AudioClip>(steroOrMono + "Gunner Aereal Shots Loop 17-01");
                     AerealOut = Resources.Load<AudioClip>(steroOrMono + "Gunner Aereal Shots Out 17-01");
                 }
-                if (i != 41 && i != 43 && i != 46)
+                if (i != 43 && i != 46)
                 {
                     // soundFX is not cleared before this loop. Any id loaded by Start or by an
                     // earlier call is added a second time, and Add throws for it.

@@ -363,7 +363,7 @@ public class StrikerFXSound : MonoBehaviour
 	{
 		impactAudio.pitch = Random.Range(lowPitchRange,highPitchRange);
 		impactAudio.volume = Random.Range(lowVolumenhRange,highVolumenRange);
-		impactAudio.clip =  inpac1[Random.Range(minInpact,maxInpact)];
+		impactAudio.clip =  inpac1[Random.Range(minInpact,maxInpact + 1)];
 		impactAudio.Play();
 	}
 	

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's navigation (UnityEngine.AI). There is no navmesh: an enabled
 // agent walks straight toward its destination at its speed each frame, stopping within its
-// stopping distance; an obstacle keeps the state code sets.
+// stopping distance; an obstacle keeps the state code sets; the triangulation is empty.
 namespace UnityEngine.AI
 {
     public class NavMeshAgent : MonoBehaviour
@@ -32,6 +32,18 @@ namespace UnityEngine.AI
             velocity = (next - transform.position) / Time.deltaTime;
             transform.position = next;
         }
+    }
+
+    public struct NavMeshTriangulation
+    {
+        public Vector3[] vertices;
+        public int[] indices;
+    }
+
+    public static class NavMesh
+    {
+        /// <summary>There is no baked navmesh: no triangles.</summary>
+        public static NavMeshTriangulation CalculateTriangulation() { return new NavMeshTriangulation { vertices = new Vector3[0], indices = new int[0] }; }
     }
 
     public class NavMeshObstacle : Behaviour
