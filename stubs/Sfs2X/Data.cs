@@ -14,7 +14,6 @@ namespace Sfs2X.Entities.Data
     {
         bool ContainsKey(string key);
         bool IsNull(string key);
-        string[] GetKeys();
         int Size();
         string ToJson();
 
@@ -55,25 +54,17 @@ namespace Sfs2X.Entities.Data
         ISFSObject GetSFSObject(int index);
         ISFSArray GetSFSArray(int index);
 
-        void AddBool(bool val);
         void AddInt(int val);
-        void AddLong(long val);
-        void AddFloat(float val);
-        void AddDouble(double val);
-        void AddUtfString(string val);
         void AddSFSObject(ISFSObject val);
-        void AddSFSArray(ISFSArray val);
     }
 
     public class SFSObject : ISFSObject
     {
         private readonly Dictionary<string, object> data = new Dictionary<string, object>();
 
-        public static SFSObject NewInstance() { return new SFSObject(); }
 
         public bool ContainsKey(string key) { return data.ContainsKey(key); }
         public bool IsNull(string key) { return !data.TryGetValue(key, out object v) || v == null; }
-        public string[] GetKeys() { return data.Keys.ToArray(); }
         public int Size() { return data.Count; }
         public string ToJson() { return JsonConvert.SerializeObject(Plain(this)); }
         public override string ToString() { return ToJson(); }
@@ -136,7 +127,6 @@ namespace Sfs2X.Entities.Data
     {
         private readonly List<object> items = new List<object>();
 
-        public static SFSArray NewInstance() { return new SFSArray(); }
 
         public int Size() { return items.Count; }
         public int Count { get { return items.Count; } }
@@ -156,13 +146,7 @@ namespace Sfs2X.Entities.Data
         public ISFSObject GetSFSObject(int index) { return items[index] as ISFSObject; }
         public ISFSArray GetSFSArray(int index) { return items[index] as ISFSArray; }
 
-        public void AddBool(bool val) { items.Add(val); }
         public void AddInt(int val) { items.Add(val); }
-        public void AddLong(long val) { items.Add(val); }
-        public void AddFloat(float val) { items.Add(val); }
-        public void AddDouble(double val) { items.Add(val); }
-        public void AddUtfString(string val) { items.Add(val); }
         public void AddSFSObject(ISFSObject val) { items.Add(val); }
-        public void AddSFSArray(ISFSArray val) { items.Add(val); }
     }
 }

@@ -81,7 +81,6 @@ namespace Sfs2X.Entities.Managers
 
         /// <summary>True when the client has subscribed this room group.</summary>
         public bool ContainsGroup(string groupId) { return groups.Contains(groupId); }
-        public List<Room> GetRoomList() { return rooms.Values.ToList(); }
         public Room GetRoomById(int id) { rooms.TryGetValue(id, out Room r); return r; }
         public Room GetRoomByName(string name) { return rooms.Values.FirstOrDefault(r => r.Name == name); }
     }

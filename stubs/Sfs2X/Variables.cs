@@ -13,7 +13,6 @@ namespace Sfs2X.Entities.Variables
 
         public bool IsNull() { return Value == null; }
         public int GetIntValue() { return SFSObject.ToInt(Value); }
-        public double GetDoubleValue() { return SFSObject.ToDouble(Value); }
         public bool GetBoolValue() { return SFSObject.ToBool(Value); }
         public string GetStringValue() { return SFSObject.ToStr(Value); }
         public ISFSObject GetSFSObjectValue() { return Value as ISFSObject; }

@@ -24,7 +24,6 @@ namespace UnityEngine
         internal Texture2D() { }
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
-        public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
         public void Apply() { }
         /// <summary>Nothing is drawn: the pixels read are blank.</summary>
         public void ReadPixels(Rect source, int destX, int destY) { }
@@ -77,8 +76,6 @@ namespace UnityEngine
         public Vector2 mainTextureOffset { get { return properties.TryGetValue("_MainTex_ST.offset", out var v) ? (Vector2)v : Vector2.zero; } set { SetTextureOffset("_MainTex", value); } }
         public void SetTextureOffset(string property, Vector2 value) { properties[property + "_ST.offset"] = value; }
         public void SetTextureScale(string property, Vector2 value) { properties[property + "_ST.scale"] = value; }
-        public bool HasProperty(string property) { return true; }
-        public void EnableKeyword(string keyword) { }
     }
 
     public sealed class Font : Object
@@ -120,7 +117,6 @@ namespace UnityEngine
         /// <summary>True for a text asset the bundle holds, and for any art, which the data leaves out.</summary>
         public bool Contains(string name) { return true; }
 
-        public string[] GetAllAssetNames() { return texts.Keys.ToArray(); }
 
         public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
 
@@ -138,7 +134,6 @@ namespace UnityEngine
             return asset;
         }
 
-        public void Unload(bool unloadAllLoadedObjects) { }
     }
 
     /// <summary>Builds a prefab asset (not in the scene) from its JSON description.</summary>
@@ -194,7 +189,6 @@ namespace UnityEngine
         internal string[] bundles = new string[0];
         public string[] GetAllAssetBundles() { return bundles; }
         public Hash128 GetAssetBundleHash(string assetBundleName) { return Hash128.Parse(assetBundleName.GetHashCode().ToString("x32")); }
-        public string[] GetAllDependencies(string assetBundleName) { return new string[0]; }
     }
 
     /// <summary>Reads file:// and http:// addresses at once, so it is done when first waited on.</summary>
@@ -244,7 +238,6 @@ namespace UnityEngine
     public class WWWForm
     {
         public Dictionary<string, object> Fields { get; } = new Dictionary<string, object>();
-        public void AddField(string fieldName, string value) { Fields[fieldName] = value; }
         public void AddBinaryData(string fieldName, byte[] contents, string fileName) { Fields[fieldName] = contents; }
     }
 
@@ -270,6 +263,5 @@ namespace UnityEngine
             return Engine.Blank(type == typeof(Object) ? typeof(GameObject) : type, path);
         }
         public static ResourceRequest LoadAsync<T>(string path) where T : Object { return new ResourceRequest(Load(path, typeof(T))); }
-        public static void UnloadUnusedAssets() { }
     }
 }

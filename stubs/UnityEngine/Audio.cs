@@ -14,14 +14,11 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public AudioMixerGroup outputAudioMixerGroup { get; set; }
         /// <summary>The clips played with PlayOneShot, oldest first.</summary>
         public List<AudioClip> PlayedOneShots { get; } = new List<AudioClip>();
 
         public void Play() { isPlaying = clip != null; time = 0; }
         public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
         public void PlayOneShot(AudioClip clip) { PlayedOneShots.Add(clip); }
         public void PlayOneShot(AudioClip clip, float volumeScale) { PlayedOneShots.Add(clip); }
     }
@@ -59,7 +56,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { parameters[name] = value; }
         public float GetFloat(string name) { return parameters.TryGetValue(name, out var v) ? (float)v : 0f; }
         public void SetInteger(string name, int value) { parameters[name] = value; }
-        public int GetInteger(string name) { return parameters.TryGetValue(name, out var v) ? (int)v : 0; }
         public void Play(string stateName) { parameters["state"] = stateName; }
     }
 
@@ -67,10 +63,8 @@ namespace UnityEngine
     {
         readonly string name;
         internal AnimatorStateInfo(string name) { this.name = name; }
-        public bool IsName(string name) { return this.name == name; }
         /// <summary>The states carry no tags.</summary>
         public bool IsTag(string tag) { return false; }
-        public float normalizedTime { get { return 0f; } }
     }
 
     public class Renderer : Component

@@ -74,7 +74,6 @@ namespace UnityEngine
     {
         public bool isDone { get; private set; }
         public float progress { get; private set; }
-        public bool allowSceneActivation { get; set; } = true;
         public int priority { get; set; }
 
         internal void Finish() { isDone = true; progress = 1f; }

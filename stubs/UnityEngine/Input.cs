@@ -6,7 +6,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum KeyCode { None, Escape, Return, Space, Mouse0 }
 
     public enum TouchScreenKeyboardType { Default, NumbersAndPunctuation, NumberPad }
 
@@ -22,11 +21,9 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     public static class Input
@@ -34,10 +31,8 @@ namespace UnityEngine
         static Touch[] touches_ = new Touch[0];
 
         public static LocationService location { get; } = new LocationService();
-        public static bool GetKeyDown(KeyCode key) { return false; }
         public static bool GetButtonDown(string buttonName) { return buttonName == "Fire1" && GetMouseButtonDown(0); }
         public static bool GetButtonUp(string buttonName) { return buttonName == "Fire1" && GetMouseButtonUp(0); }
-        public static bool GetMouseButton(int button) { return button == 0 && touches_.Length > 0 && touches_[0].phase != TouchPhase.Ended && touches_[0].phase != TouchPhase.Canceled; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && touches_.Length > 0 && touches_[0].phase == TouchPhase.Began; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && touches_.Length > 0 && touches_[0].phase == TouchPhase.Ended; }
         public static Vector3 mousePosition { get { return touches_.Length > 0 ? (Vector3)touches_[0].position : Vector3.zero; } }

@@ -59,12 +59,7 @@ namespace UnityEngine
     public class LineRenderer : Renderer
     {
         readonly List<Vector3> points = new List<Vector3>();
-        public int positionCount { get { return points.Count; } set { while (points.Count < value) points.Add(Vector3.zero); points.RemoveRange(value, points.Count - value); } }
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-        public bool useWorldSpace { get; set; } = true;
         public void SetPosition(int index, Vector3 position) { points[index] = position; }
-        public Vector3 GetPosition(int index) { return points[index]; }
     }
 
     public class TrailRenderer : Renderer

@@ -90,14 +90,6 @@ namespace UnityEngine
         internal override Vector3 Size { get { return size; } }
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        internal override Vector3 Center { get { return center; } }
-        internal override Vector3 Size { get { return Vector3.one * radius * 2; } }
-    }
-
     /// <summary>Upright (along Y), as the game's characters use it.</summary>
     public class CapsuleCollider : Collider
     {
@@ -111,17 +103,12 @@ namespace UnityEngine
     /// <summary>Its mesh is missing art: it answers as a unit box.</summary>
     public class MeshCollider : Collider
     {
-        public bool convex { get; set; }
     }
 
     public class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
-        public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
-        public float mass { get; set; } = 1f;
         public CollisionDetectionMode collisionDetectionMode { get; set; }
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { }
         public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
         public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force) { }
     }

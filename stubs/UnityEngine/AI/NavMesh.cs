@@ -49,6 +49,5 @@ namespace UnityEngine.AI
     public class NavMeshObstacle : Behaviour
     {
         public float radius { get; set; } = 0.5f;
-        public bool carving { get; set; }
     }
 }

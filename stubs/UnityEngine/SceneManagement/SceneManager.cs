@@ -12,7 +12,6 @@ namespace UnityEngine.SceneManagement
     {
         internal Scene(string name) { this.name = name; }
         public string name { get; }
-        public bool IsValid() { return name != null; }
     }
 
     public static class SceneManager

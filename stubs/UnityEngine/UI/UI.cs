@@ -13,10 +13,7 @@ namespace UnityEngine.UI
     {
         public Color color { get; set; } = Color.white;
         public virtual Material material { get; set; }
-        public bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform { get { return GetComponent<RectTransform>(); } }
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { color = new Color(color.r, color.g, color.b, alpha); }
-        public void SetAllDirty() { }
     }
 
     public abstract class MaskableGraphic : Graphic { }
@@ -24,19 +21,11 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
         public Sprite sprite { get; set; }
         public Sprite overrideSprite { get; set; }
         public Type type { get; set; }
-        public FillMethod fillMethod { get; set; }
         public float fillAmount { get; set; } = 1f;
         public bool preserveAspect { get; set; }
-        public void SetNativeSize() { }
-    }
-
-    public class RawImage : MaskableGraphic
-    {
-        public Texture texture { get; set; }
     }
 
     public class Text : MaskableGraphic
@@ -46,36 +35,19 @@ namespace UnityEngine.UI
         public int fontSize { get; set; } = 14;
         public FontStyle fontStyle { get; set; }
         public TextAnchor alignment { get; set; }
-        public bool supportRichText { get; set; } = true;
-        public bool resizeTextForBestFit { get; set; }
-        public float preferredWidth { get { return (text ?? "").Length * fontSize * 0.5f; } }
-        public float preferredHeight { get { return fontSize * 1.2f; } }
     }
 
     public struct SpriteState
     {
-        public Sprite highlightedSprite { get; set; }
         public Sprite pressedSprite { get; set; }
-        public Sprite disabledSprite { get; set; }
-    }
-
-    public struct ColorBlock
-    {
-        public Color normalColor { get; set; }
-        public Color highlightedColor { get; set; }
-        public Color pressedColor { get; set; }
-        public Color disabledColor { get; set; }
     }
 
     public class Selectable : UIBehaviour
     {
-        public enum Transition { None, ColorTint, SpriteSwap, Animation }
         public bool interactable { get; set; } = true;
         public Graphic targetGraphic { get; set; }
         public Image image { get { return targetGraphic as Image ?? GetComponent<Image>(); } set { targetGraphic = value; } }
         public SpriteState spriteState { get; set; }
-        public ColorBlock colors { get; set; }
-        public Transition transition { get; set; }
         public Animator animator { get { return GetComponent<Animator>(); } }
         public virtual void Select() { }
 
@@ -144,29 +116,21 @@ namespace UnityEngine.UI
     public class ToggleGroup : UIBehaviour
     {
         internal readonly List<Toggle> toggles = new List<Toggle>();
-        public bool allowSwitchOff { get; set; }
         public bool AnyTogglesOn() { return toggles.Any(t => t.isOn); }
         public void SetAllTogglesOff() { foreach (var t in toggles.ToList()) t.isOn = false; }
-        public IEnumerable<Toggle> ActiveToggles() { return toggles.Where(t => t.isOn); }
     }
 
     public class InputField : Selectable
     {
         public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
         public class OnChangeEvent : UnityEvent<string> { }
-        public class SubmitEvent : UnityEvent<string> { }
         string value = "";
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public ContentType contentType { get; set; }
-        public LineType lineType { get; set; }
         public TouchScreenKeyboardType keyboardType { get; set; }
         public int characterLimit { get; set; }
         public Graphic placeholder { get; set; }
         public Text textComponent { get; set; }
-        public bool isFocused { get; private set; }
-        public bool readOnly { get; set; }
 
         public string text
         {
@@ -182,8 +146,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public void ActivateInputField() { isFocused = true; }
-        public void DeactivateInputField() { isFocused = false; onEndEdit.Invoke(value); }
         public void MoveTextEnd(bool shift) { }
 
         internal override void BuildDefault()
@@ -202,7 +164,6 @@ namespace UnityEngine.UI
         public float minValue { get; set; }
         public float maxValue { get; set; } = 1f;
         public bool wholeNumbers { get; set; }
-        public float normalizedValue { get { return Mathf.InverseLerp(minValue, maxValue, value); } set { this.value = Mathf.Lerp(minValue, maxValue, value); } }
 
         public float value
         {
@@ -260,14 +221,12 @@ namespace UnityEngine.UI
         Vector2 normalized = new Vector2(0, 1);
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
         public RectTransform content { get; set; }
-        public RectTransform viewport { get; set; }
         public bool vertical { get; set; } = true;
         public bool horizontal { get; set; } = true;
         public Vector2 velocity { get; set; }
         public Vector2 normalizedPosition { get { return normalized; } set { if (normalized == value) return; normalized = value; onValueChanged.Invoke(value); } }
         public float verticalNormalizedPosition { get { return normalized.y; } set { normalizedPosition = new Vector2(normalized.x, value); } }
         public float horizontalNormalizedPosition { get { return normalized.x; } set { normalizedPosition = new Vector2(value, normalized.y); } }
-        public void StopMovement() { velocity = Vector2.zero; }
         public virtual void OnScroll(PointerEventData data) { }
 
         internal override void BuildDefault()
@@ -276,78 +235,36 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Scrollbar : Selectable
-    {
-        public float value { get; set; }
-        public float size { get; set; }
-    }
-
     public abstract class LayoutGroup : UIBehaviour
     {
-        public RectOffset padding { get; set; } = new RectOffset();
-        public TextAnchor childAlignment { get; set; }
     }
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
         public float spacing { get; set; }
-        public bool childControlHeight { get; set; }
-        public bool childControlWidth { get; set; }
-        public bool childForceExpandHeight { get; set; }
-        public bool childForceExpandWidth { get; set; }
     }
 
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 
-    public class GridLayoutGroup : LayoutGroup
-    {
-        public Vector2 cellSize { get; set; }
-        public Vector2 spacing { get; set; }
-    }
-
     public class LayoutElement : UIBehaviour
     {
         public float minHeight { get; set; } = -1;
-        public float minWidth { get; set; } = -1;
-        public float preferredHeight { get; set; } = -1;
-        public float preferredWidth { get; set; } = -1;
-        public bool ignoreLayout { get; set; }
-    }
-
-    public class ContentSizeFitter : UIBehaviour
-    {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
-        public FitMode horizontalFit { get; set; }
-        public FitMode verticalFit { get; set; }
     }
 
     public class CanvasScaler : UIBehaviour
     {
         public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
         public ScaleMode uiScaleMode { get; set; }
-        public Vector2 referenceResolution { get; set; }
     }
 
     public class GraphicRaycaster : UIBehaviour { }
     public class Mask : UIBehaviour { public bool showMaskGraphic { get; set; } = true; }
     public class Outline : UIBehaviour { public Color effectColor { get; set; } public Vector2 effectDistance { get; set; } }
-
-    public static class LayoutRebuilder
-    {
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
-    }
 }
 
 namespace UnityEngine
 {
-    public class RectOffset
-    {
-        public int left { get; set; }
-        public int right { get; set; }
-        public int top { get; set; }
-        public int bottom { get; set; }
-    }
 
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }

@@ -18,7 +18,6 @@ namespace UnityEngine.UI.Extensions
 
     public class TableLayoutGroup : LayoutGroup
     {
-        public int ColumnCount { get; set; } = 1;
     }
 
     public static class ScrollRectExtensions
