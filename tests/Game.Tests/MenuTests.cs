@@ -39,6 +39,12 @@ namespace Game.Tests
             Open(BackButton.Instance.Back, ScreenId.ConquestMap);
             Open(menu.FactionsButtons, ScreenId.FactionCreateJoin);
             Open(BackButton.Instance.Back, ScreenId.ConquestMap);
+            Open(menu.AvatarButton, ScreenId.SelectAvatar);
+            Open(BackButton.Instance.Back, ScreenId.ConquestMap);
+            Open(menu.ServersButton, ScreenId.MyServers);
+            Open(BackButton.Instance.Back, ScreenId.ConquestMap);
+            Open(menu.ShopButton, ScreenId.ShopArmor);
+            Open(BackButton.Instance.Back, ScreenId.ConquestMap);
         }
 
         [Fact]
