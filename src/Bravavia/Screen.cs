@@ -31,11 +31,6 @@ namespace Bravavia
 
         public bool Initializing { get; protected set; }
 
-        public bool CanDisplayAvatar
-        {
-            get { return canDisplayAvatar; }
-        }
-
         // True from CustomInitialize to CustomFinalize.
         private bool shown;
 

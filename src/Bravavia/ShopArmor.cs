@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using Sfs2X.Core;
 using Sfs2X.Entities.Data;
 using Bravavia.Serializable;
 
@@ -13,10 +12,12 @@ namespace Bravavia
     /// colours of the chosen group, and the chosen armour worn by the preview avatar until the
     /// screen is left. Buying asks the server with store_buy_item.
     /// </summary>
-    public class ShopArmor : Screen
+    public class ShopArmor : Shop
     {
         // The store item type (itid) of armour in store_buy_item.
-        private const int ItemType = 2;
+        protected override int ItemType { get { return 2; } }
+
+        protected override int ItemId { get { return armor.id; } }
 
         [SerializeField] private GameObject armorGroupList;
         [SerializeField] private GameObject armorGroupItem;
@@ -94,35 +95,14 @@ namespace Bravavia
             priceText.text = Price(armor).ToString();
         }
 
-        public override void OnExtensionResponse(BaseEvent evt)
+        protected override void OnBought(ISFSObject data)
         {
-            ISFSObject data = (SFSObject)evt.Params["params"];
-            if ((string)evt.Params["cmd"] != "store_buy_item") return;
-            ScreenManager.HideSpinner();
-            if (data.GetBool("resp"))
+            // An armour is its four pieces, as the daily reward gives it.
+            for (int i = 1; i < 5; i++)
             {
-                // An armour is its four pieces, as the daily reward gives it.
-                for (int i = 1; i < 5; i++)
-                {
-                    UserManager.Instance.CurrentAvatar.AddItem(new Avatar.ArmorPiece { ArmorId = armor.id, PieceId = i }, true);
-                }
-                UserManager.Instance.Virtcoins -= Price(armor);
-                SoundGUIManager.Instance.purchasedItem();
+                UserManager.Instance.CurrentAvatar.AddItem(new Avatar.ArmorPiece { ArmorId = armor.id, PieceId = i }, true);
             }
-            else
-            {
-                SoundGUIManager.Instance.playErrorButtonAudio();
-                new PopUp.Builder(PopUpType.OneButton, "PopUp").BuildGenericOneButtonPopUp(MLManager.GetString(data.GetInt("er")));
-            }
-        }
-
-        private void Buy()
-        {
-            ISFSObject parameters = new SFSObject();
-            parameters.PutInt("iid", armor.id);
-            parameters.PutInt("itid", ItemType);
-            SendExtensionRequest("store_buy_item", parameters, "Menu");
-            ScreenManager.ShowSpinner();
+            UserManager.Instance.Virtcoins -= Price(armor);
         }
 
         /// <summary>

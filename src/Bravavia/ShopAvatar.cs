@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Sfs2X.Core;
 using Sfs2X.Entities.Data;
 using Bravavia.Serializable;
 
@@ -10,10 +9,12 @@ namespace Bravavia
     /// The avatar shop: a row per avatar class the store sells, and the touched one's details.
     /// Buying asks the server with store_buy_item, whose reply brings the new avatar.
     /// </summary>
-    public class ShopAvatar : Screen
+    public class ShopAvatar : Shop
     {
         // The store item type (itid) of avatars in store_buy_item.
-        private const int ItemType = 3;
+        protected override int ItemType { get { return 3; } }
+
+        protected override int ItemId { get { return avatar.id; } }
 
         [SerializeField] private GameObject avatarList;
         [SerializeField] private GameObject avatarItem;
@@ -57,31 +58,10 @@ namespace Bravavia
             priceText.text = avatar.price.ToString();
         }
 
-        public override void OnExtensionResponse(BaseEvent evt)
+        protected override void OnBought(ISFSObject data)
         {
-            ISFSObject data = (SFSObject)evt.Params["params"];
-            if ((string)evt.Params["cmd"] != "store_buy_item") return;
-            ScreenManager.HideSpinner();
-            if (data.GetBool("resp"))
-            {
-                Utils.Avatar.AddAvatar(data.GetSFSObject("avatar"));
-                UserManager.Instance.Virtcoins -= avatar.price;
-                SoundGUIManager.Instance.purchasedItem();
-            }
-            else
-            {
-                SoundGUIManager.Instance.playErrorButtonAudio();
-                new PopUp.Builder(PopUpType.OneButton, "PopUp").BuildGenericOneButtonPopUp(MLManager.GetString(data.GetInt("er")));
-            }
-        }
-
-        private void Buy()
-        {
-            ISFSObject parameters = new SFSObject();
-            parameters.PutInt("iid", avatar.id);
-            parameters.PutInt("itid", ItemType);
-            SendExtensionRequest("store_buy_item", parameters, "Menu");
-            ScreenManager.ShowSpinner();
+            Utils.Avatar.AddAvatar(data.GetSFSObject("avatar"));
+            UserManager.Instance.Virtcoins -= avatar.price;
         }
     }
 }

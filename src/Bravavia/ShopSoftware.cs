@@ -1,7 +1,6 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using Sfs2X.Core;
 using Sfs2X.Entities.Data;
 using Bravavia.Serializable;
 
@@ -11,11 +10,13 @@ namespace Bravavia
     /// The software shop: the consumables the store sells, and the chosen one's details. Buying
     /// asks the server with store_buy_item; a bought consumable joins the current avatar's.
     /// </summary>
-    public class ShopSoftware : Screen
+    public class ShopSoftware : Shop
     {
         // The store item type (itid) of consumables in store_buy_item, as SelectAvatar.BuyHealth
         // sends it.
-        private const int ItemType = 1;
+        protected override int ItemType { get { return 1; } }
+
+        protected override int ItemId { get { return consumable.id; } }
 
         [SerializeField] private GameObject softwareList;
         [SerializeField] private GameObject softwareItem;
@@ -57,31 +58,10 @@ namespace Bravavia
             priceText.text = Price(consumable).ToString();
         }
 
-        public override void OnExtensionResponse(BaseEvent evt)
+        protected override void OnBought(ISFSObject data)
         {
-            ISFSObject data = (SFSObject)evt.Params["params"];
-            if ((string)evt.Params["cmd"] != "store_buy_item") return;
-            ScreenManager.HideSpinner();
-            if (data.GetBool("resp"))
-            {
-                UserManager.Instance.CurrentAvatar.AddItem(new Avatar.Consumable { Id = consumable.id, Amount = 1 }, true);
-                UserManager.Instance.Virtcoins -= Price(consumable);
-                SoundGUIManager.Instance.purchasedItem();
-            }
-            else
-            {
-                SoundGUIManager.Instance.playErrorButtonAudio();
-                new PopUp.Builder(PopUpType.OneButton, "PopUp").BuildGenericOneButtonPopUp(MLManager.GetString(data.GetInt("er")));
-            }
-        }
-
-        private void Buy()
-        {
-            ISFSObject parameters = new SFSObject();
-            parameters.PutInt("iid", consumable.id);
-            parameters.PutInt("itid", ItemType);
-            SendExtensionRequest("store_buy_item", parameters, "Menu");
-            ScreenManager.ShowSpinner();
+            UserManager.Instance.CurrentAvatar.AddItem(new Avatar.Consumable { Id = consumable.id, Amount = 1 }, true);
+            UserManager.Instance.Virtcoins -= Price(consumable);
         }
 
         /// <summary>

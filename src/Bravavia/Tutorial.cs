@@ -18,10 +18,5 @@ namespace Bravavia
                 slides[i].SetActive(i == Mathf.Min(actual, slides.Length - 1));
             }
         }
-
-        public void Close()
-        {
-            gameObject.SetActive(false);
-        }
     }
 }

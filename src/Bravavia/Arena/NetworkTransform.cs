@@ -12,7 +12,6 @@ namespace Bravavia.Arena
     {
         private Vector3 position;
         private Vector3 angleRotation;
-        private long timeStamp;
 
         public Vector3 Position
         {
@@ -22,11 +21,6 @@ namespace Bravavia.Arena
         public Vector3 AngleRotationFPS
         {
             get { return angleRotation; }
-        }
-
-        public long TimeStamp
-        {
-            get { return timeStamp; }
         }
 
         public static NetworkTransform FromTransform(Transform transform)
@@ -46,7 +40,6 @@ namespace Bravavia.Arena
             NetworkTransform nt = new NetworkTransform();
             nt.position = new Vector3((float)tr.GetDouble("x"), (float)tr.GetDouble("y"), (float)tr.GetDouble("z"));
             nt.angleRotation = new Vector3((float)tr.GetDouble("rx"), (float)tr.GetDouble("ry"), (float)tr.GetDouble("rz"));
-            nt.timeStamp = tr.GetLong("t");
             return nt;
         }
 

@@ -25,16 +25,6 @@ namespace Bravavia.Arena
         private float lastRequestTime;
         private float timeBeforeSync;
         private double lastServerTime;
-        private double averagePing;
-        private int pingCount;
-
-        /// <summary>
-        /// The mean round trip of the time requests, in ms.
-        /// </summary>
-        public double AveragePing
-        {
-            get { return averagePing; }
-        }
 
         /// <summary>
         /// The server's time now, in ms.
@@ -66,8 +56,6 @@ namespace Bravavia.Arena
         public void Synchronize(double serverTime)
         {
             double ping = (Time.time - lastRequestTime) * 1000;
-            pingCount++;
-            averagePing += (ping - averagePing) / pingCount;
             lastServerTime = serverTime + ping / 2;
             timeBeforeSync = Time.time;
         }
