@@ -191,10 +191,12 @@ namespace Start
             var menu = AddScreen<NewMenu>(screens, ScreenId.ConquestMap);
             Icons(menu, 1, "battle", "deployServerButton", "smithButton", "infoButton", "indicatorItem", "settingsButton");
             Icons(menu, 2, "menuButton");
+            Legend(menu);
             ServerInfoIcons(menu);
-            Icons(AddScreen<MainMenu>(screens, ScreenId.Menu), 1, "quickBattleButton", "conquestButton");
+            Icons(AddScreen<MainMenu>(screens, ScreenId.Menu), 1, "quickBattleButton", "conquestButton", "settingsButton");
             var settings = AddScreen<Bravavia.Settings>(screens, ScreenId.Settings);
             Icons(settings, 1, "tutorialButton");
+            AddScreen<Tutorial>(screens, ScreenId.Tutorial);
             new GameObject("Audio", typeof(VideoPlayer)).transform.SetParent(settings.transform.Find("unityVideoPlayer"), false);
             AddScreen<ScreenCredits>(screens, ScreenId.ScreenCredits);
             AddScreen<MyAccounts>(screens, ScreenId.MyAccount);
@@ -262,6 +264,7 @@ namespace Start
             // The older map, which the older main menu opens.
             var conquest = AddScreen<ConquestMap>(screens, ScreenId.Conquest);
             Icons(conquest, 1, "deployServerButton", "infoButton", "smithButton", "indicatorItem");
+            Legend(conquest);
             ServerInfoIcons(conquest);
             screens.AddComponent<ScreenManager>();
         }
@@ -367,6 +370,9 @@ namespace Start
             }
             Serialized(owner, field, items);
         }
+
+        /// <summary>A map's legend: four rows (free, conquered, enemy, premium) that the code fills by their order.</summary>
+        static void Legend(Component map) { Children<UnityEngine.UI.Extensions.TextPic>(map, 4, "infoContainer"); }
 
         /// <summary>The icons of a screen's server details panel.</summary>
         static void ServerInfoIcons(Component screen)

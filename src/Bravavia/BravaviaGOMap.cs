@@ -54,7 +54,7 @@ namespace Bravavia
             }
         }
 
-        private Vector3 ToWorld(Coordinates point)
+        public Vector3 ToWorld(Coordinates point)
         {
             double north = new Coordinates(point.latitude, origin.longitude, 0).DistanceFromPoint(origin) * Math.Sign(point.latitude - origin.latitude);
             double east = new Coordinates(origin.latitude, point.longitude, 0).DistanceFromPoint(origin) * Math.Sign(point.longitude - origin.longitude);

@@ -4,11 +4,17 @@ namespace Bravavia
 {
     /// <summary>
     /// The tutorial screen's slides: the one shown is the player's step, the first battle, then
-    /// deploying a server, then the end.
+    /// deploying a server, then the end. Settings' tutorial button opens it as a screen; the map
+    /// screens show it over themselves.
     /// </summary>
-    public class Tutorial : MonoBehaviour
+    public class Tutorial : Screen
     {
         [SerializeField] private GameObject[] slides;
+
+        protected override void CustomInitialize()
+        {
+            SetActualSlide();
+        }
 
         public void SetActualSlide()
         {

@@ -463,6 +463,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void LeavingAConquestOpensTheOlderMenuWithItsTexts()
+        {
+            int versions = 0;
+            Game.Server.AddExtensionHandler("supported_versions", (user, data, room) => versions++);
+            EnterArena("Conquest");
+            ArenaNetManager.Instance.GoToMenu(1);
+            Assert.True(Engine.Run(10, () => !game.UserList.Contains(Me)));
+            Game.Server.JoinRoom(Me, Game.Server.GetRoomByName("Menu"));
+            Assert.True(Engine.Run(60, () => Game.Scene == "Menu" && ScreenManager.Instance != null && ScreenManager.Instance.CurrentScreen != null));
+            var menu = Assert.IsType<MainMenu>(ScreenManager.Instance.CurrentScreen);
+            Assert.Equal(MLManager.GetString("menuButton1"), Game.Private<Text>(menu, "textButton1").text);
+            Assert.Equal(1, versions);
+        }
+
+        [Fact]
         public void APlayerOfTheServerLeavesTheBattleInfo()
         {
             EnterArena();

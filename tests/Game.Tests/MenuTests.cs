@@ -6,6 +6,7 @@ using Sfs2X.Entities.Data;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
+using UnityEngine.UI.Extensions;
 using Xunit;
 
 namespace Game.Tests
@@ -102,6 +103,41 @@ namespace Game.Tests
             location.SetLocation(new Coordinates(location.currentLocation.latitude + 0.001, location.currentLocation.longitude, 0));
             Engine.Run(2);
             Assert.Equal(before + 1, requests);
+        }
+
+        [Fact]
+        public void TheInfoButtonShowsTheMapLegend()
+        {
+            NewMenu menu = Game.EnterMenu();
+            GameObject legend = Game.Private<Image>(menu, "infoContainer").gameObject;
+            bool shown = legend.activeSelf;
+            Game.Field<Button>(menu, "infoButton").onClick.Invoke();
+            Assert.Equal(!shown, legend.activeSelf);
+            Assert.Equal(new[] { "freeServer", "conqueredServer", "enemyServer", "premiumServer" }.Select(key => "icon " + MLManager.GetString(key)),
+                legend.GetComponentsInChildren<TextPic>(true).Select(row => row.text));
+        }
+
+        [Fact]
+        public void TheMapAvatarFollowsTheDevice()
+        {
+            Game.EnterMenu();
+            Transform avatar = Object.FindObjectOfType<BravaviaMoveAvatar>().transform;
+            LocationManager location = Object.FindObjectOfType<BravaviaGOMap>().locationManager;
+            location.SetLocation(new Coordinates(location.currentLocation.latitude + 0.001, location.currentLocation.longitude, 0));
+            Engine.Run(2);
+            Assert.InRange(avatar.position.z, 110, 112);
+            Assert.Equal(0, avatar.position.x, 3);
+        }
+
+        [Fact]
+        public void SettingsTutorialButtonShowsThePlayersSlideAndBackReturns()
+        {
+            NewMenu menu = Game.EnterMenu();
+            Open(menu.SettingsButton, ScreenId.Settings);
+            Open(Game.Field<Button>(ScreenManager.Instance.CurrentScreen, "tutorialButton").onClick.Invoke, ScreenId.Tutorial);
+            GameObject[] slides = Game.Private<GameObject[]>(ScreenManager.Instance.CurrentScreen, "slides");
+            Assert.Equal(new[] { false, false, true, false }, slides.Select(slide => slide.activeSelf));
+            Open(BackButton.Instance.Back, ScreenId.Settings);
         }
 
         [Fact]
