@@ -58,7 +58,7 @@ namespace Bravavia
         }
 
         /// <summary>
-        /// Makes the player's next avatar the current one, and returns it.
+        /// Makes the player's next avatar the current one, on the server too, and returns it.
         /// </summary>
         public Avatar Next()
         {
@@ -81,6 +81,7 @@ namespace Bravavia
                 index = shown - (step > 0 ? 1 : 0);
             }
             UserManager.Instance.CurrentAvatar = all[((index + step) % all.Count + all.Count) % all.Count];
+            Utils.Avatar.UpdateAvatar(UserManager.Instance.CurrentAvatar);
             return UserManager.Instance.CurrentAvatar;
         }
 

@@ -545,6 +545,7 @@ namespace Bravavia
                 Image icon = skillsTable.transform.GetChild(last++).GetComponent<Image>();
                 icon.sprite = Utils.AssetBundles.Panel03;
                 icon.type = Image.Type.Simple;
+                icon.GetComponentsInChildren<Image>(true)[1].gameObject.SetActive(false);
             }
 
             // slot not unlocked

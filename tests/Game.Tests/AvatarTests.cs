@@ -141,6 +141,46 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheServerDeletesAndBattlesWithTheAvatarPicked()
+        {
+            int current = 1, deleted = 0, battled = 0;
+            Game.Answer("avatar_update", p => { current = p.GetInt("ac") == 1 ? p.GetInt("id") : current; return Game.Reply(true); });
+            Game.Answer("delete_avatar", p => { deleted = current; return Game.Reply(true); });
+            Game.Server.AddExtensionHandler("quick_battle", (user, p, room) => battled = current);
+            var select = OpenSelectAvatar(Game.NewAvatar(2, AvatarType.Fixer, 2, false), Game.NewAvatar(3, AvatarType.Gunner, 3, false));
+
+            select.Previous();
+            select.DeleteAvatar();
+            Game.Buttons(Game.PopUp())[0].onClick.Invoke();
+            Engine.Run(3);
+            Assert.Equal(3, deleted);
+            Assert.Equal(new[] { 1, 2 }, UserManager.Instance.Avatars.Select(a => a.Id));
+
+            select.Next();
+            select.Battle();
+            Engine.Run(3);
+            Assert.Equal((AvatarType.Fixer, 2), (UserManager.Instance.CurrentAvatar.Type, battled));
+        }
+
+        [Fact]
+        public void TheSkillsTableLocksTheSlotsNotYetOpen()
+        {
+            ISFSObject fixer = Game.NewAvatar(2, AvatarType.Fixer, 2, false);
+            fixer.PutInt("ni", 8);
+            var select = OpenSelectAvatar(fixer);
+            Transform table = Game.Private<GameObject>(select, "skillsTable").transform;
+            int Locks()
+            {
+                Engine.Run(3);
+                return table.Cast<Transform>().Count(slot => slot.GetChild(0).gameObject.activeSelf);
+            }
+
+            Assert.Equal(4, Locks());
+            select.Next();
+            Assert.Equal(2, Locks());
+        }
+
+        [Fact]
         public void BattleSearchesAMatchOrConquersTheServerAfterARepair()
         {
             Room lobby = Game.Server.CreateRoom(new RoomSettings("waiting") { GroupId = "lobby" }, true);
