@@ -623,7 +623,7 @@ public class PopUp_AprovalsReject : SFSEventListener, IScrollHandler
 
                             string photon = obj.GetUtfString("ui");
 
-                            RefreshMiniCanvasUserInvite(nivels, usernames, invitacions, i, myid, invstatus, photon);
+                            RefreshMiniCanvasUserInvite(nivels, usernames, invitacions, currentSearchOffset - OFFSET_SEARCH + i, myid, invstatus, photon);
                         }
 
                         this.isFetching = false;

@@ -114,6 +114,7 @@ namespace Bravavia
                     if (resp)
                     {
                         Utils.Settings.password = PasswordUtil.MD5Password(this.newPassIF.text);
+                        Utils.Settings.Save();
                         this.oldPassIF.text = string.Empty;
                         this.newPassIF.text = string.Empty;
                         this.repeateNewPassIF.text = string.Empty;

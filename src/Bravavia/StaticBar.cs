@@ -26,11 +26,13 @@ namespace Bravavia
         void OnEnable()
         {
             UserManager.Instance.VirtcoinsChanged += OnVirtcoinsChanged;
+            UserManager.Instance.FactionNameChanged += OnFactionNameChanged;
         }
 
         void OnDisable()
         {
             UserManager.Instance.VirtcoinsChanged -= OnVirtcoinsChanged;
+            UserManager.Instance.FactionNameChanged -= OnFactionNameChanged;
         }
 
         void Start()
@@ -40,6 +42,11 @@ namespace Bravavia
         }
 
         private void OnVirtcoinsChanged(object sender, EventArgs e)
+        {
+            UpdateValues();
+        }
+
+        private void OnFactionNameChanged(object sender, EventArgs e)
         {
             UpdateValues();
         }

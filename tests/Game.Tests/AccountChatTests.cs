@@ -60,6 +60,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ChangedPasswordIsSavedForTheNextSignIn()
+        {
+            Game.Answer("change_password", p => Game.Reply(true));
+            Game.EnterMenu("renewer");
+            Show<MyAccounts>(ScreenId.MyAccount).ChangePassBtn();
+            Engine.Run(3);
+            var screen = (ChangePasswordScreen)ScreenManager.Instance.CurrentScreen;
+            Game.Field<InputField>(screen, "oldPassIF").text = "secret";
+            Game.Field<InputField>(screen, "newPassIF").text = "fresh";
+            Game.Field<InputField>(screen, "repeateNewPassIF").text = "fresh";
+            screen.changePassOK();
+            Engine.Run(3);
+            Assert.Contains(PasswordUtil.MD5Password("fresh"), System.IO.File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "UserSettings.dat")));
+        }
+
+        [Fact]
         public void AccountLinksFacebookFindsThePhotoAndDeletesTheAccount()
         {
             Game.Answer("link_facebook", p => Game.Reply(p.GetUtfString("accessToken") == "token-fb7"));

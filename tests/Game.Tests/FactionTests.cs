@@ -300,5 +300,47 @@ namespace Game.Tests
             Assert.Equal("sam3", Last("faction_invitation").GetUtfString("rn"));
             Assert.Equal(MLManager.GetString("210"), Game.Message(Game.PopUp()));
         }
+        [Fact]
+        public void MemberAndLeaderInviteThePlayerChosenOnTheSecondSearchPage()
+        {
+            string[] players = Enumerable.Range(0, 30).Select(i => "sam" + i.ToString("00")).ToArray();
+            Serve("user_search", p => Game.Reply(true, ("nou", players.Length), ("data", Game.Array(players.Skip(p.GetInt("of")).Take(p.GetInt("li"))
+                .Select(n => Game.Reply(true, ("un", n), ("ul", 1), ("is", false), ("iid", 0), ("ui", ""))).ToArray()))));
+            Serve("faction_get_invitations", p => Game.Reply(true, ("data", Game.Array())));
+            Serve("faction_invitation", p => Game.Reply(false, ("ac", p.GetUtfString("ac")), ("er", 0)));
+            foreach (string me in new[] { "scout", "chief" })
+            {
+                OpenMyFaction(me, "chief", new List<string> { "chief", "scout" }).ClickBtnInvites();
+                Engine.Run(2);
+                var popUp = Object.FindObjectOfType<PopUp_AprovalsReject>();
+                if (me == "chief") popUp.BtnPestanaInviteClick();
+                Game.Field<InputField>(popUp, "AprovalsReject").text = "sam";
+                popUp.SerchToInviteClick();
+                Engine.Run(2);
+                Game.Field<ScrollRect>(popUp, "scrollInvitations").verticalNormalizedPosition = 0.2f;
+                Engine.Run(2);
+                if (me == "scout") popUp.GetComponentsInChildren<InviteToFaction>()[27].enviarposicion();
+                else popUp.GetComponentsInChildren<LiderInvites>()[27].btn_LiderInvitation();
+                Engine.Run(2);
+                Assert.Equal("sam27", Last("faction_invitation").GetUtfString("rn"));
+            }
+        }
+        [Fact]
+        public void TopBarShowsTheCreatedAndTheRenamedFactionName()
+        {
+            Serve("faction", p => Game.Reply(true, ("ac", p.GetUtfString("ac")), ("er", 0), ("data", Game.Reply(true, ("fn", "Owls"), ("fxp", 0L), ("fv", 0L), ("fc", 0)))));
+            Serve("faction_members", p => Game.Reply(true, ("data", Game.Array(Member("founder", 5)))));
+            Game.EnterMenu("founder").FactionsButtons();
+            Engine.Run(3);
+            ((FactionCreateJoin)ScreenManager.Instance.CurrentScreen).CreateFaction();
+            Press(Game.PopUp(), 1);
+            Assert.Equal("Owls", StaticBar.Instance.hackerFaction.text);
+
+            var mine = (MyFaction)ScreenManager.Instance.CurrentScreen;
+            Game.Field<InputField>(mine, "FactionsInputField").text = "Hawks";
+            mine.ChangeFactionNameReq();
+            Engine.Run(2);
+            Assert.Equal("Hawks", StaticBar.Instance.hackerFaction.text);
+        }
     }
 }
