@@ -95,7 +95,8 @@ namespace Start
         {
             new GameObject("EventSystem", typeof(EventSystem));
             new GameObject("Sounds", typeof(UIFXManager), typeof(AudioMixerManager));
-            new GameObject("ArenaSoundTrack", typeof(ArenaSoundTrack));
+            // The battle's music: its sources hold their tracks, missing art here.
+            Root<ArenaSoundTrack>(music => { foreach (AudioSource track in music.GetComponentsInChildren<AudioSource>(true)) track.clip = new AudioClip { name = track.name }; });
             new GameObject("HashIDs", typeof(HashIDs));
             new GameObject("TimeManager", typeof(TimeManager));
             // The ground the avatars walk on, 100 units wide, its top at y = 0.

@@ -113,7 +113,7 @@ namespace Bravavia {
             this.detailDescription.text = MLManager.GetString(mlDetail);
 
             this.currentAbilitySelected = ability;
-            // The second argument is 1 for active abilities and 0 for passive ones.
+            // The second argument is 1 for active abilities and 2 for passive ones.
             this.detailStats.text = skillStats.getStringStats(user.CurrentAvatar.Type, ability.Type == AbilityType.Active ? 1 : 2, ability.Id);
             this.pcValue.text = user.CurrentAvatar.Level.ToString();
 

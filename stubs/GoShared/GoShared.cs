@@ -12,13 +12,11 @@ namespace GoShared
     {
         public double latitude;
         public double longitude;
-        public double altitude;
 
         public Coordinates(double latitude, double longitude, double altitude)
         {
             this.latitude = latitude;
             this.longitude = longitude;
-            this.altitude = altitude;
         }
 
         public bool isZeroCoordinates() { return latitude == 0 && longitude == 0; }

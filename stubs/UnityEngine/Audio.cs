@@ -14,20 +14,18 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        /// <summary>The clips played with PlayOneShot, oldest first.</summary>
-        public List<AudioClip> PlayedOneShots { get; } = new List<AudioClip>();
 
         public void Play() { isPlaying = clip != null; time = 0; }
         public void Stop() { isPlaying = false; }
-        public void PlayOneShot(AudioClip clip) { PlayedOneShots.Add(clip); }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { PlayedOneShots.Add(clip); }
+        public void PlayOneShot(AudioClip clip) { }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 
     public class Animator : Behaviour
     {
         static readonly Dictionary<int, string> names = new Dictionary<int, string>();
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-        /// <summary>The triggers set and not yet reset.</summary>
+        /// <summary>The triggers set.</summary>
         public HashSet<string> Triggers { get; } = new HashSet<string>();
         public float speed { get; set; } = 1f;
 
@@ -40,22 +38,18 @@ namespace UnityEngine
         }
         static string Name(int id) { return names.TryGetValue(id, out var name) ? name : id.ToString(); }
         public void SetTrigger(int id) { SetTrigger(Name(id)); }
-        public void ResetTrigger(int id) { ResetTrigger(Name(id)); }
         public void SetBool(int id, bool value) { SetBool(Name(id), value); }
         public bool GetBool(int id) { return GetBool(Name(id)); }
         public void SetFloat(int id, float value) { SetFloat(Name(id), value); }
         public float GetFloat(int id) { return GetFloat(Name(id)); }
-        public void SetInteger(int id, int value) { SetInteger(Name(id), value); }
         /// <summary>No clip plays: the state is the one Play last named, at its start.</summary>
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(parameters.TryGetValue("state", out var s) ? (string)s : ""); }
 
         public void SetTrigger(string name) { Triggers.Add(name); }
-        public void ResetTrigger(string name) { Triggers.Remove(name); }
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public bool GetBool(string name) { return parameters.TryGetValue(name, out var v) && (bool)v; }
         public void SetFloat(string name, float value) { parameters[name] = value; }
         public float GetFloat(string name) { return parameters.TryGetValue(name, out var v) ? (float)v : 0f; }
-        public void SetInteger(string name, int value) { parameters[name] = value; }
         public void Play(string stateName) { parameters["state"] = stateName; }
     }
 

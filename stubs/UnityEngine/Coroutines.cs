@@ -29,7 +29,6 @@ namespace UnityEngine
             Waiting = yielded;
             waitFrame = Engine.FrameCount;
             if (yielded is WaitForSeconds w) waitUntil = Time.time + w.seconds;
-            if (yielded is WaitForSecondsRealtime r) waitUntil = Time.realtimeSinceStartup + r.seconds;
         }
 
         internal bool Ready()
@@ -37,7 +36,6 @@ namespace UnityEngine
             switch (Waiting)
             {
                 case WaitForSeconds w: return Time.time >= waitUntil;
-                case WaitForSecondsRealtime r: return Time.realtimeSinceStartup >= waitUntil;
                 case WaitForEndOfFrame e: return false;
                 case Coroutine c: return c.Done;
                 case CustomYieldInstruction y: return !y.keepWaiting;
@@ -51,12 +49,6 @@ namespace UnityEngine
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
-
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal readonly float seconds;
-        public WaitForSecondsRealtime(float seconds) { this.seconds = seconds; }
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }

@@ -9,17 +9,15 @@ namespace UnityEngine
 {
     public static class Time
     {
-        static float unscaled;
         public static float time { get; private set; }
         public static float deltaTime { get { return Engine.FrameTime * timeScale; } }
         public static float timeScale { get; set; } = 1f;
-        public static float realtimeSinceStartup { get { return unscaled; } }
         /// <summary>The time since the last scene finished loading.</summary>
         public static float timeSinceLevelLoad { get { return time - levelLoaded; } }
         internal static float levelLoaded;
 
-        internal static void Advance(float seconds) { unscaled += seconds; time += seconds * timeScale; }
-        internal static void ResetClock() { unscaled = 0; time = 0; levelLoaded = 0; timeScale = 1f; }
+        internal static void Advance(float seconds) { time += seconds * timeScale; }
+        internal static void ResetClock() { time = 0; levelLoaded = 0; timeScale = 1f; }
     }
 
     public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hindi = 100 }
@@ -43,10 +41,9 @@ namespace UnityEngine
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static bool isPlaying { get { return true; } }
         public static bool isQuitting { get; private set; }
-        public static string lastOpenedUrl { get; private set; }
 
         public static void Quit() { isQuitting = true; Debug.Log("Application.Quit"); }
-        public static void OpenURL(string url) { lastOpenedUrl = url; Debug.Log("Application.OpenURL " + url); }
+        public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }
     }
 
     public enum ScreenOrientation { Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
@@ -65,11 +62,10 @@ namespace UnityEngine
 
     public static class SleepTimeout { public const int NeverSleep = -1; }
 
-    /// <summary>The device's vibrator: it keeps how many times it was asked to vibrate.</summary>
+    /// <summary>The device's vibrator: nothing is felt.</summary>
     public static class Handheld
     {
-        public static int Vibrations { get; private set; }
-        public static void Vibrate() { Vibrations++; }
+        public static void Vibrate() { }
     }
 
     public static class SystemInfo

@@ -33,8 +33,8 @@ namespace UnityEngine
         public static LocationService location { get; } = new LocationService();
         public static bool GetButtonDown(string buttonName) { return buttonName == "Fire1" && GetMouseButtonDown(0); }
         public static bool GetButtonUp(string buttonName) { return buttonName == "Fire1" && GetMouseButtonUp(0); }
-        public static bool GetMouseButtonDown(int button) { return button == 0 && touches_.Length > 0 && touches_[0].phase == TouchPhase.Began; }
-        public static bool GetMouseButtonUp(int button) { return button == 0 && touches_.Length > 0 && touches_[0].phase == TouchPhase.Ended; }
+        static bool GetMouseButtonDown(int button) { return button == 0 && touches_.Length > 0 && touches_[0].phase == TouchPhase.Began; }
+        static bool GetMouseButtonUp(int button) { return button == 0 && touches_.Length > 0 && touches_[0].phase == TouchPhase.Ended; }
         public static Vector3 mousePosition { get { return touches_.Length > 0 ? (Vector3)touches_[0].position : Vector3.zero; } }
         public static int touchCount { get { return touches_.Length; } }
         public static Touch[] touches { get { return touches_.ToArray(); } }

@@ -14,7 +14,6 @@ namespace UnityEngine
         public ShapeModule shape { get { return new ShapeModule(this); } }
 
         float startSize = 1f, duration = 5f, startLifetime = 5f;
-        Color startColor = Color.white;
         float shapeRadius = 1f;
 
         public void Play() { Play(true); }
@@ -31,20 +30,12 @@ namespace UnityEngine
             public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
         }
 
-        public struct MinMaxGradient
-        {
-            public MinMaxGradient(Color color) { this.color = color; }
-            public Color color { get; set; }
-            public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
-        }
-
         public struct MainModule
         {
             readonly ParticleSystem system;
             internal MainModule(ParticleSystem system) { this.system = system; }
             public MinMaxCurve startSize { get { return system.startSize; } set { system.startSize = value.constant; } }
             public MinMaxCurve startLifetime { get { return system.startLifetime; } set { system.startLifetime = value.constant; } }
-            public MinMaxGradient startColor { get { return system.startColor; } set { system.startColor = value.color; } }
             public float duration { get { return system.duration; } set { system.duration = value; } }
         }
 

@@ -10,7 +10,7 @@ namespace UnityEngine
     {
         public static Camera main { get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera")); } }
         public static Camera current { get { return main ?? FindObjectOfType<Camera>(); } }
-        public float fieldOfView { get; set; } = 60f;
+        float fieldOfView { get; set; } = 60f;
         public float orthographicSize { get; set; } = 5f;
         public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / Screen.width, p.y / Screen.height, p.z); }
         public Vector3 ScreenToWorldPoint(Vector3 p) { return transform.position + new Vector3(p.x - Screen.width / 2f, p.y - Screen.height / 2f, p.z); }

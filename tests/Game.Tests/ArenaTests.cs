@@ -396,6 +396,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheBattlesEndStopsTheMusicAndPlaysTheEndTrack()
+        {
+            EnterArena();
+            AudioSource music = Game.Private<AudioSource>(ArenaSoundTrack.Instance, "soundTrackPlayer");
+            Assert.True(music.isPlaying);
+            Victory();
+            Assert.False(music.isPlaying);
+            Assert.True(Game.Private<AudioSource>(ArenaSoundTrack.Instance, "endBattlePlayer").isPlaying);
+        }
+
+        [Fact]
         public void TheTutorialBattleGuidesWithTheHandAndSmith()
         {
             EnterArena(tutorial: true);

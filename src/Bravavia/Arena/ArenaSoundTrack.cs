@@ -1,4 +1,3 @@
-using System.Collections;
 using UnityEngine;
 using UnityEngine.Audio;
 
@@ -23,10 +22,6 @@ namespace Bravavia.Arena
         [SerializeField] private AudioMixerSnapshot normal;
         [SerializeField] private AudioMixerSnapshot action;
 
-        private string soundTrackPath = "SoundTracks/Arena/Music Battle 01";
-        private string actionSoundTrackPath = "SoundTracks/Arena/Music Battle Action 01";
-        private string endBattlePath = "SoundTracks/Arena/Music Battle End";
-
         void Awake()
         {
             instance = this;
@@ -39,8 +34,8 @@ namespace Bravavia.Arena
 
         void Start()
         {
-            StartCoroutine(LoadSoundTrack(soundTrackPlayer, soundTrackPath));
-            StartCoroutine(LoadSoundTrack(actionSoundTrackPlayer, actionSoundTrackPath));
+            soundTrackPlayer.Play();
+            actionSoundTrackPlayer.Play();
             normal.TransitionTo(1f);
         }
 
@@ -61,16 +56,7 @@ namespace Bravavia.Arena
         {
             soundTrackPlayer.Stop();
             actionSoundTrackPlayer.Stop();
-            StartCoroutine(LoadSoundTrack(endBattlePlayer, endBattlePath));
-        }
-
-        private IEnumerator LoadSoundTrack(AudioSource audio, string path)
-        {
-            ResourceRequest request = Resources.LoadAsync<AudioClip>(path);
-            yield return request;
-
-            audio.clip = (AudioClip)request.asset;
-            audio.Play();
+            endBattlePlayer.Play();
         }
     }
 }

@@ -12,10 +12,9 @@ namespace UnityEngine.AI
         public float acceleration { get; set; } = 8f;
         public float stoppingDistance { get; set; }
         public float baseOffset { get; set; }
-        public bool isStopped { get; set; }
         public Vector3 velocity { get; set; }
         public Vector3 destination { get { return hasPath ? destination_ : transform.position; } set { SetDestination(value); } }
-        public float remainingDistance { get { return hasPath ? Vector3.Distance(transform.position, destination_) : 0f; } }
+        float remainingDistance { get { return hasPath ? Vector3.Distance(transform.position, destination_) : 0f; } }
 
         public bool SetDestination(Vector3 target)
         {
@@ -27,7 +26,7 @@ namespace UnityEngine.AI
 
         void Update()
         {
-            if (!hasPath || isStopped || remainingDistance <= stoppingDistance) { velocity = Vector3.zero; return; }
+            if (!hasPath || remainingDistance <= stoppingDistance) { velocity = Vector3.zero; return; }
             Vector3 next = Vector3.MoveTowards(transform.position, destination_, speed * Time.deltaTime);
             velocity = (next - transform.position) / Time.deltaTime;
             transform.position = next;

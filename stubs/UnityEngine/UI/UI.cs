@@ -45,8 +45,7 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour
     {
         public bool interactable { get; set; } = true;
-        public Graphic targetGraphic { get; set; }
-        public Image image { get { return targetGraphic as Image ?? GetComponent<Image>(); } set { targetGraphic = value; } }
+        public Image image { get { return GetComponent<Image>(); } }
         public SpriteState spriteState { get; set; }
         public Animator animator { get { return GetComponent<Animator>(); } }
         public virtual void Select() { }
@@ -130,7 +129,6 @@ namespace UnityEngine.UI
         public TouchScreenKeyboardType keyboardType { get; set; }
         public int characterLimit { get; set; }
         public Graphic placeholder { get; set; }
-        public Text textComponent { get; set; }
 
         public string text
         {
@@ -141,7 +139,6 @@ namespace UnityEngine.UI
                 if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
                 if (this.value == v) return;
                 this.value = v;
-                if (textComponent != null) textComponent.text = v;
                 onValueChanged.Invoke(v);
             }
         }
@@ -152,7 +149,6 @@ namespace UnityEngine.UI
         {
             base.BuildDefault();
             placeholder = AddLabel("Placeholder");
-            textComponent = AddLabel("Text");
         }
     }
 
@@ -192,7 +188,6 @@ namespace UnityEngine.UI
         int value_;
         public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
         public List<OptionData> options { get; set; } = new List<OptionData>();
-        public Text captionText { get; set; }
 
         public int value
         {
@@ -202,17 +197,13 @@ namespace UnityEngine.UI
                 var v = Mathf.Clamp(value, 0, Mathf.Max(0, options.Count - 1));
                 if (v == value_) return;
                 value_ = v;
-                RefreshShownValue();
                 onValueChanged.Invoke(v);
             }
         }
 
-        public void ClearOptions() { options.Clear(); value_ = 0; RefreshShownValue(); }
-        public void AddOptions(List<string> texts) { options.AddRange(texts.Select(t => new OptionData(t))); RefreshShownValue(); }
-        public void AddOptions(List<OptionData> data) { options.AddRange(data); RefreshShownValue(); }
-        public void RefreshShownValue() { if (captionText != null) captionText.text = options.Count > value_ ? options[value_].text : ""; }
-
-        internal override void BuildDefault() { base.BuildDefault(); captionText = AddLabel("Label"); }
+        public void ClearOptions() { options.Clear(); value_ = 0; }
+        public void AddOptions(List<string> texts) { options.AddRange(texts.Select(t => new OptionData(t))); }
+        public void AddOptions(List<OptionData> data) { options.AddRange(data); }
     }
 
     public class ScrollRect : UIBehaviour, IScrollHandler
