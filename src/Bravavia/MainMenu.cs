@@ -234,6 +234,7 @@ namespace Bravavia
                 bool resp = dt.GetBool("resp");
                 if (!resp)
                 {
+                    ScreenManager.HideSpinner();
                     // The numeric error code is used directly as the translation key, with the
                     // formatted cooldown filled into the message.
                     int error = dt.GetInt("er");

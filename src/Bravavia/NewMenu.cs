@@ -419,6 +419,7 @@ namespace Bravavia
 
                 if (!res)
                 {
+                    ScreenManager.HideSpinner();
                     int error = resObj.GetInt("er");
                     // The cooldown arrives in milliseconds and is shown in whole seconds; for
                     // example, 90500 becomes 90.

@@ -113,8 +113,8 @@ namespace Bravavia
 
         public override void OnBack()
         {
-            // Leaving the room is sent to the server and the usual return to the previous screen
-            // is skipped.
+            // Leaving the room is sent to the server and the return to the previous screen waits
+            // for the player's own leave to arrive (OnUserLeaveRoom).
             Connection.Send(new LeaveRoomRequest(lobbyRoom));
 
             BackButton.skipGoToPreviousScreen = true;
@@ -263,6 +263,32 @@ namespace Bravavia
                 SceneManager.LoadScene("ChargeArena");
             } else {
                 Debug.Log("Sure, get me a game room and we will talk.");
+            }
+        }
+
+        public override void OnUserEnterRoom(BaseEvent evt)
+        {
+            if ((Room) evt.Params["room"] == lobbyRoom) {
+                InstantiatePlayerItem((User) evt.Params["user"]);
+            }
+        }
+
+        public override void OnUserLeaveRoom(BaseEvent evt)
+        {
+            User user = (User) evt.Params["user"];
+            if ((Room) evt.Params["room"] != lobbyRoom) {
+                return;
+            }
+
+            // The player's own leave ends the lobby; another user's leave drops that user's item.
+            if (user.IsItMe) {
+                BackButton.BackImmediately();
+            } else {
+                var allPlayerObjects = spectatorUIList.GetComponentsInChildren<PlayerItem>().Concat(team1UIList.GetComponentsInChildren<PlayerItem>()).Concat(team2UIList.GetComponentsInChildren<PlayerItem>());
+                PlayerItem requiredObject = allPlayerObjects.Where(x => x.Id == user.Id).FirstOrDefault();
+                if (requiredObject != null) {
+                    Destroy(requiredObject.gameObject);
+                }
             }
         }
 

@@ -143,6 +143,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARefusedQuickBattleClosesTheSpinner()
+        {
+            Game.Answer("quick_battle", p => Game.Reply(false, ("er", 231), ("cd", 90500)));
+            Game.EnterMenu().BattleButton();
+            Engine.Run(3);
+            Assert.Equal(MLManager.GetString(231, false, Utils.Time.Format(90)), Game.Message(Game.PopUp()));
+            Assert.Null(GameObject.Find("Spinner"));
+        }
+
+        [Fact]
         public void CreatePrivateMatchMakesItsRoomAndOpensTheLobby()
         {
             Type(Open<CreatePrivateMatch>(s => s.CreateMatch()), "duel", "secret").CreateMatch();
@@ -156,6 +166,15 @@ namespace Game.Tests
             Assert.Equal(new[] { Owner(UserManager.Instance.Nickname) }, Rows(lobby, "spectatorContainer"));
             Assert.True(Game.Private<Button>(lobby, "startButton").gameObject.activeSelf);
             Assert.Equal("duel", Utils.Settings.namePrivateMatch);
+        }
+
+        [Fact]
+        public void CreatePrivateMatchWithATakenNameShowsItsText()
+        {
+            PrivateRoom("taken", "secret", Player());
+            Type(Open<CreatePrivateMatch>(s => s.CreateMatch()), "taken", "secret").CreateMatch();
+            Engine.Run(3);
+            Assert.Equal("That room name is taken.", Game.Message(Game.PopUp()));
         }
 
         [Fact]
@@ -219,6 +238,41 @@ namespace Game.Tests
             start.onClick.Invoke();
             Assert.True(Engine.Run(10, () => Game.Scene == "ChargeArena"));
             Assert.True(Engine.Run(30, () => Game.Scene == "Arena"));
+        }
+
+        [Fact]
+        public void PrivateLobbyListsWhoEntersAndLeavesAndTheOwnerStartsWithThem()
+        {
+            Type(Open<CreatePrivateMatch>(s => s.CreateMatch()), "crew", "secret").CreateMatch();
+            Engine.Run(3);
+            var lobby = (PrivateMatchLobby)Current;
+            User dee = Player(), cy = Player();
+            Room room = Game.Server.GetRoomByName("crew"), started = null;
+            Game.Server.JoinRoom(dee, room);
+            Game.Server.JoinRoom(cy, room);
+            Game.Server.SetUserVariables(dee, new SFSUserVariable("team", 2));
+            Engine.Run(3);
+            Assert.Equal(new[] { Owner(UserManager.Instance.Nickname), cy.Name.ToUpper() }, Rows(lobby, "spectatorContainer"));
+            Assert.Equal(new[] { dee.Name.ToUpper() }, Rows(lobby, "team2Container"));
+            Game.Server.LeaveRoom(cy, room);
+            Engine.Run(3);
+            Assert.Equal(new[] { Owner(UserManager.Instance.Nickname) }, Rows(lobby, "spectatorContainer"));
+
+            Game.Server.AddExtensionHandler("startMatch", (user, p, lobbyRoom) => started = lobbyRoom);
+            Game.Private<Button>(lobby, "team1Button").onClick.Invoke();
+            Engine.Run(3);
+            Game.Private<Button>(lobby, "startButton").onClick.Invoke();
+            Assert.Same(room, started);
+        }
+
+        [Fact]
+        public void BackFromThePrivateLobbyReturnsToThePreviousScreen()
+        {
+            Type(Open<CreatePrivateMatch>(s => s.CreateMatch()), "den", "secret").CreateMatch();
+            Engine.Run(3);
+            BackButton.Instance.Back();
+            Engine.Run(3);
+            Assert.Equal(ScreenId.CreatePrivateMatch, Current.Id);
         }
 
         [Fact]
