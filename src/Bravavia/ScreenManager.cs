@@ -87,11 +87,16 @@ namespace Bravavia
         }
 
         /// <summary>
-        /// Goes to the screen the history ends with; false when there is none.
+        /// Goes to the screen the history ends with; with none, to the map, the screen the Menu
+        /// opens on, and false.
         /// </summary>
         public bool GoToPreviousScreen()
         {
-            if (history.Count == 0) return false;
+            if (history.Count == 0)
+            {
+                GoToScreen(ScreenId.ConquestMap, null, false);
+                return false;
+            }
             var previous = history.Pop();
             GoToScreen(previous.Key, previous.Value, false);
             return true;

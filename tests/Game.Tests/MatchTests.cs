@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Bravavia;
+using Bravavia.Arena;
 using Bravavia.Serializable;
 using Sfs2X;
 using Sfs2X.Entities;
@@ -29,6 +30,9 @@ namespace Game.Tests
         {
             Game.LeaveScene();
             foreach (SmartFox other in others) other.Disconnect();
+            // The game's player stays in a lobby it entered until its next sign-in; the next test
+            // may make a lobby of the same name before that.
+            foreach (Room room in Game.Server.Rooms.Where(r => r.GroupId == PrivateMatchLobby.GroupId)) Game.Server.RemoveRoom(room);
         }
 
         static Bravavia.Screen Current { get { return ScreenManager.Instance.CurrentScreen; } }
@@ -273,6 +277,40 @@ namespace Game.Tests
             BackButton.Instance.Back();
             Engine.Run(3);
             Assert.Equal(ScreenId.CreatePrivateMatch, Current.Id);
+        }
+
+        [Fact]
+        public void BackFromTheLobbyTheMenuOpensOnAfterAPrivateMatchOpensTheMap()
+        {
+            Room game = null;
+            Game.Server.AddExtensionHandler("startMatch", (user, p, lobbyRoom) =>
+            {
+                game = Game.Server.CreateRoom(new RoomSettings("rematch game") { IsGame = true, Variables = { new SFSRoomVariable("gameType", "PrivateMatch") } }, true);
+                Game.Server.JoinRoom(user, game, Game.Server.GetRoomByName("Menu"));
+            });
+            Type(Open<CreatePrivateMatch>(s => s.CreateMatch()), "rematch", "secret").CreateMatch();
+            Engine.Run(3);
+            var lobby = (PrivateMatchLobby)Current;
+            User rival = Player();
+            Room room = Game.Server.GetRoomByName("rematch");
+            Game.Server.JoinRoom(rival, room);
+            Game.Server.SetUserVariables(rival, new SFSUserVariable("team", 2));
+            Game.Private<Button>(lobby, "team1Button").onClick.Invoke();
+            Engine.Run(3);
+            Game.Private<Button>(lobby, "startButton").onClick.Invoke();
+            Assert.True(Engine.Run(40, () => Game.Scene == "Arena" && ArenaNetManager.Instance != null));
+            Engine.Run(3);
+
+            ArenaNetManager.Instance.GoToMenu(1);
+            Assert.True(Engine.Run(10, () => !game.UserList.Contains(Me)));
+            Game.Server.JoinRoom(Me, Game.Server.GetRoomByName("Menu"));
+            Assert.True(Engine.Run(60, () => Game.Scene == "Menu" && ScreenManager.Instance != null && ScreenManager.Instance.CurrentScreen != null));
+            Engine.Run(3);
+            Assert.Equal(ScreenId.PrivateMatchLobby, Current.Id);
+            BackButton.Instance.Back();
+            Engine.Run(3);
+            Assert.Equal(new[] { rival }, room.UserList);
+            Assert.Equal(ScreenId.ConquestMap, Current.Id);
         }
 
         [Fact]
