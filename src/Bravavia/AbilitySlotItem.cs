@@ -80,6 +80,8 @@ namespace Bravavia
             {
                 AbilityImage.sprite = Utils.AssetBundles.Panel03;
                 image.sprite = Utils.AssetBundles.LockIcon;
+                image.gameObject.SetActive(true);
+                levelToUnlock.gameObject.SetActive(true);
                 // A locked slot shows the level that opens this slot for the current avatar type.
                 levelToUnlock.text = "LV: " + Utils.Avatar.GetLevelToUnlockSlot(index, 
                     user.CurrentAvatar.Type);
