@@ -572,6 +572,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFixerTappingTheGroundDuringACastGoesThereOnceItEnds()
+        {
+            EnterArena(type: 2, skills: 18);
+            SkillButtons.Intance.Skill(19);
+            Engine.Run(1);
+            Tap(new Vector3(3, 0, -3));
+            Engine.Run(90);
+            Assert.True(Vector3.Distance(PlayersManager.Instance.Avatar.transform.position, new Vector3(3, 0, -3)) < 0.2f);
+        }
+
+        [Fact]
         public void TheGunnersTriggerHappyAndFlameThrowerGoToTheServerAndPlayFromTheirStartToTheirEnd()
         {
             EnterArena(type: 3, skills: new[] { 1, 2 });

@@ -362,8 +362,8 @@ public sealed class Fixer : AvatarArena
 	bool isConquer;
 
 	/// <summary>
-	/// This avatar itself is always an ally. Otherwise the target must be a NetPlayers or a
-	/// CheckpointTurret.
+	/// This avatar itself is always an ally. Otherwise the ally flag of the target's NetPlayers,
+	/// CheckpointTurret or TurretsControl is used; any other target is not an ally.
 	/// </summary>
 	bool isAlly
 	{
@@ -371,6 +371,8 @@ public sealed class Fixer : AvatarArena
 		{
 			if(targetAttack.GetComponent<Fixer>() != null)
 				return true;
+			if(!isAttackToNetPlayer && targetAttack.GetComponent<CheckpointTurret>() == null)
+				return Isally;
 			return isAttackToNetPlayer ? 
 				targetAttack.GetComponent<NetPlayers>().isAlied 
 					: 
@@ -1667,12 +1669,12 @@ public sealed class Fixer : AvatarArena
 				
 			} else 
 			{
-				// Any touched object without a CheckpointTurret is assumed to have NetPlayers
-				// here.
-				int id = target.GetComponent<NetPlayers>().iD;
+				// A touched object without a CheckpointTurret may carry NetPlayers or be a
+				// turret.
+				NetPlayers np = target.GetComponent<NetPlayers>();
 				if(isAttackToNetPlayer)
 				{
-					if(targetID != id)
+					if(np == null || targetID != np.iD)
 					{
 						targetAttack.SendMessage("Apagar");
 						if(!isNoAssign)
@@ -1827,6 +1829,7 @@ public sealed class Fixer : AvatarArena
 				if(ToNexState == FixerState.Mortero)
 					return;
 				MiMove(selected_position, true);
+				StartCoroutine(EndAttack());
 			}
 			return;
 		} 
@@ -2176,7 +2179,7 @@ public sealed class Fixer : AvatarArena
 			isConquer = false;
 			ArenaNetManager.Instance.SendAnimationState(4,1);
 			currentState = FixerState.Idle;
-			GetComponent<StrikerParticlesFX>().EndConquer();
+			fixerFX.EndConquer();
 			fixerAnimControl.SetTrigger(HashIDs.Instance._endAttack);
 			if(isTargetAtatck)
 			{
