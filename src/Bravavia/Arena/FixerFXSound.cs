@@ -120,7 +120,7 @@ namespace Bravavia.Arena
         /// <summary>
         /// Reloads the ability sounds from the current ability list. It reuses isPlayer and
         /// steroOrMono from Start, so it must run after Start. soundFX is not cleared first, so any
-        /// id that is already loaded makes Add throw.
+        /// id that is already loaded has its clip replaced.
         /// </summary>
         public void ChargeVar() {
             ability = isPlayer ? GetComponent<Fixer>().ability : GetComponent<FixerSkills>().ability;
@@ -138,7 +138,7 @@ namespace Bravavia.Arena
                     teleportOut = Resources.Load<AudioClip>(steroOrMono + "Teleport out 02-12");
                 }
 
-                soundFX.Add(item, Resources.Load<AudioClip>(steroOrMono + NameSoundSkill(item)));
+                soundFX[item] = Resources.Load<AudioClip>(steroOrMono + NameSoundSkill(item));
             }
 
         }
@@ -460,9 +460,8 @@ namespace Bravavia.Arena
 
         /// <summary>
         /// Only the player's own character plays the silence loop and switches the mixer to the
-        /// stun snapshot. SI returns it to the normal snapshot under the same check. This loop is
-        /// not set to loop, and the flag is not reset, so it keeps whatever loop setting the slot
-        /// had before.
+        /// stun snapshot. SI returns it to the normal snapshot under the same check. The loop flag
+        /// is cleared, so the clip plays once whatever loop setting the slot had before.
         /// </summary>
         private void StartSI() {
 
@@ -471,6 +470,7 @@ namespace Bravavia.Arena
                 sSource.clip = silencEf;
                 sSource.pitch = Random.Range(lowPitchRange, highPitchRange);
                 sSource.volume = Random.Range(lowVolumenhRange, highVolumenRange);
+                sSource.loop = false;
 
                 sSource.Play();
 
