@@ -180,12 +180,12 @@ namespace Bravavia.Arena
                     break;
                 case 27:
                     // Collects this character's renderers for the invisibility swap. Renderers on
-                    // the FX layer are skipped so effects stay visible. Every call appends to
-                    // inList.
+                    // the FX layer are skipped so effects stay visible. Renderers already in
+                    // inList are not added again.
                     Renderer[] inv = GetComponentsInChildren<Renderer>();
                     foreach (Renderer ren in inv)
                     {
-                        if (ren.gameObject.layer == LayerMask.NameToLayer("FX"))
+                        if (ren.gameObject.layer == LayerMask.NameToLayer("FX") || inList.Contains(ren))
                         {
                             continue;
                         }
