@@ -688,6 +688,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AGunnerThatCancelsTheBazookasAimStillAttacksATappedEnemy()
+        {
+            EnterArena(type: 3, skills: 5);
+            SkillButtons.Intance.Skill(6);
+            Assert.Equal(Gunner.GunnerState.Mortero, ((Gunner)PlayersManager.Instance.Avatar).currentState);
+            SkillButtons.Intance.Skill(6);
+            Tap(Net(enemy).transform.position);
+            Assert.True(Engine.Run(60, () => sent.Any(r => r.cmd == "aA")));
+        }
+
+        [Fact]
         public void AKnockedGunnerReportsNoSpeedUntilItStandsAgain()
         {
             EnterArena(type: 3);
@@ -700,6 +711,14 @@ namespace Game.Tests
             Engine.Run(10);
             Assert.Equal(Gunner.GunnerState.AlteredState, me.currentState);
             Assert.Single(sent, r => r.cmd == "sA" && r.data.GetInt("msg") == 1);
+
+            Push("iS", ("id", Me.Id), ("sk", "ST"));
+            Engine.Run(30);
+            Push("eS", ("id", Me.Id), ("sk", "ST"), ("cd", 0.0));
+            sent.Clear();
+            Game.Server.Send("ti", Game.Reply(true, ("ha", 3), ("id", Me.Id), ("transform", At(0, -1))), Me);
+            Engine.Run(2);
+            Assert.Contains(sent, r => r.cmd == "sA" && r.data.GetInt("msg") == 9);
         }
     }
 }

@@ -316,7 +316,7 @@ namespace Bravavia.Arena
 
         /// <summary>
         /// Maps the pending skill to the state that should follow. Skills 5 and 6 go to area
-        /// aiming, and 7, 11 and 12 go to targeted casting. Every other value, including 8 and 10,
+        /// aiming, and 7, 8, 11 and 12 go to targeted casting. Every other value, including 10,
         /// falls back to Attack or Idle. Reading this in the fallback case also clears the skill
         /// buttons.
         /// </summary>
@@ -330,6 +330,7 @@ namespace Bravavia.Arena
                     case 6:
                         return GunnerState.Mortero;
                     case 7:
+                    case 8:
                     case 11:
                     case 12:
                         return GunnerState.Skills;
@@ -883,7 +884,7 @@ namespace Bravavia.Arena
                 return;
             }
 
-            if (isAlly)//Objetivo no ataca a los aliados 
+            if (Isally)//Objetivo no ataca a los aliados 
                 return;
 
             // During a skill the fighter holds still and does nothing else.
@@ -1198,8 +1199,9 @@ namespace Bravavia.Arena
                 }
                 else
                 {
-                    // Anything that is not a checkpoint is assumed to carry NetPlayers.
-                    int IDNew = target.GetComponent<NetPlayers>().iD;
+                    // Anything that is not a checkpoint carries NetPlayers or is a turret.
+                    NetPlayers netTarget = target.GetComponent<NetPlayers>();
+                    int IDNew = netTarget != null ? netTarget.iD : -1;
                     if (isAttackToNetPlayer)
                     {
                         if (targetID != IDNew)
@@ -1921,7 +1923,7 @@ namespace Bravavia.Arena
                 isConquer = false;
                 ArenaNetManager.Instance.SendAnimationState(4, 1);
                 currentState = GunnerState.Idle;
-                GetComponent<StrikerParticlesFX>().EndConquer();
+                gunnerFX.EndConquer();
                 gunnerAnimControl.SetTrigger(HashIDs.Instance._endAttack);
                 if (isTargetAtatck)
                 {
@@ -2080,7 +2082,7 @@ namespace Bravavia.Arena
                     skills = false;
                     morteroRange.SetActive(false);
                     MouseMovement.Instance.isOnliTouchField = false;
-                    currentSkill = 1;
+                    currentSkill = 0;
                     return;
                 }
             }
@@ -2303,7 +2305,7 @@ namespace Bravavia.Arena
                 isConquer = false;
                 ArenaNetManager.Instance.SendAnimationState(4, 1);
                 currentState = GunnerState.Idle;
-                GetComponent<StrikerParticlesFX>().EndConquer();
+                gunnerFX.EndConquer();
                 gunnerAnimControl.SetTrigger(HashIDs.Instance._endAttack);
                 if (isTargetAtatck)
                 {
@@ -2513,7 +2515,7 @@ namespace Bravavia.Arena
                 isConquer = false;
                 ArenaNetManager.Instance.SendAnimationState(4, 1);
                 currentState = GunnerState.Idle;
-                GetComponent<StrikerParticlesFX>().EndConquer();
+                gunnerFX.EndConquer();
                 gunnerAnimControl.SetTrigger(HashIDs.Instance._endAttack);
                 if (isTargetAtatck)
                 {
@@ -2555,7 +2557,7 @@ namespace Bravavia.Arena
                 isConquer = false;
                 ArenaNetManager.Instance.SendAnimationState(4, 1);
                 currentState = GunnerState.Idle;
-                GetComponent<StrikerParticlesFX>().EndConquer();
+                gunnerFX.EndConquer();
                 gunnerAnimControl.SetTrigger(HashIDs.Instance._endAttack);
                 if (isTargetAtatck)
                 {
@@ -2597,7 +2599,7 @@ namespace Bravavia.Arena
                 isConquer = false;
                 ArenaNetManager.Instance.SendAnimationState(4, 1);
                 currentState = GunnerState.Idle;
-                GetComponent<StrikerParticlesFX>().EndConquer();
+                gunnerFX.EndConquer();
                 gunnerAnimControl.SetTrigger(HashIDs.Instance._endAttack);
                 if (isTargetAtatck)
                 {
@@ -2639,7 +2641,7 @@ namespace Bravavia.Arena
                 isConquer = false;
                 ArenaNetManager.Instance.SendAnimationState(4, 1);
                 currentState = GunnerState.Idle;
-                GetComponent<StrikerParticlesFX>().EndConquer();
+                gunnerFX.EndConquer();
                 gunnerAnimControl.SetTrigger(HashIDs.Instance._endAttack);
                 if (isTargetAtatck)
                 {
@@ -2850,6 +2852,7 @@ namespace Bravavia.Arena
         IEnumerator EndAlterateState(float du)
         {
             yield return new WaitForSeconds(du);
+            knockRecive = false;
             if (currentState == GunnerState.Stun || deadAnim)
                 yield break;
             isConquer = false;
