@@ -225,8 +225,8 @@ namespace Bravavia.Arena
                 if (i != 43 && i != 46)
                 {
                     // soundFX is not cleared before this loop. Any id loaded by Start or by an
-                    // earlier call is added a second time, and Add throws for it.
-                    soundFX.Add(i, Resources.Load<AudioClip>(steroOrMono + NameSoundSkill(i, isPlayer)));
+                    // earlier call has its clip replaced.
+                    soundFX[i] = Resources.Load<AudioClip>(steroOrMono + NameSoundSkill(i, isPlayer));
                 }
             }
         }
