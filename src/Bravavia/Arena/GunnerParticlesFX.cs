@@ -388,8 +388,8 @@ namespace Bravavia.Arena
 
         void AS() {
             aerealShoot = false;
-            Destroy(aerealPr[0]);
-            Destroy(aerealPr[1]);
+            if (aerealPr[0] != null) Destroy(aerealPr[0].gameObject);
+            if (aerealPr[1] != null) Destroy(aerealPr[1].gameObject);
         }
 
         void StartNS() { noShotsAllowed.SetActive(true); }
