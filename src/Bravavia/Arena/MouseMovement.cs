@@ -583,7 +583,7 @@ namespace Bravavia.Arena
 
                                 break;
                             case 2:
-                                if (Physics.Raycast(rayMap, out hit, 52, layerE))
+                                if (Physics.Raycast(rayMap, out hit, 52, ePlayer))
                                 { 
 							// Type 2 only pings enemies. A tap on this layer that hits a non-enemy
 							// leaves the ping mode active.
