@@ -399,7 +399,9 @@ namespace Bravavia.Arena
 
         public void SangrarNet(int id)
         {
-            GetRecipient(id).SendMessage("Spark");
+            NetworkTransformReceiver t = GetRecipient(id);
+            if (t == null) return;
+            t.SendMessage("Spark");
         }
         public void CoolDown(float cooldown, int skill)
         {
@@ -409,6 +411,7 @@ namespace Bravavia.Arena
         public void ConfiPowerNet(int id, int skill, float di)
         {
             NetworkTransformReceiver playerBullying = GetRecipient(id);
+            if (playerBullying == null) return;
             playerBullying.SendMessage("ConfiPower" + skill, di);
         }
 
@@ -526,7 +529,9 @@ namespace Bravavia.Arena
             }
             else
             {
-                Transform recipient = GetRecipient(id).transform;
+                NetworkTransformReceiver receiver = GetRecipient(id);
+                if (receiver == null) return;
+                Transform recipient = receiver.transform;
                 if (PassiveSkills == 3)
                 {
                     recipient.SendMessage("ConfiPower" + 4, du);
@@ -662,7 +667,9 @@ namespace Bravavia.Arena
 
         public void SkillsNetPlayer(int userId, int skill, ISFSObject dt)
         {
-            GetRecipient(userId).GetComponent<NetPlayers>().SetSkillAnimation(skill, dt);
+            NetworkTransformReceiver t = GetRecipient(userId);
+            if (t == null) return;
+            t.GetComponent<NetPlayers>().SetSkillAnimation(skill, dt);
         }
 
         /// <summary>
