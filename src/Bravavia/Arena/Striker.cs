@@ -873,8 +873,8 @@ namespace Bravavia.Arena
         /// <summary>
         /// Returns true only when the clicked target is the one already held, so callers can keep
         /// their current action. In every other case the old target's highlight is turned off, the
-        /// new one is marked, and it is stored unless isNoAssign is set. Targets without a
-        /// CheckpointTurret are assumed to have NetPlayers.
+        /// new one is marked, and it is stored unless isNoAssign is set. Targets with neither a
+        /// CheckpointTurret nor NetPlayers are always treated as a new target.
         /// </summary>
         private bool MarckmarkingHandler(Transform target, bool isNoAssign = false)
         {
@@ -911,7 +911,8 @@ namespace Bravavia.Arena
                 }
                 else
                 {
-                    int idAv = target.GetComponent<NetPlayers>().iD;
+                    NetPlayers netTarget = target.GetComponent<NetPlayers>();
+                    int idAv = netTarget != null ? netTarget.iD : -1;
                     if (isAttackToNetPlayer == true)
                     {
                         if (targetID != idAv)
@@ -2527,9 +2528,10 @@ namespace Bravavia.Arena
             {
 
                 Transform tempTar = target != null ? target : targetAttack;
-                // Last Hit is allowed only on avatars marked IsLastHit. The target is assumed to
-                // have NetPlayers, so a turret target throws here.
-                if (tempTar.GetComponent<NetPlayers>().IsLastHit == false)
+                // Last Hit is allowed only on avatars marked IsLastHit. A target without
+                // NetPlayers is rejected.
+                NetPlayers lastHitTarget = tempTar.GetComponent<NetPlayers>();
+                if (lastHitTarget == null || lastHitTarget.IsLastHit == false)
                 {
                     UIManager.Instance.DeselectSkills(2);
                     return;
@@ -2841,6 +2843,7 @@ namespace Bravavia.Arena
         {
             
             yield return new WaitForSeconds(du);
+            knockRecive = false;
 
             if(deadAnim == true)
             {
