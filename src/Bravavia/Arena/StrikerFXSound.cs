@@ -176,7 +176,7 @@ public class StrikerFXSound : MonoBehaviour
 			}
 			else
 			{
-				soundFX.Add(i, Resources.Load<AudioClip>(steroOrMono + NameSoundSkill(i)));
+				soundFX[i] = Resources.Load<AudioClip>(steroOrMono + NameSoundSkill(i));
 			}
 		}
 	}
