@@ -1490,6 +1490,10 @@ namespace Bravavia.Arena
                         statusContainer.sprite = AssetBundlesManager.GetAsset<Sprite>("general/sprites", "StatusBarA");
 
                         GameObject playerVI = InatanceAvatar(tipoAvatar);
+                        if (playerVI == null)
+                        {
+                            break;
+                        }
 
                         var avatarIvi = playerVI.GetComponent<IAvatar>();
                         avatarIvi.ChangeHead(armoIdCabeza);
@@ -1534,6 +1538,10 @@ namespace Bravavia.Arena
                         statusContainer.sprite = AssetBundlesManager.GetAsset<Sprite>("general/sprites", "StatusBarB");
 
                         GameObject player3 = InatanceAvatar(tipoAvatar);
+                        if (player3 == null)
+                        {
+                            break;
+                        }
 
                         var avatarI3 = player3.GetComponent<IAvatar>();
                         avatarI3.ChangeHead(armoIdCabeza);
@@ -1572,6 +1580,10 @@ namespace Bravavia.Arena
                         statusContainer.sprite = AssetBundlesManager.GetAsset<Sprite>("general/sprites", "StatusBarB");
 
                         GameObject player5 = InatanceAvatar(tipoAvatar);
+                        if (player5 == null)
+                        {
+                            break;
+                        }
 
                         var avatarI5 = player5.GetComponent<IAvatar>();
                         avatarI5.ChangeHead(armoIdCabeza);
