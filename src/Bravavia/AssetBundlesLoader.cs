@@ -54,7 +54,7 @@ namespace Bravavia
             WWW download = WWW.LoadFromCacheOrDownload(url, AssetBundleManager.AssetBundleManifestObject.GetAssetBundleHash("jsons"), 0);
             yield return StartCoroutine(download);
             LoadedAssetBundle assetBundle = null;
-            if (download.isDone) {
+            if (string.IsNullOrEmpty(download.error) && download.assetBundle != null) {
                 var jsonAssets = download.assetBundle;
                 assetBundle = new LoadedAssetBundle(download.assetBundle);
                 // It is registered by hand so that GetAsset can read settings.json from it
