@@ -30,8 +30,7 @@ namespace Bravavia
         private string nombreFac;
         /// <summary>
         /// band selects the target image for the next download: 1 = PhotoHacker, 2 = PhotoFaction,
-        /// 3 = PhotoHackerBannTrans. Because it is shared, a second download started before the
-        /// first finishes redirects both to the same image.
+        /// 3 = PhotoHackerBannTrans. Each download records the value when it starts.
         /// </summary>
         private int band;
         Texture2D texture;
@@ -151,27 +150,27 @@ namespace Bravavia
         IEnumerator ImageDown(string url)
         {
             Debug.Log(url + "URL");
+            int target = band;
             WWW www = new WWW(url);
             yield return www;
             try
             {
                 if (string.IsNullOrEmpty(www.error))
                 {
-                    // Results are routed by the band value at completion time, not the value when
-                    // the request was made.
-                    if (band == 3)
+                    // Results are routed by the band value when the request was made.
+                    if (target == 3)
                     {
                         Debug.Log("ENTREACAACACA HACKER PHOTO POP UP BANNTRANS");
                         PhotoHackerBannTrans.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
                         PhotoHackerBannTrans.gameObject.SetActive(true);
                     }
-                    if (band == 2)
+                    if (target == 2)
                     {
                         Debug.Log("ENTREACAACACA FACTION PHOTO");
                         PhotoFaction.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
                         PhotoFaction.gameObject.SetActive(true);
                     }
-                    if (band == 1)
+                    if (target == 1)
                     {
                         Debug.Log("ENTREACAACACA HACKER PHOTO POPUP LIDER OPTIONS");
                         PhotoHacker.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
