@@ -497,13 +497,15 @@ namespace Bravavia
             if (room.Name.Contains("chat_"))
             {
                 factionChatRoom = room.Name;
-                // A listener is added on each join, so rejoining adds another and Add on recipient
-                // throws on the repeated key.
-                chatButton[1].GetComponent<Button>().onClick.AddListener(() =>
+                // The listener and recipient entry are added only on the first join of this room.
+                if (!recipient.ContainsKey(factionChatRoom))
                 {
-                    TogleChat(factionChatRoom);
-                });
-                recipient.Add(factionChatRoom, ChatContainer[1]);
+                    chatButton[1].GetComponent<Button>().onClick.AddListener(() =>
+                    {
+                        TogleChat(factionChatRoom);
+                    });
+                    recipient.Add(factionChatRoom, ChatContainer[1]);
+                }
                 chatButton[1].GetComponent<Button>().interactable = true;
                 LoadOldMessages();
                 foreach (User member in room.UserList)
