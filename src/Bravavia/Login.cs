@@ -250,10 +250,10 @@ namespace Bravavia
             {
                 if(Utils.Settings.musicVol > 0) 
                 {
-                    // The saved volume is turned into mixer decibels with 5·log10. For example 0.5
-                    // gives about -1.5 and 1 gives 0. Values between 0 and 1 give negative
+                    // The saved volume is turned into mixer decibels with 20·log10. For example 0.5
+                    // gives about -6 and 1 gives 0. Values between 0 and 1 give negative
                     // numbers.
-                    Music.audioMixer.SetFloat("MusicVol", 5 * Mathf.Log10(Utils.Settings.musicVol));
+                    Music.audioMixer.SetFloat("MusicVol", 20 * Mathf.Log10(Utils.Settings.musicVol));
                 } 
                 else 
                 {
@@ -263,7 +263,7 @@ namespace Bravavia
 
                 if(Utils.Settings.soundVol > 0) 
                 {
-                    Sound.audioMixer.SetFloat("SoundVol", 5 * Mathf.Log10(Utils.Settings.soundVol));
+                    Sound.audioMixer.SetFloat("SoundVol", 20 * Mathf.Log10(Utils.Settings.soundVol));
                 } 
                 else 
                 {

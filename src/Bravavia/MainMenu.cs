@@ -140,10 +140,10 @@ namespace Bravavia
 
                 if (Utils.Settings.musicVol > 0)
                 {
-                    // Maps the stored volume to decibels as 5*log10(v), so a stored 0.1 gives -5
+                    // Maps the stored volume to decibels as 20*log10(v), so a stored 0.1 gives -20
                     // dB and 1 gives 0 dB. Log10 of zero is negative infinity, which is why the
                     // zero case is handled separately.
-                    Music.audioMixer.SetFloat("MusicVol", 5 * Mathf.Log10(Utils.Settings.musicVol));
+                    Music.audioMixer.SetFloat("MusicVol", 20 * Mathf.Log10(Utils.Settings.musicVol));
                 }
                 else
                 {
@@ -153,7 +153,7 @@ namespace Bravavia
                 }
                 if (Utils.Settings.soundVol > 0)
                 {
-                    Sound.audioMixer.SetFloat("SoundVol", 5 * Mathf.Log10(Utils.Settings.soundVol));
+                    Sound.audioMixer.SetFloat("SoundVol", 20 * Mathf.Log10(Utils.Settings.soundVol));
                 }
                 else
                 {

@@ -165,9 +165,9 @@ namespace Bravavia
             {
                 if(Utils.Settings.musicVol > 0)
                 {
-                    // Slider values are mapped to decibels as 5·log10(v). A value of 1 gives 0 dB
-                    // and 0.1 gives -5 dB. Zero has no logarithm, so it is sent as -80 dB instead.
-                    Music.audioMixer.SetFloat("MusicVol", 5 * Mathf.Log10(Utils.Settings.musicVol));
+                    // Slider values are mapped to decibels as 20·log10(v). A value of 1 gives 0 dB
+                    // and 0.1 gives -20 dB. Zero has no logarithm, so it is sent as -80 dB instead.
+                    Music.audioMixer.SetFloat("MusicVol", 20 * Mathf.Log10(Utils.Settings.musicVol));
                 }
                 else
                 {
@@ -176,7 +176,7 @@ namespace Bravavia
                 
                 if (Utils.Settings.soundVol > 0)
                 {
-                    Sound.audioMixer.SetFloat("SoundVol", 5 * Mathf.Log10(Utils.Settings.soundVol));
+                    Sound.audioMixer.SetFloat("SoundVol", 20 * Mathf.Log10(Utils.Settings.soundVol));
                 }
                 else
                 {

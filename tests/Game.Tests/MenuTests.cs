@@ -177,6 +177,10 @@ namespace Game.Tests
                 Utils.Settings.language = null;
                 MLManager.ChangeLanguage("English");
             }
+            Game.Private<AudioMixerGroup>(Game.OpenLogin(), "Music").audioMixer.GetFloat("MusicVol", out music);
+            Assert.Equal(20 * Mathf.Log10(0.5f), music, 3);
+            Game.Private<AudioMixerGroup>(Game.EnterMenu(), "Music").audioMixer.GetFloat("MusicVol", out music);
+            Assert.Equal(20 * Mathf.Log10(0.5f), music, 3);
         }
     }
 }
