@@ -126,7 +126,7 @@ namespace Bravavia
                 ScreenManager.Instance.CurrentScreenChanged -= OnCurrentScreenChanged;
             }
 
-            if (instance != null)
+            if (instance == this)
             {
                 instance = null;
             }
