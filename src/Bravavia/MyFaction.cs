@@ -83,6 +83,7 @@ namespace Bravavia
         private int maxUser, factionLevel, currentUser;
         private int currentTimeToUpg;
         private bool kickTrans;
+        private string newLider;
 
         private GameObject PlayersUIList;
         private void Awake()
@@ -207,8 +208,8 @@ namespace Bravavia
         public void UpgradeFaction()
         {
             // Cost scales linearly with the current level, for example level 3 costs 300000 VC.
-            // factionLevel is only set by a getUserFaction response, so before one arrives this is
-            // 0.
+            // factionLevel is set by a getUserFaction or createFaction response, so before one
+            // arrives this is 0.
             var cost = 100000 * factionLevel;
 
             var labels = new string[] { MLManager.GetString("cancel"), MLManager.GetString("upgradeFactionButton") };
@@ -297,6 +298,7 @@ namespace Bravavia
             {
                 request = "faction_transfer";
                 objOut.PutUtfString("utt", utk);
+                newLider = utk;
             }
 
             room = Connection.GetRoomByName("Menu");
@@ -557,6 +559,7 @@ namespace Bravavia
                                     UserManager.Instance.FacctionXP = 0;
                                     UserManager.Instance.FacctionLevel = Utils.CalculateFLevel((int)UserManager.Instance.FacctionXP);
                                     int factionLevel = UserManager.Instance.FacctionLevel;
+                                    this.factionLevel = factionLevel;
                                     int currentFactionExp = (int)UserManager.Instance.FacctionXP - Utils.FaccionLevels[factionLevel - 1];
                                     expText.text = "Exp: " + (currentFactionExp) + "/" + (Utils.FaccionLevels[factionLevel] - Utils.FaccionLevels[factionLevel - 1]);
                                     XPCurrent.fillAmount = (float)((int)data.GetLong("fxp") - Utils.FaccionLevels[factionLevel - 1]) / (float)(Utils.FaccionLevels[factionLevel] - Utils.FaccionLevels[factionLevel - 1]);
@@ -567,6 +570,9 @@ namespace Bravavia
                                     // The creator becomes leader locally without a getUserFaction
                                     // round trip.
                                     lider = user.Nickname;
+                                    upgradeButton.SetActive(true);
+                                    BtnErase.gameObject.SetActive(true);
+                                    DeleteTextContainer.gameObject.SetActive(true);
                                     LevelFaction.text = "Lv. " + factionLevel.ToString();
                                     TextVC.text = vc.ToString();
                                     TextPC.text = pc.ToString();
@@ -659,6 +665,8 @@ namespace Bravavia
                                 // getUserFaction.
                                 BtnErase.gameObject.SetActive(false);
                                 DeleteTextContainer.gameObject.SetActive(false);
+                                upgradeButton.SetActive(false);
+                                lider = newLider;
                             }
                             // Old rows are destroyed before the new request. The response then
                             // adds fresh rows instead of appending to stale ones.
@@ -825,10 +833,9 @@ namespace Bravavia
             {
                 if (k == PosicionActual)
                 {
-                    // The name is read back from the row label, which RefreshMiniCanvasNewFaction
-                    // stored in upper case. The request therefore carries the upper-cased
-                    // nickname.
-                    myname = arrayMembers[k].NameMember.text;
+                    // The name is read back from the row object's name, which
+                    // RefreshMiniCanvasNewFaction set to the nickname as received.
+                    myname = arrayMembers[k].gameObject.name;
                     break;
                 }
             }
@@ -842,6 +849,7 @@ namespace Bravavia
         {
             GameObject PlayerItem;
             PlayerItem = Instantiate(PlayerItemPrefab);
+            PlayerItem.name = usernickname;
             PlayerItem.SetActive(true);
             PlayerItem.transform.SetParent(PlayersUIList.transform, false);
             Btn_Member_NewFaction c = PlayerItem.GetComponent<Btn_Member_NewFaction>();

@@ -67,6 +67,9 @@ namespace Game.Tests
             Assert.Equal("OWLS", Game.Field<Text>(mine, "PlaceHolderFactionName").text);
             Assert.Equal("Owls", UserManager.Instance.FactionName);
             Assert.Equal(new[] { "FOUNDER" }, Names(mine));
+            Assert.True(mine.transform.Find("upgradeButton").gameObject.activeSelf);
+            mine.UpgradeFaction();
+            Assert.Equal(MLManager.GetString("upgradeFaction") + " 100000 VC.", Game.Message(Game.PopUp()));
         }
 
         [Fact]
@@ -160,7 +163,7 @@ namespace Game.Tests
             Engine.Run(2);
             Object.FindObjectOfType<BannTransPopUp>().AcceptBT();
             Engine.Run(3);
-            Assert.Equal("KID", Last("faction_kick").GetUtfString("utk"));
+            Assert.Equal("kid", Last("faction_kick").GetUtfString("utk"));
             Assert.Equal(new[] { "BOSS", "ALLY" }, Names(mine));
 
             mine.GetComponentsInChildren<Btn_Member_NewFaction>()[1].activarDesactivarBtn();
@@ -169,8 +172,10 @@ namespace Game.Tests
             Engine.Run(2);
             Object.FindObjectOfType<BannTransPopUp>().AcceptBT();
             Engine.Run(3);
-            Assert.Equal("ALLY", Last("faction_transfer").GetUtfString("utt"));
+            Assert.Equal("ally", Last("faction_transfer").GetUtfString("utt"));
             Assert.False(mine.transform.Find("BtnErase").gameObject.activeSelf);
+            Assert.False(mine.transform.Find("upgradeButton").gameObject.activeSelf);
+            Assert.Equal(new[] { false, true }, mine.GetComponentsInChildren<Btn_Member_NewFaction>().Select(r => Game.Private<Image>(r, "Lider_Mark").enabled));
 
             mine.ShowDeleteFactionPopUp();
             Press(Game.PopUp(), 1);
