@@ -265,6 +265,11 @@ namespace Bravavia
             {
                 Destroy(item.gameObject);
             }
+            if (noServersText != null)
+            {
+                Destroy(noServersText.gameObject);
+                noServersText = null;
+            }
             serversList.transform.DetachChildren();
         }
 
