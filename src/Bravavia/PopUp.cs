@@ -420,9 +420,9 @@ namespace Bravavia
                             itemPrefabInstance.transform.Find("ConIcon").GetComponent<Image>().color = new Color(0.25f, 0.25f, 0.25f, 1f);
                         }
 
-                        // Parented without worldPositionStays false, so the layout group must
-                        // reposition items.
-                        itemPrefabInstance.transform.SetParent(popUpInstanceComponent.listContainer);
+                        // Parented with worldPositionStays false to keep the prefab's local scale;
+                        // the layout group positions items.
+                        itemPrefabInstance.transform.SetParent(popUpInstanceComponent.listContainer, false);
                     }
                 }
 
