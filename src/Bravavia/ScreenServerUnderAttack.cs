@@ -681,6 +681,8 @@ namespace Bravavia
 			// Listeners are cleared because rows are reused across refreshes. Without this each
 			// refresh would stack another popup handler.
 			item.GetComponent<Button> ().onClick.RemoveAllListeners ();
+			item.pasiveSkill.Clear ();
+			item.activeSkill.Clear ();
 
 
 			// Skills and the click popup are set up only for players in the local user's faction.
@@ -690,8 +692,8 @@ namespace Bravavia
 				{
 					ISFSArray passive = data.GetSFSArray ("passiveAbilities");
 					for (int i = 0; i < passive.Size (); i++) {
-						// Skill lists are appended to and never cleared, so a reused row gathers
-						// entries from each refresh.
+						// Skill lists are cleared before this, so a reused row holds only the
+						// entries from the latest refresh.
 						item.pasiveSkill.Add (passive.GetInt (i));
 					}
 				}
