@@ -51,6 +51,7 @@ public class SearchFaction : Screen, IScrollHandler
 
     GameObject FactionsUIList, PlayersUIList;
     bool isFetching;
+    int staleReplies;
     const int OFFSET_SCROLL = 6;
     int factionLength;
     int memberLength;
@@ -104,7 +105,7 @@ public class SearchFaction : Screen, IScrollHandler
 
     void MemberScrolled(Vector2 value)
     {
-        if (value.y <= 0.4f && !isFetching)
+        if (value.y <= 0.4f && !isFetching && PlayersUIList.GetComponentsInChildren<ListMembers>().Length > 0)
         {
             AskForMembers(false);
         }
@@ -147,6 +148,9 @@ public class SearchFaction : Screen, IScrollHandler
     {
         InfoMessage.gameObject.SetActive(false);
         LimpiarPantalla();
+        if (isFetching)
+            staleReplies++;
+        isFetching = false;
         memberLength = 50;
         factionLength = 50;
         factionOffset = 0;
@@ -246,7 +250,7 @@ public class SearchFaction : Screen, IScrollHandler
 
 
     /// <summary>
-    /// Every reply clears isFetching before the command is checked, so a faction_join reply also
+    /// Every reply not superseded by a new search clears isFetching before the command is checked, so a faction_join reply also
     /// unblocks scroll paging. Any exception in parsing is logged and swallowed, which leaves the
     /// lists as they were.
     /// </summary>
@@ -261,7 +265,13 @@ public class SearchFaction : Screen, IScrollHandler
             Debug.Log("CMD " + cmd);
             Debug.Log("data " + dataObj.ToJson());
 
-            // Cleared before the switch so a reply of any kind lets the next page request through.
+            if ((cmd == "faction_search" || cmd == "faction_members") && staleReplies > 0)
+            {
+                staleReplies--;
+                return;
+            }
+
+            // Cleared before the switch so a current reply of any kind lets the next page request through.
             isFetching = false;
 
             switch (cmd)
@@ -313,6 +323,11 @@ public class SearchFaction : Screen, IScrollHandler
                         memberOffset += OFFSET_SCROLL;
 
                         SFSArray dataArray = (SFSArray)dataObj.GetSFSArray("data");
+
+                        if (dataArray.Size() >= OFFSET_SCROLL)
+                            memberLength = Math.Max(memberLength, memberOffset);
+                        else
+                            memberLength = memberOffset - OFFSET_SCROLL + dataArray.Size();
 
                         for (int i = 0; i < dataArray.Size(); i++)
                         {
