@@ -356,12 +356,12 @@ namespace Bravavia {
         }
 
         /// <summary>
-        /// Both texts start visible. Setting pageToggle.isOn in UpdateDetailCanvas is what picks a
-        /// single page.
+        /// The description page starts visible and the stats are hidden. Setting pageToggle.isOn in
+        /// UpdateDetailCanvas returns to that page when another ability is shown.
         /// </summary>
         private void InitDetailCanvas() {
             detailDescription.gameObject.SetActive(true);
-            detailStats.gameObject.SetActive(true);
+            detailStats.gameObject.SetActive(false);
         }
 
         /// <summary>

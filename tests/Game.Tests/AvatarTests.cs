@@ -63,6 +63,7 @@ namespace Game.Tests
             Game.Answer("habilidades_update", p => { sent = p; return Game.Reply(false, ("er", 203)); });
             Game.EnterMenu();
             var abilities = Show<SelectAbilities>(ScreenId.SelectAbilities);
+            Assert.False(Game.Field<Text>(abilities, "detailStats").gameObject.activeSelf);
             Avatar avatar = UserManager.Instance.CurrentAvatar;
             Toggle activate = Game.Field<Toggle>(abilities, "activateToggle");
             void Set(Avatar.Ability ability, bool on)
