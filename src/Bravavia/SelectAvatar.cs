@@ -574,7 +574,7 @@ namespace Bravavia
         {
             Avatar avatar = user.CurrentAvatar;
             var avatarConsumables = avatar.Consumables;
-            List<ConsumableItem> listConsumables = new List<ConsumableItem>(itemsList.GetComponentsInChildren<ConsumableItem>());
+            List<ConsumableItem> listConsumables = new List<ConsumableItem>(itemsList.GetComponentsInChildren<ConsumableItem>(true));
 
             // First time, calculate fichas
             if (listConsumables.Count == 0)
@@ -632,7 +632,7 @@ namespace Bravavia
 
             // The list is re-read after the resize so the Initialize loop sees the current
             // children. Entries destroyed this frame may still be listed until Destroy runs.
-            listConsumables = new List<ConsumableItem>(itemsList.GetComponentsInChildren<ConsumableItem>());
+            listConsumables = new List<ConsumableItem>(itemsList.GetComponentsInChildren<ConsumableItem>(true));
 
             // Iterate the list and update the info
             for (int i = 0; i < avatar.Consumables.Count; i++)

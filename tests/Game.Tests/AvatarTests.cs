@@ -122,6 +122,7 @@ namespace Game.Tests
             Assert.Equal(AvatarType.Gunner, UserManager.Instance.CurrentAvatar.Type);
             Assert.True(previews[2].activeSelf);
             Assert.StartsWith("<color=#F07000>Level:</color> 5", stats.text);
+            Assert.Single(Game.Private<GameObject>(select, "itemsList").GetComponentsInChildren<ConsumableItem>(true));
         }
 
         [Fact]
