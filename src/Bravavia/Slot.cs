@@ -137,7 +137,7 @@ namespace Bravavia
             if (www.texture != null)
             {
                 FillImage(Sprite.Create(www.texture,
-                                         new Rect(new Vector2(0.5f, 0.5f), Vector2.one),
+                                         new Rect(0, 0, www.texture.width, www.texture.height),
                                          new Vector2(0.5f, 0.5f)));
             }
             else
