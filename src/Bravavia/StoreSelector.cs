@@ -39,6 +39,10 @@ namespace Bravavia
 
 			AddListeners();
 
+			if (video_timer > 0) {
+				InvokeRepeating("UpdateTimer", 1f, 1f);
+			}
+
 
 			// register for TapdaqSDK events
 			

@@ -175,6 +175,9 @@ namespace Game.Tests
             Assert.False(video.interactable);
             Assert.True(video.GetComponentsInChildren<Image>()[4].enabled);
 
+            ScreenManager.Instance.GoToScreen(ScreenId.ShopSoftware);
+            Engine.Run(3);
+            ScreenManager.Instance.GoToScreen(ScreenId.ShopArmor);
             Engine.Run(61 * 30);
             Assert.True(video.interactable);
             Assert.Equal(MLManager.GetString("txtWhatchVideo").ToUpper(), video.GetComponentInChildren<Text>().text);
