@@ -178,7 +178,7 @@ namespace Bravavia
             {
                 // Unflag and unsubscribe the outgoing avatar first, so that only the current
                 // avatar's ability changes raise CurrentAvatarAbilitiesChanged.
-                if (this.currentAvatar != null)
+                if (this.CurrentAvatar != null)
                 {
                     this.currentAvatar.IsCurrent = false;
                     this.currentAvatar.AbilityStatusChanged -= this.OnCurrentAvatarAbilitiesChanged;
@@ -277,6 +277,10 @@ namespace Bravavia
         public void RemoveAvatar(Avatar avatar)
         {
             this.avatars.Remove(avatar);
+            if (this.currentAvatar == avatar)
+            {
+                this.currentAvatar = null;
+            }
             // Removing a handler that was never added has no effect, so this is done for any
             // avatar.
             avatar.AbilityStatusChanged -= this.OnCurrentAvatarAbilitiesChanged;
