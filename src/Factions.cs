@@ -617,6 +617,12 @@ public class Factions : SFSEventListener, IScrollHandler{
 			Destroy(listfa[i].gameObject);
 		}
 
+		factionsnames.Clear();
+		factionslider.Clear();
+		factionslevel.Clear();
+		factionSearchOffset = 0;
+		SearchFactionLimit = OFFSET_SIZE_SEARCH;
+
 		AskForFactions();
 	}
 	public void DestroyMembers(){
@@ -625,6 +631,7 @@ public class Factions : SFSEventListener, IScrollHandler{
 			Destroy(instances[i].gameObject);
 		}
 
+		child = 0;
 		AskForUsersFaction(FactionNF);
 	}
 
@@ -667,7 +674,7 @@ public class Factions : SFSEventListener, IScrollHandler{
 		Room room = Connection.GetRoomByName("Menu");
 		ISFSObject data = new SFSObject();
 		data.PutUtfString("ma", SearchFaction);
-		data.PutInt("of", OFFSET_SIZE_SEARCH);
+		data.PutInt("of", factionSearchOffset);
 		data.PutInt("li", OFFSET_SIZE_SEARCH);
 
 		// The search request is only sent while the page size does not exceed the last reported
@@ -675,6 +682,7 @@ public class Factions : SFSEventListener, IScrollHandler{
 		// goes out.
 		if (OFFSET_SIZE_SEARCH <= SearchFactionLimit) {
 			ExtensionRequest request = new ExtensionRequest("faction_search", data, room);
+			isFetching = true;
 			Connection.Send(request);
 		}
     }
@@ -966,6 +974,7 @@ public class Factions : SFSEventListener, IScrollHandler{
 
 			switch(cmd){
 				case "faction_search":
+				isFetching = false;
 				SFSArray dataArray = (SFSArray)dataObj.GetSFSArray("data");
 				for(int i = 0; i < dataArray.Size(); i++){
 
@@ -982,9 +991,9 @@ public class Factions : SFSEventListener, IScrollHandler{
 					factionslider.Add(un);
 					factionslevel.Add(fl);
 
-					// i restarts at 0 for each response, so the row position and the index into
-					// factionsnames only line up for rows from a single response.
-					CreateBtnListFaction(i,fn);
+					// The row position is the index into factionsnames, so rows from every
+					// response line up with the lists.
+					CreateBtnListFaction(factionsnames.Count - 1,fn);
 				}
 				// The offset advances by one page per response, even when the page came back
 				// empty.
@@ -1108,6 +1117,7 @@ public class Factions : SFSEventListener, IScrollHandler{
 							string nombreF = Faction_Create.GetUtfString("fn");
 							int nivel = Faction_Create.GetInt("fl");
 							long virtcoins_create = Faction_Create.GetLong("fv");
+							moneda = virtcoins_create;
 							int poder = Faction_Create.GetInt("fc");
 							error = Faction_Create.GetInt("er");
 							join = dataObj.GetBool("resp");
@@ -1196,7 +1206,7 @@ public class Factions : SFSEventListener, IScrollHandler{
     /// the leave request only from this confirmation.
     /// </summary>
     public void Ok_Button_PopUp(string ac){
-		if(join == true){
+		if(join == true || ac == "leaveFaction"){
 			switch(ac){
 
 				case "rJ":
@@ -1205,9 +1215,10 @@ public class Factions : SFSEventListener, IScrollHandler{
 				break;
 
 				case "donateVirtcoins":
-					// The shown faction total is the slider amount plus moneda. moneda is set only
-					// by the getUserFaction response.
-					VirtCNewFaction.text = ((int)slider.value + moneda).ToString();
+					// The donated slider amount is added to moneda, which holds the shown faction
+					// total.
+					moneda += (long)slider.value;
+					VirtCNewFaction.text = moneda.ToString();
 					PopUpFactions.SetActive(false);
 				break;
 
@@ -1432,6 +1443,7 @@ public class Factions : SFSEventListener, IScrollHandler{
 						Destroy(members[i].gameObject);
 					}
 
+					child = 0;
 					AskForFactionsRequest();
 					// Re-asking for the user's faction rebuilds the member list through
 					// Req_MyFactions.
