@@ -4,8 +4,7 @@ using Bravavia;
 
 
 /// <summary>
-/// Lazily created on the first GetString call, so ChangeLanguage before any GetString leaves
-/// instance null and throws.
+/// Lazily created on the first GetString or ChangeLanguage call.
 /// </summary>
 public class MLManager {
 	#region Singleton
@@ -32,6 +31,9 @@ public class MLManager {
     public static void ChangeLanguage(string newLanguage) {
         // Only replaces the table; Utils.Language is not changed, so the Hindi/Arabic shaping
         // checks keep using the old setting.
+        if (instance == null) {
+            instance = new MLManager ();
+        }
         instance.parseXml = new ParseXml("lang", newLanguage);
         currentL = newLanguage;
     }
