@@ -25,8 +25,8 @@ public class Rotate : MonoBehaviour {
         _width = Screen.width;
         // The speed in degrees per frame is the screen width divided by half an inch of pixels.
         // For example, 1080 px wide at 432 dpi gives 1080 / 216 = 5 degrees. When Screen.dpi is 0,
-        // the result is infinity.
-        _velocidad = _width / (_dpi * .5f);
+        // the speed is zero.
+        _velocidad = _dpi > 0f ? _width / (_dpi * .5f) : 0f;
   }
 
     /// <summary>
