@@ -256,7 +256,7 @@ public class SkillStats
                         "\n" + MLManager.GetString("Endurance") + ": " + GetPercentage(user.CurrentAvatar.Endurance, penetration) + " %" +
                         "\n" + MLManager.GetString("AI") + ": " + GetPercentage(user.CurrentAvatar.AI, agility) + " %" +
                         "\n" + MLManager.GetString("Damage") + ": " + GetPercentage(user.CurrentAvatar.Damage, damageSkill4increase) + " %" +
-                        "\n" + MLManager.GetString("Critical Multiplier") + ": " + Math.Round(percentage) +
+                        "\n" + MLManager.GetString("Critical Multiplier") + ": " + Math.Round(percentage, 2) +
                         "\n" + MLManager.GetString("Health") + ": " + GetPercentage(user.CurrentAvatar.Health, healthSkill5) + " %" +
                         "\n" + "Shields" + ": " + GetPercentage(user.CurrentAvatar.MaxShield, shieldsSkill5) + " %" +
                         "\n" + "Duration" + ": " + durationSkill4 + " " + MLManager.GetString("sec") +
@@ -272,9 +272,8 @@ public class SkillStats
                 float reduccionResistencia = 10 + user.CurrentAvatar.Level / 10f;
                 float distSkill6 = user.CurrentAvatar.Range / 3;
 
-                // The reduction is passed as n2 to GetPercentage against Endurance, so the figure
-                // is relative to Endurance rather than the flat 10 + Level/10 value.
-                _stats = MLManager.GetString("Reduced Endurance") + ": " + GetPercentage(user.CurrentAvatar.Endurance, reduccionResistencia) + " %" +
+                // The figure shown is the flat 10 + Level/10 reduction value.
+                _stats = MLManager.GetString("Reduced Endurance") + ": " + Math.Round(reduccionResistencia) + " %" +
                         "\n" + MLManager.GetString("Area") + ": " + Math.Round(distSkill6, 2) + " mts";
                 break;
             default:
@@ -448,9 +447,8 @@ public class SkillStats
                         "\n" + MLManager.GetString("Area") + ": " + Mathf.Round(perSecondSkill3) + " mts\n";
                 break;
             case 23:
-                // The reduction grows by 10 per level rather than the per-tenth-level steps used
-                // elsewhere.
-                float reduccionAttackSkill4 = 10 + user.CurrentAvatar.Level * 10;
+                // The reduction grows in the same per-tenth-level steps used elsewhere.
+                float reduccionAttackSkill4 = 10 + user.CurrentAvatar.Level / 10f;
                 float distSkill4 = user.CurrentAvatar.Range / 3;
 
                 _stats = MLManager.GetString("Reduced Strenght") + ": " + Mathf.Round(reduccionAttackSkill4) + " %" +
