@@ -250,9 +250,9 @@ public class SearchFaction : Screen, IScrollHandler
 
 
     /// <summary>
-    /// Every reply not superseded by a new search clears isFetching before the command is checked, so a faction_join reply also
-    /// unblocks scroll paging. Any exception in parsing is logged and swallowed, which leaves the
-    /// lists as they were.
+    /// Every reply not superseded by a new search clears isFetching before the command is
+    /// checked, so a faction_join reply also unblocks scroll paging. Any exception in parsing is
+    /// logged and swallowed, which leaves the lists as they were.
     /// </summary>
     public override void OnExtensionResponse(BaseEvent evt)
     {
@@ -271,7 +271,8 @@ public class SearchFaction : Screen, IScrollHandler
                 return;
             }
 
-            // Cleared before the switch so a current reply of any kind lets the next page request through.
+            // Cleared before the switch so a current reply of any kind lets the next page request
+            // through.
             isFetching = false;
 
             switch (cmd)
