@@ -583,6 +583,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AGunnerTappingTheGroundDuringACastGoesThereOnceItEnds()
+        {
+            EnterArena(type: 3, skills: 12);
+            Gunner me = (Gunner)PlayersManager.Instance.Avatar;
+            SkillButtons.Intance.Skill(13);
+            Tap(Net(enemy).transform.position);
+            Assert.True(Engine.Run(60, () => Game.Private<bool>(me, "skills")));
+            Tap(new Vector3(3, 0, -3));
+            Engine.Run(90);
+            Assert.True(Vector3.Distance(me.transform.position, new Vector3(3, 0, -3)) < 0.2f);
+        }
+
+        [Fact]
         public void TheGunnersTriggerHappyAndFlameThrowerGoToTheServerAndPlayFromTheirStartToTheirEnd()
         {
             EnterArena(type: 3, skills: new[] { 1, 2 });

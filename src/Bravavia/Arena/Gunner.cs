@@ -1756,7 +1756,10 @@ namespace Bravavia.Arena
                 if (noState || skills || noStates || isAttack)
                 {
                     if (isAttack || skills)
+                    {
                         MiMove(selected_position, true);
+                        StartCoroutine(EndAttack());
+                    }
                 }
                 else
                     MiMove(selected_position);
