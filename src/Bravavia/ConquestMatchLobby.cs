@@ -1185,9 +1185,8 @@ namespace Bravavia
 
         /// <summary>
         /// Colours attacker rows by whether their taken slot is still in the list of attackers in
-        /// the battle. With an empty list every slot turns red. Otherwise a row's final colour
-        /// depends on the last comparison made, so in practice it follows the last entry of the
-        /// list.
+        /// the battle. With an empty list every slot turns red. Otherwise a row turns red only when
+        /// no entry of the list has its name.
         /// </summary>
         public void disableAttackersThatDead(ISFSArray attackers)  {
             Debug.Log("INICIO disableAttackersThatDead " + attackers.ToJson());
@@ -1212,7 +1211,7 @@ namespace Bravavia
                         foreach (ISFSObject slotTaked in attTaked) {
                         PlayerItem current = attackerUIList.GetComponentsInChildren<PlayerItem>().Where(x => x.Id == slotTaked.GetInt("id") || x.name == slotTaked.GetUtfString("name").ToUpper()).FirstOrDefault();
 
-                        if (!attackers.GetSFSObject(a).GetUtfString("name").Equals(slotTaked.GetUtfString("name"))) { 
+                        if (!attackers.Cast<ISFSObject>().Any(x => x.GetUtfString("name").Equals(slotTaked.GetUtfString("name")))) { 
                             if (current != null) {
                                 current.playerName.color = Color.red;
                                 current.barContainer.enabled = false;
@@ -1256,7 +1255,7 @@ namespace Bravavia
                     foreach (ISFSObject slotTaked in attTaked)                    {
                         PlayerItem current = defenderUIList.GetComponentsInChildren<PlayerItem>().Where(x => x.Id == slotTaked.GetInt("id") || x.name == slotTaked.GetUtfString("name").ToUpper()).FirstOrDefault();
 
-                        if (!defender.GetSFSObject(a).GetUtfString("name").Equals(slotTaked.GetUtfString("name"))) {                           
+                        if (!defender.Cast<ISFSObject>().Any(x => x.GetUtfString("name").Equals(slotTaked.GetUtfString("name")))) {                           
                             if (current != null) {
                                 current.playerName.color = Color.red;
                                 current.barContainer.enabled = false;
@@ -1302,7 +1301,7 @@ namespace Bravavia
                     foreach (ISFSObject slotTaked in attTaked) {
                         PlayerItem current = alternateAttackerUIList.GetComponentsInChildren<PlayerItem>().Where(x =>( x.Id == slotTaked.GetInt("id") ||x.name == slotTaked.GetUtfString("name").ToUpper())).FirstOrDefault(); ;
                         
-                        if (!attackers.GetSFSObject(a).GetUtfString("name").Equals(slotTaked.GetUtfString("name"))) {
+                        if (!attackers.Cast<ISFSObject>().Any(x => x.GetUtfString("name").Equals(slotTaked.GetUtfString("name")))) {
 
                             if (current != null) {
                                 current.playerName.color = Color.red;
@@ -1352,7 +1351,7 @@ namespace Bravavia
                     foreach (ISFSObject slotTaked in attTaked) {
                         PlayerItem current = alternateDefenderUIList.GetComponentsInChildren<PlayerItem>().Where(x => x.Id == slotTaked.GetInt("id") || x.name == slotTaked.GetUtfString("name").ToUpper()).FirstOrDefault(); ;
 
-                        if (!defender.GetSFSObject(a).GetUtfString("name").Equals(slotTaked.GetUtfString("name"))) {
+                        if (!defender.Cast<ISFSObject>().Any(x => x.GetUtfString("name").Equals(slotTaked.GetUtfString("name")))) {
                             if (current != null) {
                                 current.playerName.color = Color.red;
                                 current.barContainer.enabled = false;

@@ -162,6 +162,15 @@ namespace Game.Tests
             Assert.Equal(new[] { defender.Name.ToUpper(), slot }, Names(lobby.transform.Find("teamDefenderContainer/players")));
             Assert.Equal(new[] { "IconServerCyan", "IconServerCyan", "IconServerRed", "IconServerRed", "IconServerRed" },
                 lobby.GetComponentsInChildren<CheckItem>().Select(c => c.checkPointImage.sprite.name));
+            User ally = Guest(), guard = Guest();
+            ISFSObject[] all = { Player(Me, 0, AvatarType.Striker), Player(ally, 0, AvatarType.Gunner), Player(defender, 7, AvatarType.Fixer), Player(guard, 7, AvatarType.Gunner) };
+            Game.Server.SetRoomVariables(room, new SFSRoomVariable("players", Game.Array(all)),
+                new SFSRoomVariable("slotsTakenAttackers", Game.Array(all.Take(2).ToArray())), new SFSRoomVariable("slotsTakenDefenders", Game.Array(all.Skip(2).ToArray())));
+            Engine.Run(3);
+            PlayerItem[] fighters = lobby.transform.Find("teamAttackerContainer/players").GetComponentsInChildren<PlayerItem>()
+                .Concat(lobby.transform.Find("teamDefenderContainer/players").GetComponentsInChildren<PlayerItem>()).ToArray();
+            Assert.Equal(4, fighters.Length);
+            Assert.All(fighters, p => Assert.True(p.playerName.color == Color.white && p.barContainer.enabled && p.lifeBar.enabled, p.playerName.text));
 
             UserManager.Instance.CurrentAvatar.Health = 1;
             lobby.EnterMatch();
