@@ -898,7 +898,7 @@ public class PopUp_AprovalsReject : SFSEventListener, IScrollHandler
 
 
             //Para el estado de personas que seran invitadas
-            if (invitacion == false)
+            if (invitacion == false && invistatus != "pendiente")
             {
                 GameObject unidadMiniCanvasLider2 = Instantiate(PlayersInviteLiderItemPrefab);
                 unidadMiniCanvasLider2.SetActive(true);

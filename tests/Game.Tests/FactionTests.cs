@@ -244,6 +244,11 @@ namespace Game.Tests
             Engine.Run(3);
             Assert.Equal(1, Last("faction_invitation").GetInt("iid"));
             Assert.Empty(Rows());
+
+            Serve("user_search", p => Game.Reply(true, ("nou", 1), ("data", Game.Array(Game.Reply(true, ("un", "pat"), ("ul", 3), ("is", false), ("ist", "pendiente"), ("iid", 3), ("ui", ""))))));
+            popUp.SerchToInviteClick();
+            Engine.Run(2);
+            Assert.Equal(new[] { "pat" }, Rows().Select(r => r.Nome2.text));
         }
         [Fact]
         public void LeaderAcceptsAndRejectsJoinRequestsAndSeesEachMemberOnce()
