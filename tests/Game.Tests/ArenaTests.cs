@@ -304,6 +304,7 @@ namespace Game.Tests
             Image[] turretIcons = Game.Private<Image[]>(Hud, "turrets"), checkpointIcons = Game.Private<Image[]>(Hud, "checkpoints");
             Assert.Same(Game.Private<Sprite>(Hud, "othersTurrets"), turretIcons[0].sprite);
             Assert.Same(Game.Private<Sprite>(Hud, "myturrets"), turretIcons[1].sprite);
+            Assert.Equal(new[] { 1, 0 }, PlayersManager.Instance.CloseToMeTurrets(2, 100));
 
             Push("dT", ("idt", 1), ("id", Me.Id));
             Assert.True(Game.Private<ParticleSystem>(turret, "fire").isPlaying);
@@ -319,6 +320,7 @@ namespace Game.Tests
             Assert.False(Game.Private<GameObject>(turret, "turret").activeSelf);
             Assert.True(checkpointIcons[0].gameObject.activeSelf);
             Assert.False(turretIcons[0].gameObject.activeSelf);
+            Assert.Null(PlayersManager.Instance.CloseToMeTurrets(2, 100));
             Game.Server.Send("kH", Checkpoint(1, true, 0.2, 0), Me);
             Engine.Run(2);
             Assert.Same(Game.Private<Sprite>(Hud, "freeCheckpoint"), checkpointIcons[0].sprite);

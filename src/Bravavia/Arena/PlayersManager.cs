@@ -475,6 +475,7 @@ namespace Bravavia.Arena
             CheckpointTurret checkpoint = turretChck[turretID - 1];
             checkpoint.gameObject.SetActive(true);
             checkpoint.ID = turretID;
+            recipientsTurrets[turretID] = checkpoint.transform;
             if (fhaction != pelvilio)
             {
                 checkpoint.IsAllied(false, 1);
@@ -510,6 +511,7 @@ namespace Bravavia.Arena
 
 
             turretChck[realid].TurretsDeath();
+            recipientsTurrets.Remove(idTurret);
         }
         /// <summary>
         /// Only passive skill 3 has an effect; it drives power 4 and skill animation 4.
@@ -741,12 +743,12 @@ namespace Bravavia.Arena
 
                 if (Vector3.Distance(trans2.transform.position, avatar.transform.position) < distancia)
                 {
-                    if (trans2.GetComponentInParent<TurretsControl>().isAlied)
+                    if (trans2.GetComponentInParent<CheckpointTurret>().IsAlly)
                         continue;
 
                     if (idPosition >= howMany) break;
 
-                    ids[idPosition] = trans2.GetComponentInParent<TurretsControl>().iDT;
+                    ids[idPosition] = trans2.GetComponentInParent<CheckpointTurret>().ID;
                     idPosition++;
                 }
             }
@@ -818,12 +820,12 @@ namespace Bravavia.Arena
 
                 if (Vector3.Angle(toTarget, avatar.transform.forward) < anglemax && Vector3.Distance(trans2.transform.position, avatar.transform.position) < distancia)
                 {
-                    if (trans2.GetComponentInParent<TurretsControl>().isAlied)
+                    if (trans2.GetComponentInParent<CheckpointTurret>().IsAlly)
                         continue;
 
                     if (idPosition >= howMany) break;
 
-                    ids[idPosition] = trans2.GetComponentInParent<TurretsControl>().iDT;
+                    ids[idPosition] = trans2.GetComponentInParent<CheckpointTurret>().ID;
                     idPosition++;
                 }
             }
