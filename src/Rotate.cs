@@ -30,12 +30,11 @@ public class Rotate : MonoBehaviour {
   }
 
     /// <summary>
-    /// The direction comes from comparing the current drag with the last finished one. It does not
-    /// come from the sign of the drag alone.
+    /// The direction comes from the sign of the current drag, measured from where the touch began.
     /// </summary>
     void rotatethis()
     {
-        if (_distance < _distance2)
+        if (_distance < 0f)
         {
             Vector3 rotacion = new Vector3(0f, _velocidad, 0.00f);
             transform.Rotate(rotacion);
